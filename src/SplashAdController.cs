@@ -1,0 +1,25 @@
+using Dravetix.Platform.Android;
+using UnityEngine;
+
+public class SplashAdController : MonoBehaviour
+{
+    void Start()
+    {
+        OpenSplash();
+    }
+    void OnDestroy()
+    {
+    }
+    private void OpenSplash()
+    {
+        // Started from Start, so the splash ad opens once per instance of this object.
+        WBServiceProvider m  = WBServiceProvider.Instance;
+        m.OpenAds("splash");
+    }
+    //关闭闪屏广告调用即可
+    private void CloseSplash()
+    {
+        WBServiceProvider m = WBServiceProvider.Instance;
+        m.CloseAds("splash");
+    }
+}
