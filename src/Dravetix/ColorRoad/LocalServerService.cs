@@ -81,7 +81,7 @@ namespace Dravetix.ColorRoad
 
 		private bool endlessLevelStarted = false;
 
-		private LadderTournamentGroup lastLadderGroup = null;
+		private LadderTournamentGroup? lastLadderGroup = null;
 
 		#region Game session data.
 

@@ -1,0 +1,167 @@
+namespace Dravetix.ColorRoad
+{
+    public enum ServerMode
+    {
+        RemoteServer,
+        LocalServer
+    }
+
+    public enum AccountResult
+    {
+        Success,
+        InvalidUsername
+    }
+
+    public enum LoginResult
+    {
+        Success
+    }
+
+    public enum LoginType
+    {
+        DeviceID
+    }
+
+    public enum ServerError
+    {
+    }
+
+    public enum GameStateResult
+    {
+        Success
+    }
+
+    public enum SettlementResult
+    {
+        Success,
+        InvalidID,
+        Faild
+    }
+
+    public enum InventoryResult
+    {
+        Success,
+        AlreadyBought,
+        InvalidItemID,
+        InvalidItemType,
+        InvalidPayment,
+        NotEnoughGold
+    }
+
+    public enum SelectionResult
+    {
+        Success,
+        InvalidID
+    }
+
+    public enum MissionResult
+    {
+        Success
+    }
+
+    public enum DailyRewardResult
+    {
+        Success,
+        AlreadyClaimed,
+        AlreadyGainedAvatar
+    }
+
+    public enum DailyRewardState
+    {
+        None,
+        AlreadyClaimed
+    }
+
+    public enum DailyRewardType
+    {
+        Currency,
+        Avatar
+    }
+
+    public enum MailResult
+    {
+        Success
+    }
+
+    public enum ServiceMailResult
+    {
+        Success
+    }
+
+    public enum CloudStorageResult
+    {
+        Success
+    }
+
+    public enum ItemType
+    {
+        Currency,
+        Avatar,
+        SceneAssets,
+        GameScene,
+        Building,
+        Car,
+        Equipment,
+        Person
+    }
+
+    public enum UnlockType
+    {
+        None,
+        Default,
+        Free,
+        Currency,
+        Ad
+    }
+
+    public enum CurrencyType
+    {
+        Gold,
+        Soul,
+        CNY
+    }
+
+    public enum AdCategory
+    {
+        Reward,
+        MainMenuBanner,
+        ChangeName,
+        StartGemePowerUp,
+        PauseGame,
+        BackGame,
+        ExitGame,
+        LevelSuccess,
+        LevelFail,
+        Revive
+    }
+
+    public enum AdsType
+    {
+        Video,
+        Banner
+    }
+
+    public enum KPIType
+    {
+        ViewRewardVideo
+    }
+
+    public enum LevelMode
+    {
+        Normal,
+        Solo,
+        BattleRoyale,
+        Story
+    }
+
+    public enum TermlyState
+    {
+        New,
+        OnTime,
+        OverTime
+    }
+
+    public enum LadderTournamentGroup
+    {
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+
+namespace Dravetix.ColorRoad
+{
+    public class AccountArgs
+    {
+        public LoginType loginType;
+        public string deviceID;
+    }
+
+    public class ReconnectArgs
+    {
+        public string loginToken;
+        public LoginType loginType;
+        public string deviceID;
+    }
+
+    public class LoginReplyMessage
+    {
+        public string loginToken;
+    }
+
+    public class RewardReplyMessage
+    {
+        public List<Reward> Rewards;
+    }
+
+    public class ItemListMessage
+    {
+    }
+
+    public class SystemEventMessage
+    {
+    }
+
+    public class VirtualHeadData
+    {
+        public List<int> headIconsIndex = new List<int>();
+    }
+
+    public class UnlockItem
+    {
+        public string ItemID;
+        public bool IsNew;
+        public bool IsUnlock;
+        public int UnlockRemainTimes;
+    }
+
+    public class MissionItem
+    {
+    }
+
+    public class TermlyItem
+    {
+        public string ItemID;
+        public string RefID;
+        public TermlyState State;
+        public DateTime UnlockTime;
+    }
+
+    public class DailyRewardItem
+    {
+        public int Day;
+        public DailyRewardState State;
+    }
+
+    public class CloudDocument
+    {
+        public int docVersion;
+        public string data;
+        public string hash;
+    }
+
+    public class CloudDocumentPackage
+    {
+        public CloudDocument player;
+        public CloudDocument inventory;
+        public CloudDocument state;
+        public CloudDocument version;
+    }
+}

@@ -1,0 +1,110 @@
+// Stand-in for Unity's Component, Behaviour, MonoBehaviour and Transform (the hierarchy part).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject owner;
+
+        public GameObject gameObject { get { return owner; } }
+        public Transform transform { get { return owner.transform; } }
+        public override string name { get { return owner.name; } set { owner.name = value; } }
+
+        public bool CompareTag(string tag) { return owner.CompareTag(tag); }
+        public Component GetComponent(System.Type type) { return owner.GetComponent(type); }
+        public T GetComponent<T>() { return owner.GetComponent<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        bool enabledSelf = true;
+
+        public bool enabled
+        {
+            get { return enabledSelf; }
+            set
+            {
+                if (enabledSelf == value) return;
+                enabledSelf = value;
+                Runtime.EnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return enabledSelf && !destroyed && owner.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, enableCalled, started;
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
+
+        public void StopCoroutine(IEnumerator routine) { Runtime.StopCoroutines(this, c => c.routine == routine); }
+
+        public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutines(this, c => c == routine); }
+
+        public void StopAllCoroutines() { Runtime.StopCoroutines(this, c => true); }
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentTransform;
+        internal readonly List<Transform> children = new List<Transform>();
+
+        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+        public int childCount { get { return children.Count; } }
+        public Transform GetChild(int index) { return children[index]; }
+
+        public Transform root
+        {
+            get
+            {
+                var t = this;
+                while (t.parentTransform != null) t = t.parentTransform;
+                return t;
+            }
+        }
+
+        public void SetParent(Transform newParent) { SetParent(newParent, true); }
+
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            if (parentTransform == newParent) return;
+            bool wasActive = owner.activeInHierarchy;
+            if (parentTransform != null) parentTransform.children.Remove(this);
+            parentTransform = newParent;
+            if (newParent != null)
+            {
+                newParent.children.Add(this);
+                owner.sceneHandle = newParent.gameObject.sceneHandle;
+            }
+            if (wasActive != owner.activeInHierarchy) Runtime.ActivationChanged(owner, !wasActive);
+        }
+
+        public void SetAsLastSibling()
+        {
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Add(this);
+        }
+
+        public Transform Find(string path)
+        {
+            var t = this;
+            foreach (var part in path.Split('/'))
+            {
+                t = t.children.Find(c => c.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+    }
+}

@@ -1,0 +1,83 @@
+// The members the host program needs that Unity has no public form of: register scene builders,
+// set the data folders, load the first scene, run frames, quit and start again.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        /// <summary>Seconds of game time that one frame advances.</summary>
+        public static float FrameTime = 1f / 30f;
+
+        /// <summary>Every error and exception logged since the last Start.</summary>
+        public static IReadOnlyList<string> Errors { get { return Debug.errors; } }
+
+        public static bool HasQuit { get; private set; }
+
+        public static string PersistentDataPath
+        {
+            get { return Application.dataPath; }
+            set { Application.dataPath = value; PlayerPrefs.Unload(); }
+        }
+
+        public static string ResourcesRoot
+        {
+            get { return Resources.root; }
+            set { Resources.root = value; }
+        }
+
+        public static void RegisterScene(string name, Action builder) { Runtime.sceneBuilders[name] = builder; }
+
+        public static bool IsLoaded(string sceneName)
+        {
+            foreach (var scene in Runtime.loadedScenes)
+            {
+                if (scene.Value == sceneName) return true;
+            }
+            return false;
+        }
+
+        public static void SetRandomSeed(int seed) { Random.generator = new System.Random(seed); }
+
+        /// <summary>Loads the first scene at once, as the player does at launch.</summary>
+        public static void Start(string sceneName)
+        {
+            HasQuit = false;
+            Debug.errors.Clear();
+            Runtime.LoadNow(sceneName, false);
+        }
+
+        public static void RunFrame() { Runtime.Frame(FrameTime); }
+
+        public static void RunFrames(int count)
+        {
+            for (int i = 0; i < count; i++) RunFrame();
+        }
+
+        public static void RunFor(float seconds)
+        {
+            float end = Time.unscaledTime + seconds;
+            while (Time.unscaledTime < end) RunFrame();
+        }
+
+        /// <summary>Runs frames until the condition holds; false if it never did within maxFrames.</summary>
+        public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition()) return true;
+                RunFrame();
+            }
+            return condition();
+        }
+
+        /// <summary>Quits as Application.Quit does: OnApplicationQuit, then every object destroyed.</summary>
+        public static void Quit()
+        {
+            if (!HasQuit) Runtime.Quit();
+        }
+
+        internal static void OnQuit() { HasQuit = true; }
+    }
+}
