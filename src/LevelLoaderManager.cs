@@ -15,7 +15,7 @@ public class LevelLoaderManager
     /// Stores the scenes to load, then opens the loader scene, whose GameLevelLoader reads them in
     /// Start.
     /// </summary>
-    public static void LoadScene(string[] sceneName)
+    public static void LoadScene(params string[] sceneName)
     {
         sceneSequence = sceneName;
         SceneManager.LoadScene("LevelLoader");

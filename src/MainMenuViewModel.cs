@@ -388,7 +388,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
         OpenSignInMessageBox = new RelayCommand(OpenSignInMenu);
 
-        UnEquipPowerUp = new RelayCommand(() => { ChoosePowerUp(PowerUpType.Nomal); });
+        UnEquipPowerUp = new RelayCommand(() => { ChoosePowerUp(PowerUpType.None); });
 
         ScaleUpPowerUp = new RelayCommand(() => { ChoosePowerUp(PowerUpType.ScaleUp); });
 
@@ -589,7 +589,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
         // Resets the power-up on every mode choice so a previous pick is not carried into a new
         // game unasked.
         startGameType = type;
-        SelectedPowerUp = PowerUpType.Nomal;
+        SelectedPowerUp = PowerUpType.None;
         var haveUnChoosedPowerUp =  VerifyPowerUpAdAvalible();
         // The power-up picker is shown only when its rewarded video is available; otherwise
         // matchmaking starts straight away with no power-up.

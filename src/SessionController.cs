@@ -99,6 +99,9 @@ public class SessionController : MonoBehaviour
         connectionController.Connected += OnConnected;
         connectionController.Disconnected += OnDisconnected;
         connectionController.Reconnected += OnReconnected;
+        ClientNetworkService.Instance.ReplyLoginEvent += OnReplyLoginEvent;
+        ClientNetworkService.Instance.ReplyLogoutEvent += OnReplyLogoutEvent;
+        ClientNetworkService.Instance.ReplyReconnectEvent += OnReplyReconnectEvent;
     }
 
     /// <summary>
@@ -110,6 +113,9 @@ public class SessionController : MonoBehaviour
         connectionController.Connected -= OnConnected;
         connectionController.Disconnected -= OnDisconnected;
         connectionController.Reconnected -= OnReconnected;
+        ClientNetworkService.Instance.ReplyLoginEvent -= OnReplyLoginEvent;
+        ClientNetworkService.Instance.ReplyLogoutEvent -= OnReplyLogoutEvent;
+        ClientNetworkService.Instance.ReplyReconnectEvent -= OnReplyReconnectEvent;
     }
 
     #endregion
@@ -171,8 +177,8 @@ public class SessionController : MonoBehaviour
     {
         logger.Info("DoReconnect");
 
-        // startGameLoggedIn is never set to true in this class, so this return ends every call
-        // here unless something else sets it.
+        // startGameLoggedIn is set by the first successful login; a session that never logged in
+        // does not re-authenticate.
         if (!startGameLoggedIn)
         {
             return;
@@ -325,7 +331,8 @@ public class SessionController : MonoBehaviour
 
 
     /// <summary>
-    /// The parameter types do not match ClientService.ReplyLoginEvent, which carries a string.
+    /// Subscribed to ClientNetworkService.ReplyLoginEvent; ClientService's event of that name
+    /// carries a string instead of the reply.
     /// </summary>
     private void OnReplyLoginEvent(LoginResult result, LoginReplyMessage replyMsg)
     {
@@ -335,6 +342,7 @@ public class SessionController : MonoBehaviour
         {
             currentState = SessionState.Login;
             hasLoggedIn = true;
+            startGameLoggedIn = true;
             loginToken = replyMsg.loginToken;
 
             if (LoggedIn != null)

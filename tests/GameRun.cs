@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Dravetix.DataBinding;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -9,7 +10,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Boots the game as the host does, each run on its own save folder.
+    /// Boots the game as the host does, each run on its own save folder, and plays the menu's
+    /// buttons and fields through the binding paths that the views use.
     /// </summary>
     public static class GameRun
     {
@@ -34,9 +36,51 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("MainMenu")), "main menu not reached");
         }
 
-        public static void Frames(int count = 2)
+        public static void Frames(int count = 3)
         {
             EngineHost.RunFrames(count);
+        }
+
+        /// <summary>Boots to the main menu and lets its view models start.</summary>
+        public static void BootToMenu(string saveFolder = null)
+        {
+            Boot(saveFolder ?? NewSaveFolder());
+            Frames();
+        }
+
+        /// <summary>Presses a button bound to a command ("Source.Command"); false if it is disabled.</summary>
+        public static bool Press(string path)
+        {
+            var command = (ICommand)Read(path);
+            if (!command.CanExecute()) return false;
+            command.Execute();
+            Frames();
+            return true;
+        }
+
+        /// <summary>Sets a bound property from a view, through a binding on its path.</summary>
+        public static void Enter(string path, object value)
+        {
+            var view = new View { Value = value };
+            var binding = new Binding(path, view, "Value", Binding.BindingMode.OneWayToSource);
+            binding.Bind();
+            binding.Unbind();
+            Frames();
+        }
+
+        /// <summary>Reads a bound property as a view does.</summary>
+        public static object Read(string path)
+        {
+            var view = new View();
+            var binding = new Binding(path, view, "Value", Binding.BindingMode.OneWay);
+            binding.Bind();
+            binding.Unbind();
+            return view.Value;
+        }
+
+        class View
+        {
+            public object Value { get; set; }
         }
     }
 }

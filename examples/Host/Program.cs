@@ -1,7 +1,11 @@
 // Starts the game as the player does: loads the "Start" scene and runs frames until the main menu
-// is up, then shows what the menu shows of the player and quits.
+// is up, then shows what the menu shows of the player and quits. When the game server (its
+// stand-in) answers at Scenes.ServerAddress:ServerPort, it first logs in, lets one cloud sync go
+// and logs out.
 using System;
 using System.Linq;
+using System.Threading;
+using Dravetix.ColorRoad;
 using UnityEngine;
 
 namespace Host
@@ -22,6 +26,7 @@ namespace Host
                 Console.WriteLine("The main menu was not reached.");
                 return 1;
             }
+            EngineHost.RunFrames(2);
 
             var player = PlayerCharacter.Instance;
             var unlocked = BagManager.Instance.UnlockItemDictionary.Values.Where(i => i.IsUnlock).Select(i => i.ItemID);
@@ -33,8 +38,26 @@ namespace Host
             Console.WriteLine("  Unlocked: {0}", string.Join(", ", unlocked));
             Console.WriteLine("  Started: {0}", player.LastStartGameTime);
 
+            var session = ConnectionController.Instance.SessionController;
+            if (RunInRealTime(() => session.CurrentState == SessionController.SessionState.Logout, 2f))
+            {
+                session.Login();
+                RunInRealTime(() => session.CurrentState == SessionController.SessionState.Login, 5f);
+                Console.WriteLine("  Session: {0}, {1}", session.CurrentState, LocalServerService.Instance.Mode);
+                RunInRealTime(() => false, CloudStorageService.Instance.syncPeriod + 1f);
+                session.Logout();
+                RunInRealTime(() => session.CurrentState == SessionController.SessionState.Logout, 5f);
+            }
+            Console.WriteLine("  Session: {0}, {1}", session.CurrentState, LocalServerService.Instance.Mode);
+
             EngineHost.Quit();
             return EngineHost.Errors.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>Runs frames no faster than the network answers, until done or the game time is over.</summary>
+        static bool RunInRealTime(Func<bool> done, float seconds)
+        {
+            return EngineHost.RunUntil(() => { Thread.Sleep(1); return done(); }, (int)(seconds / EngineHost.FrameTime));
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Lidgren.Network's NetBuffer: a growing byte buffer that writes and reads the value
-// types the game sends, little-endian, strings as a length and UTF-8 bytes.
+// types the game sends, little-endian, strings as a length and UTF-8 bytes. The client is in
+// NetClient.cs.
 using System;
 using System.Text;
 
@@ -27,6 +28,12 @@ namespace Lidgren.Network
             return bytes;
         }
 
+        /// <summary>The buffer's bytes; the first LengthBytes of them are written.</summary>
+        public byte[] Data { get { return data; } }
+
+        public int LengthBytes { get { return length; } }
+
+        public void Write(byte[] source) { WriteBytes(source); }
         public void Write(bool source) { WriteBytes(new[] { (byte)(source ? 1 : 0) }); }
         public void Write(byte source) { WriteBytes(new[] { source }); }
         public void Write(ushort source) { WriteBytes(BitConverter.GetBytes(source)); }
@@ -63,14 +70,4 @@ namespace Lidgren.Network
     public enum NetDeliveryMethod { Unreliable, ReliableOrdered }
 
     public enum NetSendResult { FailedNotConnected, Sent, Queued }
-
-    public class NetClient
-    {
-        public NetOutgoingMessage CreateMessage() { return new NetOutgoingMessage(); }
-
-        public NetSendResult SendMessage(NetOutgoingMessage msg, NetDeliveryMethod method)
-        {
-            return NetSendResult.FailedNotConnected;
-        }
-    }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Unity's Android bridge (AndroidJNI, AndroidJavaClass, AndroidJavaObject,
 // AndroidJavaRunnable) and for the phone behind it: the Java classes the game reaches are plain C#
 // objects here; they record what they are sent and answer the way the Java side does, by
-// UnitySendMessage to a GameObject's method on the next frame. Billing answers unpaid.
+// UnitySendMessage to a GameObject's method on the next frame. Billing answers unpaid; every ad is
+// ready and plays to its end; queries get plain answers (no promoted apps, no exit dialog).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -105,13 +106,88 @@ namespace UnityEngine
                 Sent.Add(method + "(" + string.Join(", ", Array.ConvertAll(args, a => Convert.ToString(a))) + ")");
             }
 
-            public void OpenAds(string adPositionName) { Record("OpenAds", adPositionName); }
+            #region Ads
+            /// <summary>Every ad is ready and plays to its end; a banner stays until CloseAds.</summary>
+            public void OpenAds(string adPositionName)
+            {
+                Record("OpenAds", adPositionName);
+                Notify("OnAdsOpenResult", "{\"adID\":0,\"result\":0,\"status\":0}");
+            }
 
+            public void CloseAds(string adPositionName) { Record("CloseAds", adPositionName); }
+
+            public bool CheckAdIsReady(string adPositionName) { Record("CheckAdIsReady", adPositionName); return true; }
+
+            /// <summary>Videos the phone allows a day.</summary>
+            public int GetVideoLimitOpenNum() { Record("GetVideoLimitOpenNum"); return 10; }
+            #endregion
+
+            #region Billing
             public void LaunchGoodsPay(string requestJson)
             {
                 Record("LaunchGoodsPay", requestJson);
                 Notify("OnLaunchGoodsPay", BillingPays ? "{\"result\":0}" : "{\"result\":1,\"errorMsg\":\"用户取消支付\"}");
             }
+
+            public int GetPaymentButtonType(int payID) { Record("GetPaymentButtonType", payID); return 0; }
+            #endregion
+
+            #region Analytics, promotion, community
+            public void SendEvent(string eventJson) { Record("SendEvent", eventJson); }
+
+            /// <summary>The phone has no apps to promote.</summary>
+            public void GetPromoteApps()
+            {
+                Record("GetPromoteApps");
+                Notify("OnGetPromoteApps", "{\"appInfoList\":[]}");
+            }
+
+            public void ClickPromoteApp(string itemID) { Record("ClickPromoteApp", itemID); }
+
+            public void ShowPromoteApp(string itemID) { Record("ShowPromoteApp", itemID); }
+
+            /// <summary>No exchange code is valid here.</summary>
+            public void UserExchangeCode(string code)
+            {
+                Record("UserExchangeCode", code);
+                Notify("OnUserExchangeCode", "{\"price\":\"0\",\"message\":\"兑换码无效\",\"state\":\"1\"}");
+            }
+
+            public void OpenActivityPage() { Record("OpenActivityPage"); }
+
+            public void OpenNoticePage() { Record("OpenNoticePage"); }
+
+            public void OpenRank() { Record("OpenRank"); }
+
+            public void OpenUserLisence() { Record("OpenUserLisence"); }
+
+            public int GetMarketType() { Record("GetMarketType"); return 0; }
+
+            public int GetGiftControl(int ctrl) { Record("GetGiftControl", ctrl); return 0; }
+
+            public bool IsMoreGame() { Record("IsMoreGame"); return false; }
+
+            public void OpenMoreGame() { Record("OpenMoreGame"); }
+            #endregion
+
+            #region Exit
+            /// <summary>The phone has no exit dialog of its own, so the game shows its own box.</summary>
+            public bool IsExitGame() { Record("IsExitGame"); return false; }
+
+            /// <summary>Without a dialog the phone does not exit; it answers false and the game asks.</summary>
+            public void ExitGame()
+            {
+                Record("ExitGame");
+                Notify("OnGameExit", "false");
+            }
+
+            /// <summary>Ends the app as the phone's system exit does.</summary>
+            public void SystemExitGame()
+            {
+                Record("SystemExitGame");
+                Application.Quit();
+            }
+            #endregion
         }
     }
 }

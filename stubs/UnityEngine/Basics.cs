@@ -45,8 +45,10 @@ namespace UnityEngine
         public static void Log(object message) { Write("", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("[Warning] ", message); }
+        public static void LogWarning(object message, Object context) { Write("[Warning] ", message + " (" + context + ")"); }
         public static void LogWarningFormat(string format, params object[] args) { Write("[Warning] ", string.Format(format, args)); }
         public static void LogError(object message) { Error(Convert.ToString(message)); }
+        public static void LogError(object message, Object context) { Error(message + " (" + context + ")"); }
         public static void LogErrorFormat(string format, params object[] args) { Error(string.Format(format, args)); }
         public static void LogException(Exception exception) { Error(exception.ToString()); }
     }
@@ -63,6 +65,20 @@ namespace UnityEngine
         public static float Range(float min, float max)
         {
             return min + (float)generator.NextDouble() * (max - min);
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                float z = Range(-1f, 1f), angle = Range(0f, 2f * (float)Math.PI), r = (float)Math.Sqrt(1f - z * z);
+                return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
+            }
+        }
+
+        public static Vector3 insideUnitSphere
+        {
+            get { return onUnitSphere * (float)Math.Pow(generator.NextDouble(), 1.0 / 3.0); }
         }
     }
 
@@ -144,8 +160,25 @@ namespace UnityEngine
     {
         internal static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+        internal static readonly Dictionary<string, Action<GameObject>> prefabBuilders = new Dictionary<string, Action<GameObject>>();
+        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
         public static T Load<T>(string path) where T : Object
         {
+            if (typeof(T) == typeof(Sprite))
+            {
+                return (T)(Object)new Sprite { name = Path.GetFileName(path) };
+            }
+            if (typeof(T) == typeof(GameObject))
+            {
+                GameObject prefab;
+                Action<GameObject> build;
+                if (!prefabs.TryGetValue(path, out prefab) && prefabBuilders.TryGetValue(path, out build))
+                {
+                    prefabs[path] = prefab = Runtime.BuildAsset(Path.GetFileName(path), build);
+                }
+                return (T)(Object)prefab;
+            }
             if (typeof(T) == typeof(TextAsset))
             {
                 var dir = Path.GetDirectoryName(Path.Combine(root, path));

@@ -25,6 +25,8 @@ namespace UnityEngine
     {
         bool enabledSelf = true;
 
+        internal bool enabledSelfQuietly { set { enabledSelf = value; } }
+
         public bool enabled
         {
             get { return enabledSelf; }
@@ -57,6 +59,39 @@ namespace UnityEngine
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
+        public Vector3 localPosition = Vector3.zero;
+        public Quaternion localRotation = Quaternion.identity;
+        public Vector3 localScale = Vector3.one;
+
+        static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+
+        internal Vector3 lossyScale { get { return parentTransform == null ? localScale : Scale(parentTransform.lossyScale, localScale); } }
+
+        public Quaternion rotation
+        {
+            get { return parentTransform == null ? localRotation : Quaternion.Multiply(parentTransform.rotation, localRotation); }
+            set { localRotation = parentTransform == null ? value : Quaternion.Multiply(Quaternion.Inverse(parentTransform.rotation), value); }
+        }
+
+        public Vector3 position
+        {
+            get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
+            set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+        }
+
+        internal Vector3 TransformPoint(Vector3 point) { return position + TransformVector(point); }
+
+        public Vector3 TransformVector(Vector3 vector) { return rotation * Scale(lossyScale, vector); }
+
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+
+        internal Vector3 InverseTransformPoint(Vector3 point)
+        {
+            var local = Quaternion.Inverse(rotation) * (point - position);
+            var scale = lossyScale;
+            return new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
+        }
+
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
@@ -77,12 +112,19 @@ namespace UnityEngine
         {
             if (parentTransform == newParent) return;
             bool wasActive = owner.activeInHierarchy;
+            var worldPosition = position;
+            var worldRotation = rotation;
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null)
             {
                 newParent.children.Add(this);
                 owner.sceneHandle = newParent.gameObject.sceneHandle;
+            }
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                rotation = worldRotation;
             }
             if (wasActive != owner.activeInHierarchy) Runtime.ActivationChanged(owner, !wasActive);
         }

@@ -29,6 +29,12 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action builder) { Runtime.sceneBuilders[name] = builder; }
 
+        /// <summary>Makes a prefab: a GameObject outside every scene, for scene fields and Instantiate.</summary>
+        public static GameObject CreatePrefab(string name, Action<GameObject> build) { return Runtime.BuildAsset(name, build); }
+
+        /// <summary>Lets Resources.Load&lt;GameObject&gt;(path) find a prefab, built on first load.</summary>
+        public static void RegisterPrefab(string path, Action<GameObject> build) { Resources.prefabBuilders[path] = build; }
+
         public static bool IsLoaded(string sceneName)
         {
             foreach (var scene in Runtime.loadedScenes)
@@ -37,6 +43,11 @@ namespace UnityEngine
             }
             return false;
         }
+
+        /// <summary>Holds a key down from the next frame on, until released.</summary>
+        public static void PressKey(KeyCode key) { Input.held.Add(key); }
+
+        public static void ReleaseKey(KeyCode key) { Input.held.Remove(key); }
 
         public static void SetRandomSeed(int seed) { Random.generator = new System.Random(seed); }
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         static int nextInstanceID = 1;
         readonly int instanceID = nextInstanceID++;
@@ -70,5 +70,10 @@ namespace UnityEngine
             foreach (var o in Runtime.FindAll(typeof(T), false)) list.Add((T)o);
             return list.ToArray();
         }
+    }
+
+    /// <summary>A data asset; it lives outside every scene.</summary>
+    public class ScriptableObject : Object
+    {
     }
 }

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    internal static class Runtime
+    internal static partial class Runtime
     {
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
@@ -90,7 +90,7 @@ namespace UnityEngine
         internal static void ComponentAdded(Component c)
         {
             var mb = c as MonoBehaviour;
-            if (mb == null) return;
+            if (mb == null || c.gameObject.isAsset) return;
             if (loading) pendingAwake.Add(mb);
             else if (c.gameObject.activeInHierarchy) Awake(mb);
         }
@@ -197,6 +197,7 @@ namespace UnityEngine
         internal static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            Input.NextFrame();
             while (posted.Count > 0) posted.Dequeue()();
             RunStarts();
             Broadcast("FixedUpdate");

@@ -10,12 +10,13 @@ namespace Dravetix.ColorRoad
     public class ClientNetworkService
     {
         /// <summary>
-        /// Private so the only instance is the one built lazily by Nested. Only the handler table
-        /// is created here; nothing is registered until RegisterHandlers runs.
+        /// Private so the only instance is the one built lazily by Nested. The handler table is
+        /// created and filled here.
         /// </summary>
         private ClientNetworkService()
         {
             handlers = new NetworkMessageHandlers();
+            RegisterHandlers();
         }
 
         //

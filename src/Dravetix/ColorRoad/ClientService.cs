@@ -59,6 +59,7 @@ namespace Dravetix.ColorRoad
         private ClientService()
         {
             handlers = new NetworkMessageHandlers();
+            RegisterHandlers();
         }
 
         #endregion
@@ -66,8 +67,7 @@ namespace Dravetix.ColorRoad
         #region Inner Methods
 
         /// <summary>
-        /// Maps each message type to its decoder; the constructor never calls this, so the table
-        /// stays empty until something does.
+        /// Maps each message type to its decoder; the constructor fills the table with it.
         /// </summary>
         private void RegisterHandlers()
         {

@@ -71,11 +71,44 @@ namespace Dravetix.ColorRoad
 			timer.Duration = syncPeriod;
 			jdp = new JsonDiffPatchDotNet.JsonDiffPatch();
             sw = new System.Diagnostics.Stopwatch();
+
+            SessionController session = ConnectionController.Instance.SessionController;
+            session.LoggedIn += OnLoggedIn;
+            session.LoggedOut += OnLoggedOut;
+            ClientNetworkService cns = ClientNetworkService.Instance;
+            cns.ReplyDownloadCloudDocumentEvent += OnReplyDownloadCloudDocument;
+            cns.ReplyUploadCloudDocumentEvent += OnReplyUploadCloudDocument;
+            cns.ReplySyncCloudDocumentEvent += OnReplySyncCloudDocument;
         }    
 
         void OnDisable ()
         {
              instance = null;   
+        }
+
+        void OnDestroy ()
+        {
+            ClientNetworkService cns = ClientNetworkService.Instance;
+            cns.ReplyDownloadCloudDocumentEvent -= OnReplyDownloadCloudDocument;
+            cns.ReplyUploadCloudDocumentEvent -= OnReplyUploadCloudDocument;
+            cns.ReplySyncCloudDocumentEvent -= OnReplySyncCloudDocument;
+            OnLoggedOut ();
+        }
+
+        /// <summary>
+        /// Syncs every syncPeriod seconds while sync is enabled.
+        /// </summary>
+        void Update ()
+        {
+            if (!initialized || !enableSync)
+                return;
+
+            timer.Update ();
+            if (timer.IsEnd)
+            {
+                timer.Reset ();
+                Sync ();
+            }
         }
 
         /// <summary>
@@ -112,6 +145,35 @@ namespace Dravetix.ColorRoad
         }
 
         #region Messages
+
+        /// <summary>
+        /// Once the session is in, the server's package is fetched; syncing starts from it.
+        /// </summary>
+        void OnLoggedIn ()
+        {
+            ClientNetworkService.Instance.ServerService.DownloadCloudDocument ();
+        }
+
+        void OnLoggedOut ()
+        {
+            if (initialized)
+                Shutdown ();
+        }
+
+        /// <summary>
+        /// Without a package on the server the first sync uploads the whole save; with one it sends
+        /// the diff against it.
+        /// </summary>
+        void OnReplyDownloadCloudDocument (CloudStorageResult result, CloudDocumentPackage package)
+        {
+            if (result != CloudStorageResult.Success || package == null)
+            {
+                Initialize (null, SyncMode.Full);
+                return;
+            }
+
+            Initialize (package, SyncMode.Diff);
+        }
 
         void OnReplySyncCloudDocument (CloudStorageResult result)
         {

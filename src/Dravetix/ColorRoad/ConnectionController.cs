@@ -1,4 +1,5 @@
 using System;
+using Lidgren.Network;
 using UnityEngine;
 
 namespace Dravetix.ColorRoad
@@ -33,6 +34,15 @@ namespace Dravetix.ColorRoad
         public event Action Disconnected;
         public event Action Reconnected;
 
+        /// <summary>
+        /// Seconds between two attempts to connect while the server cannot be reached.
+        /// </summary>
+        public float reconnectInterval = 5f;
+
+        private bool connected;
+        private bool wasConnected;
+        private float nextAttemptTime;
+
         private SessionController sessionController;
 
         public SessionController SessionController
@@ -45,6 +55,53 @@ namespace Dravetix.ColorRoad
                 }
 
                 return sessionController;
+            }
+        }
+
+        /// <summary>
+        /// The online session's requests go out through NetworkCore's client, as the game's do.
+        /// </summary>
+        private void Start()
+        {
+            ClientNetworkService.Instance.ServerService = new ServerNetworkServiceProxy(NetworkCore.Instance.Client);
+        }
+
+        /// <summary>
+        /// Follows the client: Connected the first time it connects, Disconnected when the
+        /// connection is lost, Reconnected each time it connects again. While it is down, a new
+        /// attempt is made every reconnectInterval seconds.
+        /// </summary>
+        private void Update()
+        {
+            var status = NetworkCore.Instance.Client.ConnectionStatus;
+
+            if (status == NetConnectionStatus.Connected && !connected)
+            {
+                connected = true;
+                Action connectedEvent = wasConnected ? Reconnected : Connected;
+                wasConnected = true;
+                if (connectedEvent != null)
+                {
+                    connectedEvent();
+                }
+            }
+            else if (status == NetConnectionStatus.Disconnected)
+            {
+                if (connected)
+                {
+                    connected = false;
+                    nextAttemptTime = Time.realtimeSinceStartup + reconnectInterval;
+                    if (Disconnected != null)
+                    {
+                        Disconnected();
+                    }
+                }
+
+                if (Time.realtimeSinceStartup >= nextAttemptTime)
+                {
+                    nextAttemptTime = Time.realtimeSinceStartup + reconnectInterval;
+                    NetworkCore.Instance.Connect();
+                }
             }
         }
     }

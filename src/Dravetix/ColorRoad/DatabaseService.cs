@@ -120,6 +120,27 @@ namespace Dravetix.ColorRoad
             Write("metadata", metadata);
         }
 
+        /// <summary>
+        /// The four documents as cloud documents: each one's JSON text (with "\n" line ends), its
+        /// version from the metadata and the MD5 of the text.
+        /// </summary>
+        public CloudDocumentPackage CreateDocumentPackage()
+        {
+            return new CloudDocumentPackage
+            {
+                player = CreateDocument(data.player, metadata.playerDocVersion),
+                inventory = CreateDocument(data.inventory, metadata.inventoryDocVersion),
+                state = CreateDocument(data.state, metadata.stateDocVersion),
+                version = CreateDocument(data.version, metadata.versionDocVersion)
+            };
+        }
+
+        private static CloudDocument CreateDocument(object value, int docVersion)
+        {
+            string text = CloudStorageService.FormatString(JsonConvert.SerializeObject(value, settings));
+            return new CloudDocument { docVersion = docVersion, data = text, hash = HashUtility.GetMD5Hash(text) };
+        }
+
         public void Shutdown()
         {
             data = null;

@@ -90,7 +90,8 @@ namespace Dravetix.ColorRoad
 
     public enum CloudStorageResult
     {
-        Success
+        Success,
+        Failed
     }
 
     public enum ItemType
@@ -163,5 +164,12 @@ namespace Dravetix.ColorRoad
 
     public enum LadderTournamentGroup
     {
+    }
+
+    public enum LevelState
+    {
+        OneStar,
+        TwoStar,
+        ThreeStar
     }
 }

@@ -50,6 +50,12 @@ namespace Dravetix.ColorRoad
     public class GameSceneData
     {
         public string ItemID;
+        public string ItemName;
+        public string PrefabName;
+        public string SceneName;
+        public SceneType SceneType;
+        public UnlockType UnlockType;
+        public int Sort;
     }
 
     public class HoleItemData

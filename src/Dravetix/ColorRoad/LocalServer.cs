@@ -2,7 +2,8 @@ namespace Dravetix.ColorRoad
 {
     /// <summary>
     /// Offline server: LocalServerService answers ClientService's requests. Requests are queued by
-    /// a ServerServiceWrapper and answered when the server is pumped, once a frame.
+    /// a ServerServiceWrapper and answered when the server is pumped, once a frame. The online
+    /// session's replies are pumped from NetworkCore here too, as RemoteServer pumps them.
     /// </summary>
     public class LocalServer : IServer
     {
@@ -28,6 +29,8 @@ namespace Dravetix.ColorRoad
             {
                 queue.Dequeue()();
             }
+
+            NetworkCore.Instance.GetMessage();
         }
 
         public void Shutdown()

@@ -79,4 +79,24 @@ namespace Dravetix.ColorRoad
         public CloudDocument state;
         public CloudDocument version;
     }
+
+    /// <summary>
+    /// The change of one document: the JSON diff from the source version to the target, and the
+    /// MD5 of the patched document.
+    /// </summary>
+    public class CloudPatch
+    {
+        public int sourceDocVersion;
+        public int targetDocVersion;
+        public string diff;
+        public string hash;
+    }
+
+    public class CloudPatchPackage
+    {
+        public CloudPatch player = new CloudPatch();
+        public CloudPatch inventory = new CloudPatch();
+        public CloudPatch state = new CloudPatch();
+        public CloudPatch version = new CloudPatch();
+    }
 }

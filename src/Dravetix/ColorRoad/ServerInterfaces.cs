@@ -54,5 +54,8 @@ namespace Dravetix.ColorRoad
         void GetMailboxData();
         void GetSocialData();
         void GetPopup();
+        void DownloadCloudDocument();
+        void UploadCloudDocument(CloudDocumentPackage package);
+        void SyncCloudDocument(CloudPatchPackage package);
     }
 }

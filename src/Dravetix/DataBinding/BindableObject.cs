@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace Dravetix.DataBinding
 {
@@ -10,7 +11,7 @@ namespace Dravetix.DataBinding
     {
         public event Action<object, string> PropertyChanged;
 
-        protected bool SetProperty<T>(ref T field, T value, string propertyName)
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Dravetix.DataBinding
@@ -9,13 +10,26 @@ namespace Dravetix.DataBinding
     {
         private readonly Dictionary<string, object> sources = new Dictionary<string, object>();
 
+        /// <summary>
+        /// Raised with a source's name after it is added or removed, so that bindings follow their
+        /// sources.
+        /// </summary>
+        public event Action<string> SourceChanged;
+
         private BindingManager()
         {
+        }
+
+        private void RaiseSourceChanged(string name)
+        {
+            if (SourceChanged != null)
+                SourceChanged(name);
         }
 
         public void AddSource(object source, string name)
         {
             sources[name] = source;
+            RaiseSourceChanged(name);
         }
 
         public void RemoveSource(object source)
@@ -25,6 +39,7 @@ namespace Dravetix.DataBinding
                 if (pair.Value == source)
                 {
                     sources.Remove(pair.Key);
+                    RaiseSourceChanged(pair.Key);
                 }
             }
         }

@@ -87,13 +87,19 @@ namespace UnityEngine
             return new Quaternion(r.x / mag, r.y / mag, r.z / mag, r.w / mag);
         }
 
-        static Quaternion Multiply(Quaternion a, Quaternion b)
+        internal static Quaternion Multiply(Quaternion a, Quaternion b)
         {
             return new Quaternion(
                 a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
                 a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
                 a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
                 a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+        }
+
+        internal static Quaternion Inverse(Quaternion q)
+        {
+            float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
+            return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
         // Rotates the point by the rotation.

@@ -1,7 +1,21 @@
-// Stand-in for Unity UI's Graphic: the base of the UI elements; nothing is drawn.
+// Stand-in for Unity UI's Graphic, Image, Text, Button and Toggle: they keep what the game sets;
+// nothing is drawn.
+using UnityEngine.Events;
+
 namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
+        public Color color = new Color(1f, 1f, 1f, 1f);
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+    }
+
+    public class Text : Graphic
+    {
+        public string text;
     }
 }

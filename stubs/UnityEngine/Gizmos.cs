@@ -1,0 +1,10 @@
+// Stand-in for Unity's Gizmos (editor drawing): it keeps the colour and draws nothing.
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color;
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+    }
+}
