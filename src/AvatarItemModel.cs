@@ -25,7 +25,7 @@ public class AvatarItemModel : Dravetix.DataBinding.BindableObject, ICollectionV
         };
         // DEFAULT items start unlocked. All others start locked and not new until UpdateMessage
         // supplies real data.
-        if (nestData.UnlockType == UnlockType.DEFAULT)
+        if (nestData.UnlockType == UnlockType.Default)
         {
             messageData.IsUnlock = true;
         }

@@ -217,7 +217,7 @@ public class GameAssetsViewModel : BindableMonoBehaviour
     /// </summary>
     void Instance_ReplyUnlockItemsEvent(InventoryResult result)
     {
-        if (result == InventoryResult.Succeed)
+        if (result == InventoryResult.Success)
         {
             // Only the price and unlock flags are re-raised, since name and images do not change
             // on unlock.

@@ -28,3 +28,13 @@ public class SpriteTable : ScriptableObject
 {
     public List<Sprite> spriteList = new List<Sprite>();
 }
+
+/// <summary>
+/// Which set of sounds a clip belongs to.
+/// </summary>
+public enum AudioUsage
+{
+    Common,
+    MainMenuAudio,
+    InGameAudio
+}

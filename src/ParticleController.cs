@@ -7,6 +7,8 @@ public class ParticleController : MonoBehaviour
 {
     public ParticleSystem goldFx;
     public ParticleSystem expFx;
+    public ParticleSystem unlockFx;
+    public ParticleSystem unlockAssetsFx;
 
     private static ParticleController instance;
 
@@ -44,5 +46,15 @@ public class ParticleController : MonoBehaviour
     public void PlayExpFx()
     {
         ParticleHelper.PlayFx(expFx);
+    }
+
+    public void PlayUnlockfx()
+    {
+        ParticleHelper.PlayFx(unlockFx);
+    }
+
+    public void PlayUnlockAssetsfx()
+    {
+        ParticleHelper.PlayFx(unlockAssetsFx);
     }
 }

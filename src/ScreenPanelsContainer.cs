@@ -15,6 +15,7 @@ public class ScreenPanelsContainer
     public const string GainedAvatarMessageBox = "GainedAvatarMessageBox";
     public const string SelectPowerUpMessageBox = "SelectPowerUpMessageBox";
     public const string VirtualFindMessageBox = "VirtualFindMessageBox";
+    public const string HintMessageBox = "HintMessageBox";
 
     public const string InGameSelectPowerUpMessageBox = "InGameSelectPowerUpMessageBox";
     public const string InGameVirtualFindMessageBox = "InGameVirtualFindMessageBox";

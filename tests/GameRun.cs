@@ -48,6 +48,19 @@ namespace Tests
             Frames();
         }
 
+        /// <summary>Changes a stopped game's save, as an earlier play would have left it.</summary>
+        public static void EditSave(string saveFolder, Action<Dravetix.ColorRoad.Player, Dravetix.ColorRoad.Inventory> edit)
+        {
+            EngineHost.Quit();
+            EngineHost.PersistentDataPath = saveFolder;
+            var database = Dravetix.ColorRoad.DatabaseService.Instance;
+            database.Load();
+            edit(database.FindPlayer(), database.FindInventory());
+            database.Update(database.FindPlayer());
+            database.Update(database.FindInventory());
+            database.Shutdown();
+        }
+
         /// <summary>Presses a button bound to a command ("Source.Command"); false if it is disabled.</summary>
         public static bool Press(string path)
         {

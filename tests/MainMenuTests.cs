@@ -73,7 +73,9 @@ namespace Tests
             Assert.Equal(MainMenuViewModel.AdState.CountDown, GameRun.Read("MainMenuViewModel.CurrentAdState"));
             Assert.Equal("05:00", GameRun.Read("MainMenuViewModel.AdRemainTime"));
             Assert.Contains("OpenAds(reward)", AndroidPhone.Sent);
+            Assert.NotNull(GameObject.Find("MainMenuUI/FlyItems/Coin(Clone)"));
             EngineHost.RunFor(2f);
+            Assert.Null(GameObject.Find("MainMenuUI/FlyItems/Coin(Clone)"));
             Assert.True((float)GameRun.Read("MainMenuViewModel.AdProgress") < 1f);
 
             InventoryResult reply = InventoryResult.Success;

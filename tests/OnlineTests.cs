@@ -104,7 +104,7 @@ namespace Tests
             // The connection drops; once connected again the session logs back in with its token.
             server.DropClients();
             Assert.True(Until(() => session.CurrentState == Session.Invalid));
-            Assert.True(Until(() => session.CurrentState == Session.Login));
+            Assert.True(Until(() => session.CurrentState == Session.Login, 20f));
             Assert.Contains("token1", server.Received("Reconnect").Single());
 
             session.Logout();

@@ -44,7 +44,7 @@ namespace Host
                 session.Login();
                 RunInRealTime(() => session.CurrentState == SessionController.SessionState.Login, 5f);
                 Console.WriteLine("  Session: {0}, {1}", session.CurrentState, LocalServerService.Instance.Mode);
-                RunInRealTime(() => false, CloudStorageService.Instance.syncPeriod + 1f);
+                RunInRealTime(() => false, CloudStorageService.Instance.syncPeriod + 5f);
                 session.Logout();
                 RunInRealTime(() => session.CurrentState == SessionController.SessionState.Logout, 5f);
             }

@@ -74,6 +74,7 @@ namespace GameServer
                 while (true)
                 {
                     var client = listener.AcceptTcpClient();
+                    client.NoDelay = true;
                     lock (clients) clients.Add(client);
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
@@ -105,8 +106,10 @@ namespace GameServer
                     NetBuffer reply;
                     lock (answering) reply = Answer(request.ReadUInt16(), request);
                     if (reply == null) continue;
-                    stream.Write(BitConverter.GetBytes(reply.LengthBytes), 0, 4);
-                    stream.Write(reply.Data, 0, reply.LengthBytes);
+                    var bytes = new byte[4 + reply.LengthBytes];
+                    BitConverter.GetBytes(reply.LengthBytes).CopyTo(bytes, 0);
+                    Buffer.BlockCopy(reply.Data, 0, bytes, 4, reply.LengthBytes);
+                    stream.Write(bytes, 0, bytes.Length);
                 }
             }
             catch (Exception)

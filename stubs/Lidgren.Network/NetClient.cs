@@ -43,6 +43,7 @@ namespace Lidgren.Network
         {
             try
             {
+                tcp.NoDelay = true;
                 tcp.Connect(host, port);
                 SetStatus(tcp, NetConnectionStatus.Connected);
                 var reader = new BinaryReader(tcp.GetStream());
@@ -86,9 +87,10 @@ namespace Lidgren.Network
                 if (status != NetConnectionStatus.Connected) return NetSendResult.FailedNotConnected;
                 try
                 {
-                    var stream = connection.GetStream();
-                    stream.Write(BitConverter.GetBytes(msg.LengthBytes), 0, 4);
-                    stream.Write(msg.Data, 0, msg.LengthBytes);
+                    var frame = new byte[4 + msg.LengthBytes];
+                    BitConverter.GetBytes(msg.LengthBytes).CopyTo(frame, 0);
+                    Buffer.BlockCopy(msg.Data, 0, frame, 4, msg.LengthBytes);
+                    connection.GetStream().Write(frame, 0, frame.Length);
                     return NetSendResult.Sent;
                 }
                 catch (Exception)

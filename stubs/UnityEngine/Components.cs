@@ -1,5 +1,5 @@
-// Stand-in for Unity's Sprite, Rigidbody, ParticleSystem and Animator: they keep the state the game
-// sets and reads; nothing is simulated or drawn beyond that.
+// Stand-in for Unity's Sprite, Rigidbody, ParticleSystem, Animator and audio: they keep the state
+// the game sets and reads; nothing is simulated, played or drawn beyond that.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,5 +35,36 @@ namespace UnityEngine
         internal readonly HashSet<string> triggers = new HashSet<string>();
 
         public void SetTrigger(string name) { triggers.Add(name); }
+    }
+
+    /// <summary>A sound; missing audio is a blank placeholder that has only its name.</summary>
+    public class AudioClip : Object
+    {
+    }
+
+    /// <summary>Plays nothing: it keeps whether it is playing and its settings.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool mute;
+        public bool playOnAwake = true;
+        public bool loop;
+        public float time;
+        public int timeSamples;
+
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = true; }
+
+        public void Stop() { isPlaying = false; time = 0f; timeSamples = 0; }
+
+        public void UnPause() { isPlaying = true; }
+    }
+
+    public static class AudioListener
+    {
+        public static bool pause;
     }
 }

@@ -166,6 +166,14 @@ namespace Dravetix.ColorRoad
     {
     }
 
+    public enum GameAssetState
+    {
+        Building,
+        Car,
+        Plant,
+        People
+    }
+
     public enum LevelState
     {
         OneStar,

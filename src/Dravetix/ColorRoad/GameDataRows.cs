@@ -11,6 +11,7 @@ namespace Dravetix.ColorRoad
 
     public class ItemReferenceData
     {
+        public ItemType ItemType;
         public string ItemID;
     }
 

@@ -350,8 +350,9 @@ namespace Dravetix.ColorRoad
 		}
 
 		/// <summary>
-		/// Items already in UnlockItems reply AlreadyBought before any cost is checked, so a
-		/// repeated request never charges twice. count is not used.
+		/// Items already unlocked reply AlreadyBought before any cost is checked, so a repeated
+		/// request never charges twice; an item still counting its ad views takes the next one.
+		/// count is not used.
 		/// </summary>
 		public void UnlockItems(string itemID, ItemType itemType, int count)
 		{
@@ -361,7 +362,7 @@ namespace Dravetix.ColorRoad
 				return;
 			}
 
-			if (inventory.UnlockItems.ContainsKey(itemID))
+			if (inventory.UnlockItems.ContainsKey(itemID) && inventory.UnlockItems[itemID].IsUnlock)
 			{
 				clientService.RaiseReplyUnlockItemsEvent(InventoryResult.AlreadyBought);
 				return;

@@ -51,12 +51,18 @@ namespace Dravetix.ColorRoad
     {
     }
 
-    public class TermlyItem
+    /// <summary>
+    /// A timed item; views follow its State and UnlockTime.
+    /// </summary>
+    public class TermlyItem : Dravetix.DataBinding.BindableObject
     {
-        public string ItemID;
-        public string RefID;
-        public TermlyState State;
-        public DateTime UnlockTime;
+        private TermlyState state;
+        private DateTime unlockTime;
+
+        public string ItemID { get; set; }
+        public string RefID { get; set; }
+        public TermlyState State { get { return state; } set { SetProperty(ref state, value); } }
+        public DateTime UnlockTime { get { return unlockTime; } set { SetProperty(ref unlockTime, value); } }
     }
 
     public class DailyRewardItem

@@ -5,7 +5,7 @@ namespace Dravetix.DataBinding
 {
     /// <summary>
     /// A list view: it makes a collection view over the list at path and hands it to the property
-    /// at viewPath, making it anew whenever the list is replaced.
+    /// at viewPath, making it anew whenever the list is replaced by another.
     /// </summary>
     public class CollectionViewBinder : MonoBehaviour
     {
@@ -21,6 +21,9 @@ namespace Dravetix.DataBinding
         {
             set
             {
+                if (ReferenceEquals(items, value))
+                    return;
+
                 items = value;
                 View = items == null ? null : new CollectionView(items);
                 if (viewBinding != null)

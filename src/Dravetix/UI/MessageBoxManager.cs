@@ -19,6 +19,7 @@ namespace Dravetix.UI
     {
         public class MessageBoxArgs
         {
+            public string messageText;
             public Action<MessageBoxResult> resultCallback;
         }
 

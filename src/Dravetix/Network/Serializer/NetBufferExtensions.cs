@@ -78,8 +78,9 @@ namespace Dravetix.Network.Serializer
         }
 
         /// <summary>
-        /// Applies a delta. A changed entry is removed and added again, so that listeners of the
-        /// dictionary see every received entry as an addition.
+        /// Applies a delta. A changed entry is updated in place, so that holders of the entry see its
+        /// new values, then removed and added again, so that listeners of the dictionary see every
+        /// received entry as an addition.
         /// </summary>
         public static void ReadMessageDictionaryDelta<TKey, TValue>(this NetBuffer buffer, IDictionary<TKey, TValue> target)
         {
@@ -87,8 +88,17 @@ namespace Dravetix.Network.Serializer
             for (int i = 0; i < changedCount; i++)
             {
                 var key = buffer.ReadObject<TKey>();
-                var value = buffer.ReadObject<TValue>();
-                target.Remove(key);
+                var json = buffer.ReadString();
+                TValue value;
+                if (target.TryGetValue(key, out value))
+                {
+                    JsonConvert.PopulateObject(json, value);
+                    target.Remove(key);
+                }
+                else
+                {
+                    value = JsonConvert.DeserializeObject<TValue>(json);
+                }
                 target.Add(key, value);
             }
 
