@@ -181,7 +181,7 @@ public class BattleRoyaleViewModel : BindableMonoBehaviour {
         AdvertisementItem adItem = GameDataSet.Instance.GetAdvertisementItemData(AdCategory.Revive);
         AdvertisementManager.Instance.Show(adItem.AdSceneID, adItem.ItemAdsType, (result) => {
             switch (result) {
-                case AdsResult.OK:
+                case AdsResult.Finished:
                     AnalyticsManager.Instance.SendEvent("DoubleRewardAD");
 
                     LocalServerService.Instance.objectiveManager.PostEvent(KPIType.ViewRewardVideo, 1);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Tag = Dravetix.ColorRoad.Tag;
 
 /// <summary>
 /// Rival steering: wanders at random, then picks the nearest smaller object or black hole in its

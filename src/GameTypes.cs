@@ -38,3 +38,11 @@ public enum AudioUsage
     MainMenuAudio,
     InGameAudio
 }
+
+public enum LevelMode
+{
+    Normal,
+    Solo,
+    BattleRoyale,
+    Story
+}

@@ -64,7 +64,7 @@ public class InGameStartGameViewModel : BindableMonoBehaviour
     void Start()
     {
         GameAgain = new RelayCommand(() => SelectGameType(LevelItemManager.Instance.LevelMode));
-        UnEquipPowerUp = new RelayCommand(() => ChoosePowerUp(PowerUpType.Nomal));
+        UnEquipPowerUp = new RelayCommand(() => ChoosePowerUp(PowerUpType.None));
         ScaleUpPowerUp = new RelayCommand(() => ChoosePowerUp(PowerUpType.ScaleUp));
         SpeedUpPowerUp = new RelayCommand(() => ChoosePowerUp(PowerUpType.SpeedUp));
         StartGame = new RelayCommand(FindVirtualPlayer);
@@ -114,7 +114,7 @@ public class InGameStartGameViewModel : BindableMonoBehaviour
         }
 
         // Reset to no power-up every round, so a previous round's pick is not carried over.
-        SelectedPowerUp = PowerUpType.Nomal;
+        SelectedPowerUp = PowerUpType.None;
 
         MessageBoxManager.Instance.CloseCurrentMessagebox(true);
 
@@ -196,7 +196,7 @@ public class InGameStartGameViewModel : BindableMonoBehaviour
         {
             // Only a completed video grants the pick; a skipped or failed one leaves the selection
             // unchanged.
-            if (result == AdsResult.ADS_RESULT_SUCCEED)
+            if (result == AdsResult.Finished)
             {
                 PowerUpAdHide = true;
                 SelectedPowerUp = type;

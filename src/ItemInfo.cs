@@ -83,7 +83,7 @@ public class ItemInfo : MonoBehaviour, IItemsDataInfo, System.Collections.IEqual
         // 初始化开始物品不受重力影响
         selfRig = GetComponent<Rigidbody>();
 
-        selfRig.useDravetix = false;
+        selfRig.useGravity = false;
         selfRig.isKinematic = true;
 
         // Undoes any scaling left from being swallowed before a revival.
@@ -164,7 +164,7 @@ public class ItemInfo : MonoBehaviour, IItemsDataInfo, System.Collections.IEqual
         }
         if(posFrozen)
         {
-            selfRig.useDravetix = true;
+            selfRig.useGravity = true;
             selfRig.isKinematic = false;
             posFrozen = false;
 

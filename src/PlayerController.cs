@@ -177,7 +177,7 @@ public partial class PlayerController : MonoBehaviour, IHole,IEatableTarget
         pipe.transform.localScale = blackHolePic.transform.localScale * 0.67f;
         holeSize = originalHoleSize * holeItemData.HoleScale;
         holeCollider.radius = holeSize;
-        moveSpeed = holeItemData.MoveSpeed;
+        moveSpeed = Mathf.Max(holeItemData.MoveSpeed, initSpeed);
         eatTargets = new Dictionary<string, int>();
         if(currentCamera != null)
             currentCamera.transform.localPosition += new Vector3(0, 1, -1) * Mathf.Max(initCameraUpRate, holeItemData.CameraUpRate);
@@ -198,7 +198,8 @@ public partial class PlayerController : MonoBehaviour, IHole,IEatableTarget
         {
             return;
         }
-        // SpeedUp gives the level-3 move speed, which ExpUp keeps as a floor through Mathf.Max.
+        // SpeedUp gives the level-3 move speed from the start, and ExpUp keeps it as a floor through
+        // Mathf.Max.
         var data = GameDataSet.Instance.GetHoleData(3, levelMode);
         foreach (var item in powerUpItems)
         {

@@ -91,7 +91,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         }
 
         selfRig.isKinematic = true;
-        selfRig.useDravetix = false;
+        selfRig.useGravity = false;
         // Path height used to ease the item back to the road after falling.
         startHeight = transform.position.y;
     }
@@ -121,7 +121,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
             item.isTrigger = false;
         }
         selfRig.isKinematic = false;
-        selfRig.useDravetix = true;
+        selfRig.useGravity = true;
         return result;
     }
 
@@ -131,7 +131,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         foreach (var item in colliders)
         {
             item.attachedRigidbody.isKinematic = true;
-            item.attachedRigidbody.useDravetix = false;
+            item.attachedRigidbody.useGravity = false;
             item.isTrigger = true;
         }
     }

@@ -17,6 +17,7 @@ public class ScreenPanelsContainer
     public const string VirtualFindMessageBox = "VirtualFindMessageBox";
     public const string HintMessageBox = "HintMessageBox";
 
+    public const string PauseMessageBox = "PauseMessageBox";
     public const string InGameSelectPowerUpMessageBox = "InGameSelectPowerUpMessageBox";
     public const string InGameVirtualFindMessageBox = "InGameVirtualFindMessageBox";
     public const string GameSettlementMenu = "GameSettlementMenu";

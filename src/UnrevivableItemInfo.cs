@@ -46,7 +46,7 @@ public class UnrevivableItemInfo : ItemInfo
             // Releases each hanging item to physics so it falls separately; a missing Rigidbody
             // throws.
             rig.isKinematic = false;
-            rig.useDravetix = true;
+            rig.useGravity = true;
             item.isHangUp = false;
         }
     }
@@ -61,7 +61,7 @@ public class UnrevivableItemInfo : ItemInfo
             // Hanging items freeze again but keep isHangUp false, so they no longer count as
             // hanging.
             rig.isKinematic = true;
-            rig.useDravetix = false;
+            rig.useGravity = false;
         }
     }
 

@@ -61,39 +61,10 @@ namespace Tests
             database.Shutdown();
         }
 
-        /// <summary>Presses a button bound to a command ("Source.Command"); false if it is disabled.</summary>
-        public static bool Press(string path)
-        {
-            var command = (ICommand)Read(path);
-            if (!command.CanExecute()) return false;
-            command.Execute();
-            Frames();
-            return true;
-        }
+        public static bool Press(string path) { return Play.Press(path); }
 
-        /// <summary>Sets a bound property from a view, through a binding on its path.</summary>
-        public static void Enter(string path, object value)
-        {
-            var view = new View { Value = value };
-            var binding = new Binding(path, view, "Value", Binding.BindingMode.OneWayToSource);
-            binding.Bind();
-            binding.Unbind();
-            Frames();
-        }
+        public static void Enter(string path, object value) { Play.Enter(path, value); }
 
-        /// <summary>Reads a bound property as a view does.</summary>
-        public static object Read(string path)
-        {
-            var view = new View();
-            var binding = new Binding(path, view, "Value", Binding.BindingMode.OneWay);
-            binding.Bind();
-            binding.Unbind();
-            return view.Value;
-        }
-
-        class View
-        {
-            public object Value { get; set; }
-        }
+        public static object Read(string path) { return Play.Read(path); }
     }
 }

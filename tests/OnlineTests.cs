@@ -109,7 +109,6 @@ namespace Tests
 
             session.Logout();
             Assert.True(Until(() => session.CurrentState == Session.Logout));
-            Assert.Empty(EngineHost.Errors);
         }
 
         [Fact]

@@ -14,9 +14,11 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            if (args.Length > 0)
+            string mode = null;
+            foreach (var arg in args)
             {
-                EngineHost.PersistentDataPath = args[0];
+                if (arg == "solo") mode = arg;
+                else EngineHost.PersistentDataPath = arg;
             }
 
             Scenes.RegisterAll();
@@ -49,6 +51,11 @@ namespace Host
                 RunInRealTime(() => session.CurrentState == SessionController.SessionState.Logout, 5f);
             }
             Console.WriteLine("  Session: {0}, {1}", session.CurrentState, LocalServerService.Instance.Mode);
+
+            if (mode == "solo")
+            {
+                Rounds.Solo();
+            }
 
             EngineHost.Quit();
             return EngineHost.Errors.Count == 0 ? 0 : 1;

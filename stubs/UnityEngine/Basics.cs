@@ -43,6 +43,7 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write("", message); }
+        public static void Log(object message, Object context) { Write("", message + " (" + context + ")"); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("[Warning] ", message); }
         public static void LogWarning(object message, Object context) { Write("[Warning] ", message + " (" + context + ")"); }
@@ -82,6 +83,11 @@ namespace UnityEngine
         }
     }
 
+    public static class Handheld
+    {
+        public static void Vibrate() { }
+    }
+
     public enum ThreadPriority { Low, BelowNormal, Normal, High }
 
     public static class Application
@@ -98,7 +104,11 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier
         {
-            get { return ((uint)Environment.MachineName.GetHashCode()).ToString("x8") + "-host"; }
+            get
+            {
+                var hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName));
+                return Convert.ToHexString(hash, 0, 8).ToLowerInvariant();
+            }
         }
     }
 

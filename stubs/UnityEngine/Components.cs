@@ -1,4 +1,4 @@
-// Stand-in for Unity's Sprite, Rigidbody, ParticleSystem, Animator and audio: they keep the state
+// Stand-in for Unity's Sprite, ParticleSystem, Animator and audio: they keep the state
 // the game sets and reads; nothing is simulated, played or drawn beyond that.
 using System.Collections.Generic;
 
@@ -7,16 +7,6 @@ namespace UnityEngine
     /// <summary>A picture; missing art is a blank placeholder that has only its name.</summary>
     public class Sprite : Object
     {
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic;
-        public bool useGravity = true;
-
-        public void WakeUp() { }
-
-        public void AddTorque(Vector3 torque) { }
     }
 
     public class ParticleSystem : Component
@@ -33,8 +23,75 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         internal readonly HashSet<string> triggers = new HashSet<string>();
+        internal readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public bool isInitialized { get { return true; } }
 
         public void SetTrigger(string name) { triggers.Add(name); }
+
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+    }
+
+    /// <summary>The state an animator plays; the stand-in plays none.</summary>
+    public struct AnimatorStateInfo
+    {
+    }
+
+    [System.Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    /// <summary>A curve through its keys, read between two keys by straight lines.</summary>
+    [System.Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+
+        public AnimationCurve() { keys = new Keyframe[0]; }
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time <= keys[i].time)
+                {
+                    var a = keys[i - 1];
+                    var b = keys[i];
+                    return Mathf.Lerp(a.value, b.value, (time - a.time) / (b.time - a.time));
+                }
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+
+    public class Material : Object
+    {
+        internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+
+        public void SetColor(string name, Color value) { colors[name] = value; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material[] sharedMaterials = new Material[0];
+    }
+
+    public class MeshRenderer : Renderer
+    {
     }
 
     /// <summary>A sound; missing audio is a blank placeholder that has only its name.</summary>

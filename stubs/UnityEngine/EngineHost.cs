@@ -49,6 +49,27 @@ namespace UnityEngine
 
         public static void ReleaseKey(KeyCode key) { Input.held.Remove(key); }
 
+        /// <summary>A pointer pressed on a UI object: its pointer handlers get the event at once.</summary>
+        public static void PointerDown(GameObject target, Vector2 position, int pointerId = 0)
+        {
+            foreach (var handler in target.GetComponents<EventSystems.IPointerDownHandler>()) handler.OnPointerDown(Pointer(position, pointerId));
+        }
+
+        public static void Drag(GameObject target, Vector2 position, int pointerId = 0)
+        {
+            foreach (var handler in target.GetComponents<EventSystems.IDragHandler>()) handler.OnDrag(Pointer(position, pointerId));
+        }
+
+        public static void PointerUp(GameObject target, Vector2 position, int pointerId = 0)
+        {
+            foreach (var handler in target.GetComponents<EventSystems.IPointerUpHandler>()) handler.OnPointerUp(Pointer(position, pointerId));
+        }
+
+        static EventSystems.PointerEventData Pointer(Vector2 position, int pointerId)
+        {
+            return new EventSystems.PointerEventData { position = position, pointerId = pointerId };
+        }
+
         public static void SetRandomSeed(int seed) { Random.generator = new System.Random(seed); }
 
         /// <summary>Loads the first scene at once, as the player does at launch.</summary>

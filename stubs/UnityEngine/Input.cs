@@ -9,7 +9,7 @@ namespace UnityEngine
         Escape = 27
     }
 
-    public static class Input
+    public static partial class Input
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
@@ -22,6 +22,7 @@ namespace UnityEngine
             heldLastFrame.UnionWith(heldThisFrame);
             heldThisFrame.Clear();
             heldThisFrame.UnionWith(held);
+            NextButtons();
         }
 
         public static bool GetKeyUp(KeyCode key) { return heldLastFrame.Contains(key) && !heldThisFrame.Contains(key); }

@@ -10,6 +10,15 @@ namespace UnityEngine
 {
     public partial class Object
     {
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            var clone = Instantiate(original);
+            var t = ((clone as GameObject) ?? ((Component)(Object)clone).gameObject).transform;
+            t.position = position;
+            t.rotation = rotation;
+            return clone;
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             var go = original as GameObject ?? ((Component)(Object)original).gameObject;

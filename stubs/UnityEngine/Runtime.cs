@@ -201,6 +201,7 @@ namespace UnityEngine
             while (posted.Count > 0) posted.Dequeue()();
             RunStarts();
             Broadcast("FixedUpdate");
+            PhysicsStep();
             Broadcast("Update");
             RunCoroutines(false);
             Broadcast("LateUpdate");

@@ -147,14 +147,6 @@ namespace Dravetix.ColorRoad
         ViewRewardVideo
     }
 
-    public enum LevelMode
-    {
-        Normal,
-        Solo,
-        BattleRoyale,
-        Story
-    }
-
     public enum TermlyState
     {
         New,
@@ -172,6 +164,16 @@ namespace Dravetix.ColorRoad
         Car,
         Plant,
         People
+    }
+
+    public enum MenuSwitch
+    {
+        None,
+        ReadyMenu,
+        AlarmMenu,
+        DeathMenu,
+        GameOverMenu,
+        WinnerEffect
     }
 
     public enum LevelState

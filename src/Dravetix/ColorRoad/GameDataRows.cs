@@ -44,6 +44,7 @@ namespace Dravetix.ColorRoad
     public class SoloRewardData
     {
         public int ItemID;
+        public float Progress;
         public int ExperienceReward;
         public int CurrencyReward;
     }
@@ -62,6 +63,11 @@ namespace Dravetix.ColorRoad
     public class HoleItemData
     {
         public int Level;
+        public float HoleScale;
+        public float MoveSpeed;
+        public int ExpData;
+        public float CameraUpRate;
+        public int RewardExp;
     }
 
     public class MissionData

@@ -57,7 +57,7 @@ namespace Dravetix.DataBinding
             }
 
             items = shown.ToList();
-            foreach (var item in all.OfType<ICollectionViewItem>())
+            foreach (var item in all.Except(items).OfType<ICollectionViewItem>())
             {
                 item.Index = -1;
             }

@@ -96,6 +96,29 @@ namespace UnityEngine
                 a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
         }
 
+        internal static Quaternion LookRotation(Vector3 forward)
+        {
+            var d = forward.normalized;
+            float pitch = (float)Math.Asin(Math.Clamp(-d.y, -1f, 1f)) * (180f / (float)Math.PI);
+            float yaw = (float)Math.Atan2(d.x, d.z) * (180f / (float)Math.PI);
+            return Euler(pitch, yaw, 0f);
+        }
+
+        internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            var a = from.normalized;
+            var b = to.normalized;
+            var axis = Vector3.Cross(a, b);
+            float w = 1f + Vector3.Dot(a, b);
+            if (w < 1e-6f)
+            {
+                axis = Vector3.Cross(a, Math.Abs(a.x) < 0.9f ? Vector3.right : Vector3.up).normalized;
+                return new Quaternion(axis.x, axis.y, axis.z, 0f);
+            }
+            float n = (float)Math.Sqrt(axis.sqrMagnitude + w * w);
+            return new Quaternion(axis.x / n, axis.y / n, axis.z / n, w / n);
+        }
+
         internal static Quaternion Inverse(Quaternion q)
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;

@@ -7,11 +7,13 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color = new Color(1f, 1f, 1f, 1f);
+        public bool raycastTarget = true;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
+        public float fillAmount = 1f;
     }
 
     public class Text : Graphic
