@@ -1,3 +1,4 @@
+using Dravetix.ColorRoad;
 using UnityEngine;
 
 /// <summary>
@@ -74,4 +75,24 @@ public interface IPositionMonitorTarget
     Vector3 TargetPosition { get; }
     PositionMonitorTargetType MonitorType { get; }
     void ChangeVisibleState(bool visible);
+}
+
+/// <summary>
+/// A node of the tutorial on an object that a step points at: the step it stands for, its text, its
+/// hand shown while the step is on, and the value it counts toward the step's target.
+/// </summary>
+public interface ITutorialItem
+{
+    GuideStageType Stage { get; }
+    GuideStepType Step { get; }
+    bool IsConditionTutorial { get; }
+    ConditionTutorialStage ConditionStage { get; }
+    string Content { get; set; }
+    bool EnableTutorial { get; set; }
+    bool EnableHightLight { get; set; }
+    bool DisableView { get; }
+    int CurrentValue { get; }
+    int ExtraConditionValue { set; }
+    KPICompleteFunction CompleteFunction { set; }
+    bool IsSameExtraCondition(int value);
 }

@@ -1,6 +1,7 @@
 using Dravetix.UI;
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Ear-clipping triangulator for simple flat polygons. It works in shared static buffers, so the
@@ -50,7 +51,7 @@ public class RoguelikeTriangulator
                 }
                 break;
         }
-        return Triangulate(m_points, VertexCount, out indiceCount, false);
+        return Triangulate(m_points, VertexCount, out indiceCount, reverseArray);
     }
 
     /// <summary>

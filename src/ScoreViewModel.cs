@@ -156,17 +156,21 @@ public class ScoreViewModel : BindableMonoBehaviour
         RefreshRank();
     }
 
-    public void UpdateBalckHoleInfo(string name, int score, int level)
+    /// <summary>
+    /// A hole of the board ate something: its score grows by the exp gained and its level follows.
+    /// Holes the board does not list are left out.
+    /// </summary>
+    public void UpdateBalckHoleInfo(string name, int exp, int level)
     {
         PlayerInfoModel model;
-        if (!playerInfoDictionary.TryGetValue(name, out model))
+        if (name == null || !playerInfoDictionary.TryGetValue(name, out model))
             return;
 
-        model.Score = score;
+        model.Score += exp;
         model.Level = level;
         if (model.IsPlayer)
         {
-            PlayerScore = score;
+            PlayerScore = model.Score;
             PlayerLevel = level;
         }
         RefreshRank();

@@ -99,6 +99,11 @@ public class TutorialGuideManager : MonoBehaviour
 		RegisterClientService();
 		}
 
+	void Start()
+		{
+		Init();
+		}
+
 	void OnDisable()
 		{
 		instance = null;
@@ -123,6 +128,10 @@ public class TutorialGuideManager : MonoBehaviour
 		{
 		var service = ClientService.Instance;
 		if (service == null) return;
+		service.ReplyGetTutorialFlagEvent += Client_ReplyGetTutorialFlagEvent;
+		service.ReplySetTutorialFlagEvent += Client_ReplySetTutorialFlagEvent;
+		service.ReplyGetTutorialStateEvent += Client_ReplyGetTutorialStateEvent;
+		service.ReplySetTutorialStateEvent += Client_ReplySetTutorialStateEvent;
 		}
 
 	private void Client_ReplyGetTutorialFlagEvent(uint flag)
@@ -191,6 +200,10 @@ public class TutorialGuideManager : MonoBehaviour
 		{
 		var service = ClientService.Instance;
 		if (service == null) return;
+		service.ReplyGetTutorialFlagEvent -= Client_ReplyGetTutorialFlagEvent;
+		service.ReplySetTutorialFlagEvent -= Client_ReplySetTutorialFlagEvent;
+		service.ReplyGetTutorialStateEvent -= Client_ReplyGetTutorialStateEvent;
+		service.ReplySetTutorialStateEvent -= Client_ReplySetTutorialStateEvent;
 		}
 
 	private void RefreshTutorialData(bool isInit = false)
@@ -437,6 +450,7 @@ public class TutorialGuideManager : MonoBehaviour
 		{
 		Debug.Log("Save stage info " + stage.ToString());
 		var flag = conditionTutorialFlag | (uint)stage;
+		ClientService.Instance.ServerService.SetTutorialFlag(flag);
 		}
 
 	public bool CheckConditionStageStateComplete(ConditionTutorialStage stage)
@@ -471,6 +485,8 @@ public class TutorialGuideManager : MonoBehaviour
 		{
 		SetupTutorialStageState();
 		var clientService = ClientService.Instance;
+		clientService.ServerService.GetTutorialState();
+		clientService.ServerService.GetTutorialFlag();
 		}
 
 	public void Clean()
@@ -589,6 +605,7 @@ public class TutorialGuideManager : MonoBehaviour
 		if (state.State == MissionState.Completed)
 			{
 			var clientService = ClientService.Instance;
+			clientService.ServerService.SetTutorialState((int)currentStage + 1);
 			}
 		}
 
@@ -612,7 +629,7 @@ public class TutorialGuideManager : MonoBehaviour
 	private bool CheckConflictWithLevelPanel(ITutorialItem childNode)
 		{
 		if (!childNode.IsConditionTutorial) return false;
-		return false;
+		return !CheckConditionStageStateComplete(childNode.ConditionStage);
 		}
 
 	public bool RegisterTutorialChildNode(ITutorialItem childNode)

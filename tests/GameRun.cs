@@ -32,6 +32,7 @@ namespace Tests
             }
             EngineHost.Quit();
             EngineHost.PersistentDataPath = saveFolder;
+            EngineHost.SetRandomSeed(1);
             EngineHost.Start("Start");
             Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("MainMenu")), "main menu not reached");
         }

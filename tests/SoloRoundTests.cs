@@ -42,7 +42,7 @@ namespace Tests
             Assert.True(GameRun.Press("MainMenuViewModel.ScaleUpPowerUp"));
             Assert.Equal(PowerUpType.ScaleUp, GameRun.Read("MainMenuViewModel.SelectedPowerUp"));
             Assert.True(GameRun.Press("MainMenuViewModel.StartGame"));
-            Assert.True(EngineHost.RunUntil(() => GameLevelLoader.SceneLoadDone));
+            Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("LevelLoader") && GameLevelLoader.SceneLoadDone));
 
             Assert.True(EngineHost.IsLoaded("SoloMode") && EngineHost.IsLoaded("CityAssets1"));
             Assert.Equal("CityAssets1", GlobalInfoManager.Instance.CurrentSceneAssets);

@@ -52,7 +52,7 @@ namespace Host
             if (!Press("MainMenuViewModel." + modeCommand)) return false;
             if (powerUpCommand != null) Press("MainMenuViewModel." + powerUpCommand);
             Press("MainMenuViewModel.StartGame");
-            return EngineHost.RunUntil(() => GameLevelLoader.SceneLoadDone);
+            return EngineHost.RunUntil(() => EngineHost.IsLoaded("LevelLoader") && GameLevelLoader.SceneLoadDone);
         }
 
         /// <summary>
@@ -65,6 +65,37 @@ namespace Host
             var hole = ScoreViewModel.Instance.player.transform;
             float x = Vector3.Dot(worldDirection, hole.right), y = Vector3.Dot(worldDirection, hole.forward);
             HoldJoystick(new Vector2(x, y));
+        }
+
+        /// <summary>
+        /// Steers the player's hole toward the nearest thing it can swallow: a hole of a lower level,
+        /// else an item of its level or below.
+        /// </summary>
+        public static void SteerToPrey()
+        {
+            var player = ScoreViewModel.Instance.player;
+            Vector3 best = Vector3.zero;
+            float bestDistance = float.MaxValue;
+            foreach (var hole in Object.FindObjectsOfType<PlayerController>())
+            {
+                if (hole != player && !hole.IsDead && hole.GetItemLevel() < player.GetItemLevel()) Consider(hole.transform.position, player, ref best, ref bestDistance);
+            }
+            foreach (var item in Object.FindObjectsOfType<ItemInfo>())
+            {
+                if (bestDistance == float.MaxValue && item.eatLevel <= player.GetItemLevel()) Consider(item.transform.position, player, ref best, ref bestDistance);
+            }
+            ReleaseJoystick();
+            if (bestDistance < float.MaxValue) HoldJoystickToward(best - player.transform.position);
+        }
+
+        static void Consider(Vector3 position, PlayerController player, ref Vector3 best, ref float bestDistance)
+        {
+            float distance = (position - player.transform.position).sqrMagnitude;
+            if (distance < bestDistance)
+            {
+                best = position;
+                bestDistance = distance;
+            }
         }
 
         /// <summary>Puts a finger on the round's joystick and pushes it the given way, then keeps it there.</summary>

@@ -17,7 +17,7 @@ namespace Host
             string mode = null;
             foreach (var arg in args)
             {
-                if (arg == "solo") mode = arg;
+                if (arg == "solo" || arg == "normal" || arg == "royale") mode = arg;
                 else EngineHost.PersistentDataPath = arg;
             }
 
@@ -52,9 +52,9 @@ namespace Host
             }
             Console.WriteLine("  Session: {0}, {1}", session.CurrentState, LocalServerService.Instance.Mode);
 
-            if (mode == "solo")
+            if (mode != null)
             {
-                Rounds.Solo();
+                Rounds.Play(mode);
             }
 
             EngineHost.Quit();

@@ -21,6 +21,8 @@ namespace Host
         {
             EngineHost.RegisterScene("LevelLoader", BuildLevelLoader);
             EngineHost.RegisterScene("SoloMode", BuildSoloMode);
+            EngineHost.RegisterScene("City", BuildCity);
+            EngineHost.RegisterScene("BattleRoyale", BuildBattleRoyale);
             foreach (var scene in new[] { "CityAssets1", "CityAssets2", "CityAssets3" })
             {
                 EngineHost.RegisterScene(scene, BuildSceneAssets);
@@ -37,34 +39,154 @@ namespace Host
             loader.loadingPanel = Child(loader.gameObject, "LoadingPanel");
         }
 
-        /// <summary>The solo round: the hole's creator, the level's managers and the round's screens.</summary>
+        /// <summary>
+        /// The solo round: the hole's creator, the level's managers and the round's screens. Each
+        /// round scene makes its clock and creator first, so that they start first, as the scene's
+        /// script order has it.
+        /// </summary>
         public static void BuildSoloMode()
         {
-            var ui = RoundUI(out GameMenuViewModel menu);
+            var timer = RoundTimer();
+            Creater(timer, 0).solo = true;
+            var ui = RoundUI();
             var solo = Child(ui, "SoloGameViewModel").AddComponent<SoloGameViewModel>();
+            timer.soloGame = solo;
+            SoloModeTutorial(ui);
 
             var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
             level.medal = Child(level.gameObject, "Medal");
             level.soloGameVM = solo;
             new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
+        }
 
-            var timer = RoundTimer(menu);
-            timer.soloGame = solo;
+        /// <summary>The normal round: rivals of two kinds, whirlwinds, and one rival placed in the city.</summary>
+        public static void BuildCity()
+        {
+            var creater = Creater(RoundTimer(), 4,
+                new BlackHoleCreater.EnemyConfig { prefab = HolePrefab<NormalRobot>(Tag.Enemy), weight = 1 },
+                new BlackHoleCreater.EnemyConfig { prefab = HolePrefab<HardRobot>(Tag.Enemy), weight = 1 });
+            creater.tornadoPrefab = HolePrefab<Tornado>(Tag.Enemy);
+            creater.tornadoSpawnTime = 20;
+            var tornado = creater.tornadoPrefab.GetComponent<Tornado>();
+            tornado.moveDuration = new Vector2(2, 4);
+            tornado.tornadoSpeed = 3;
+            tornado.lifeTime = 30;
+            var ui = RoundUI();
+            Child(ui, "BattleRoyaleViewModel").AddComponent<BattleRoyaleViewModel>();
+            PositionMonitor(ui);
 
+            var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
+            level.medal = Child(level.gameObject, "Medal");
+            new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
+
+            var rival = Object.Instantiate(HolePrefab<EnemyController>(Tag.Enemy), new Vector3(-20, 0, -20), Quaternion.identity);
+            rival.transform.SetParent(level.transform);
+            var enemy = rival.GetComponent<EnemyController>();
+            enemy.searchRangeRadius = 10;
+            enemy.selfCollider = rival.GetComponent<Collider>();
+            enemy.leftEdge = -100;
+            enemy.rightEdge = 100;
+            enemy.topEdge = 100;
+            enemy.bottomEdge = -100;
+            enemy.initTime = 5;
+            var search = Child(rival, "Search");
+            search.AddComponent<SearchEnterHandler>();
+            search.AddComponent<SearchExitHandler>();
+            enemy.searchRange = Trigger(search, 10);
+            var area = Child(rival, "ItemArea");
+            area.AddComponent<ItemEnterHandler>();
+            area.AddComponent<ItemExitHandler>();
+            Trigger(area, 2);
+        }
+
+        /// <summary>The battle royale: rivals that hunt harder as the match goes on, none revived.</summary>
+        public static void BuildBattleRoyale()
+        {
+            var timer = RoundTimer();
+            var robot = HolePrefab<BattleRoyaleRobot>(Tag.Enemy);
+            var hunter = robot.GetComponent<BattleRoyaleRobot>();
+            hunter.targetLockRange = new Vector2(2, 4);
+            hunter.attackLockRange = new Vector2(2, 4);
+            hunter.changeTargetRange = new Vector2(2, 4);
+            hunter.minDistance = new Vector2(0, 10);
+            hunter.maxDistance = new Vector2(10, 40);
+            Creater(timer, 4, new BlackHoleCreater.EnemyConfig { prefab = robot, weight = 1 });
+            var ui = RoundUI();
+            var royale = Child(ui, "BattleRoyaleViewModel").AddComponent<BattleRoyaleViewModel>();
+            royale.battleRoyaleTime = 60;
+            timer.royaleGame = royale;
+            PositionMonitor(ui);
+
+            var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
+            level.medal = Child(level.gameObject, "Medal");
+            level.royaleGameVM = royale;
+            level.reviveTimer = 10;
+            new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
+
+            var killZone = new GameObject("KillZone");
+            killZone.transform.position = new Vector3(0, 0, 10);
+            killZone.AddComponent<KillZone>();
+            var zone = killZone.AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = new Vector3(2, 4, 4);
+        }
+
+        /// <summary>The hole creator: the player at one of five start points, the rivals at the others.</summary>
+        static BlackHoleCreater Creater(RoundTimer timer, int enemies, params BlackHoleCreater.EnemyConfig[] rivals)
+        {
             var creater = new GameObject("BlackHoleCreater").AddComponent<BlackHoleCreater>();
-            creater.solo = true;
             creater.roundTimer = timer;
-            creater.playerPrefab = HolePrefab("Player");
+            creater.enemyCount = enemies;
+            creater.playerPrefab = HolePrefab<PlayerController>(Tag.Player);
             creater.enemySpawnConfig = new List<BlackHoleCreater.SpawnWeightConfig>
             {
-                new BlackHoleCreater.SpawnWeightConfig { levelMin = 1, levelMax = 100, enemyConfig = new BlackHoleCreater.EnemyConfig[0] }
+                new BlackHoleCreater.SpawnWeightConfig { levelMin = 1, levelMax = 100, enemyConfig = rivals }
             };
-            creater.createPositions = new[] { Child(creater.gameObject, "Start").transform };
+            var starts = new[] { new Vector3(0, 0, 0), new Vector3(25, 0, 25), new Vector3(-25, 0, 25), new Vector3(25, 0, -25), new Vector3(-25, 0, -25) };
+            creater.createPositions = new Transform[enemies + 1];
+            for (int i = 0; i <= enemies; i++)
+            {
+                creater.createPositions[i] = Child(creater.gameObject, "Start" + i).transform;
+                creater.createPositions[i].position = starts[i];
+            }
             creater.allFlagHeadName = new List<string> { "ICON_qizi_1", "ICON_qizi_2", "ICON_qizi_3", "ICON_qizi_4" };
+            return creater;
+        }
+
+        /// <summary>The markers of rivals off screen.</summary>
+        static void PositionMonitor(GameObject ui)
+        {
+            var monitor = Child(ui, "EnemyPositionMonitor").AddComponent<EnemyPositionMonitor>();
+            monitor.container = monitor.transform;
+            monitor.uiCamera = Child(monitor.gameObject, "UICamera").AddComponent<Camera>();
+            monitor.viewPortRange = new Vector4(0.1f, 0.9f, 0.1f, 0.9f);
+            monitor.planeDistance = 10;
+            monitor.viewTemplate = EngineHost.CreatePrefab("EnemyMonitorItem", go =>
+            {
+                var item = go.AddComponent<EnemyMonitorItem>();
+                item.directionItem = Child(go, "Direction").transform;
+                item.distance = 20;
+                item.icon = Child(go, "Icon").AddComponent<Image>();
+                item.arrow = Child(item.directionItem.gameObject, "Arrow").AddComponent<Image>();
+                item.configs = new[]
+                {
+                    new EnemyMonitorItem.MonitorConfig { type = PositionMonitorTargetType.Enemy, icon = Resources.Load<Sprite>("Icon_enemy"), arrow = Resources.Load<Sprite>("Arrow_enemy") },
+                    new EnemyMonitorItem.MonitorConfig { type = PositionMonitorTargetType.Tornado, icon = Resources.Load<Sprite>("Icon_tornado"), arrow = Resources.Load<Sprite>("Arrow_tornado") },
+                };
+            }).GetComponent<EnemyMonitorItem>();
+        }
+
+        static SphereCollider Trigger(GameObject go, float radius)
+        {
+            var sphere = go.AddComponent<SphereCollider>();
+            sphere.isTrigger = true;
+            sphere.radius = radius;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            return sphere;
         }
 
         /// <summary>What every round scene shows: input, the joystick, the round's view models and boxes.</summary>
-        static GameObject RoundUI(out GameMenuViewModel menu)
+        static GameObject RoundUI()
         {
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var input = new GameObject("GameInput");
@@ -80,7 +202,7 @@ namespace Host
 
             var ui = new GameObject("RoundUI");
             ui.AddComponent<DataContext>();
-            menu = Child(ui, "GameMenuViewModel").AddComponent<GameMenuViewModel>();
+            var menu = Child(ui, "GameMenuViewModel").AddComponent<GameMenuViewModel>();
             menu.readyParticle = Child(menu.gameObject, "Ready").AddComponent<ParticleSystem>();
             menu.deathParticle = Child(menu.gameObject, "Death").AddComponent<ParticleSystem>();
             menu.alarmParticle = Child(menu.gameObject, "Alarm").AddComponent<ParticleSystem>();
@@ -88,6 +210,8 @@ namespace Host
             Child(ui, "ScoreViewModel").AddComponent<ScoreViewModel>();
             Child(ui, "ToastViewModel").AddComponent<ToastViewModel>();
             Child(ui, "InGameManager").AddComponent<InGameManager>();
+            Child(ui, "InGameStartGameViewModel").AddComponent<InGameStartGameViewModel>();
+            Child(ui, "VirtualFindPlayerViewModel").AddComponent<VirtualFindPlayerViewModel>();
 
             var boxes = Child(ui, "MessageBoxes").AddComponent<MessageBoxManager>();
             Hidden(boxes.gameObject, ScreenPanelsContainer.PauseMessageBox, ScreenPanelsContainer.GameSettlementMenu,
@@ -112,7 +236,7 @@ namespace Host
             return ui;
         }
 
-        static RoundTimer RoundTimer(GameMenuViewModel menu)
+        static RoundTimer RoundTimer()
         {
             var timer = new GameObject("RoundTimer").AddComponent<RoundTimer>();
             timer.oneRoundTime = 60;
@@ -127,14 +251,15 @@ namespace Host
 
         /// <summary>
         /// A hole: a trigger sphere on a kinematic body, the sensor that finds items around it under
-        /// the hole's picture (so it grows with the hole), and the parts the controller shows.
+        /// the hole's picture (so it grows with the hole), and the parts the controller shows; the
+        /// player's camera is the main camera, a rival has its name and icons over it.
         /// </summary>
-        public static GameObject HolePrefab(string tag)
+        public static GameObject HolePrefab<T>(string tag) where T : PlayerController
         {
-            return EngineHost.CreatePrefab("BlackHole", go =>
+            return EngineHost.CreatePrefab(typeof(T).Name, go =>
             {
                 go.tag = tag;
-                var hole = go.AddComponent<PlayerController>();
+                var hole = go.AddComponent<T>();
                 go.AddComponent<SphereCollider>().isTrigger = true;
                 go.AddComponent<Rigidbody>().isKinematic = true;
                 hole.targetTags = new[] { Tag.Item };
@@ -146,6 +271,8 @@ namespace Host
                 hole.pipe = Child(go, "Pipe").transform;
                 hole.currentCamera = Child(go, "Camera");
                 hole.currentCamera.transform.localPosition = new Vector3(0, 10, -10);
+                hole.currentCamera.AddComponent<Camera>().transform.LookAt(go.transform);
+                if (tag == Tag.Player) hole.currentCamera.tag = "MainCamera";
                 hole.uiCamera = Child(go, "UICamera");
                 hole.expImage = Child(go, "Exp").AddComponent<Image>();
                 hole.directionFlag = Child(go, "Direction");
@@ -165,12 +292,36 @@ namespace Host
                 box.size = new Vector3(2, 2, 2);
                 sensor.AddComponent<Rigidbody>().isKinematic = true;
                 hole.targetSensor = controller;
+
+                var robot = hole as BaseRobot;
+                var enemy = hole as EnemyController;
+                if (robot == null && enemy == null) return;
+                var canvas = Child(go, "Canvas").AddComponent<Canvas>();
+                var name = Child(canvas.gameObject, "Name").AddComponent<Text>();
+                var stars = new[] { Child(canvas.gameObject, "Star1"), Child(canvas.gameObject, "Star2"), Child(canvas.gameObject, "Star3") };
+                var backgrounds = new[] { Child(canvas.gameObject, "Bg1"), Child(canvas.gameObject, "Bg2") };
+                foreach (var icon in stars) icon.SetActive(false);
+                foreach (var icon in backgrounds) icon.SetActive(false);
+                if (robot != null)
+                {
+                    robot.canvas = canvas;
+                    robot.enemyNameText = name;
+                    robot.iconStar = stars;
+                    robot.iconBg = backgrounds;
+                }
+                else
+                {
+                    enemy.canvas = canvas;
+                    enemy.enemyNameText = name;
+                    enemy.iconStar = stars;
+                    enemy.iconBg = backgrounds;
+                }
             });
         }
 
         /// <summary>
-        /// An item a hole can swallow: a kinematic body with its collider, the info the spawner sets
-        /// up and the part that draws it into the hole.
+        /// An item a hole can swallow: a kinematic body with its collider on a child, the info the
+        /// spawner sets up and the part that draws it into the hole.
         /// </summary>
         static GameObject ItemPrefab<T>(string name, int eatLevel, int score, Vector3 size) where T : ItemInfo
         {
@@ -178,7 +329,9 @@ namespace Host
             {
                 go.tag = Tag.Item;
                 go.AddComponent<Rigidbody>().isKinematic = true;
-                go.AddComponent<BoxCollider>().size = size;
+                var shape = Child(go, "Collider");
+                shape.tag = Tag.Item;
+                shape.AddComponent<BoxCollider>().size = size;
                 var info = go.AddComponent<T>();
                 info.eatLevel = eatLevel;
                 info.score = score;
@@ -197,7 +350,8 @@ namespace Host
         /// <summary>
         /// A scene-asset scene: under its root, the spawners of the city's scene type, each with its
         /// pool and spawn unit: standing items in rows along +x from the start, larger further on,
-        /// and walkers and cars on their roads; a wall far ahead.
+        /// and walkers and cars on their roads; benches that come back in a battle royale; a wall
+        /// far ahead.
         /// </summary>
         public static void BuildSceneAssets()
         {
@@ -223,6 +377,15 @@ namespace Host
             cars.maxCount = 2;
             cars.bornPositions = Road(cars.gameObject, new Vector3(20, 0, -10), new Vector3(-20, 0, -10));
             Spawner(city, "Cars", cars, RoadItemPrefab("Car", 2, 20, true));
+
+            var bench = ItemPrefab<UnrevivableItemInfo>("Bench", 1, 15, Vector3.one);
+            var info = bench.GetComponent<UnrevivableItemInfo>();
+            info.hangItem = new UnrevivableItemInfo[0];
+            info.reviveInRoyaleMode = true;
+            foreach (var x in new[] { -6f, 0f, 6f })
+            {
+                Object.Instantiate(bench, new Vector3(x, 0, -5), Quaternion.identity).transform.SetParent(root.transform);
+            }
 
             var wall = Child(root, "Wall");
             wall.layer = WallLayer;

@@ -157,6 +157,13 @@ namespace UnityEngine
             parentTransform.children.Add(this);
         }
 
+        public void SetSiblingIndex(int index)
+        {
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Insert(System.Math.Min(index, parentTransform.children.Count), this);
+        }
+
         public Transform Find(string path)
         {
             var t = this;

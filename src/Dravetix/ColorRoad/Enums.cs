@@ -182,4 +182,56 @@ namespace Dravetix.ColorRoad
         TwoStar,
         ThreeStar
     }
+
+    public enum MissionState
+    {
+        Uncompleted,
+        Completed
+    }
+
+    /// <summary>
+    /// How a tutorial node's value counts toward its step's target: each use adds to it, or the
+    /// value read replaces it.
+    /// </summary>
+    public enum KPICompleteFunction
+    {
+        Accumulate,
+        Replace
+    }
+
+    /// <summary>
+    /// The forced tutorial's stages in the order they are played; the saved tutorial state is the
+    /// stage reached, MaxCount once all are done.
+    /// </summary>
+    public enum GuideStageType
+    {
+        None = -1,
+        FirstGame,
+        MaxCount
+    }
+
+    public enum GuideStepType
+    {
+        ClickSoloGame,
+        ClickStartGame,
+        MoveHole,
+        GrowHole,
+        ClickDoubleReward
+    }
+
+    /// <summary>
+    /// One bit per condition tutorial; the saved tutorial flag holds the bits of the save points
+    /// reached.
+    /// </summary>
+    [System.Flags]
+    public enum ConditionTutorialStage
+    {
+        DoubleReward = 1
+    }
+
+    public enum StepImportance
+    {
+        Normal,
+        Low
+    }
 }

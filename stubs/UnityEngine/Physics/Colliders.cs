@@ -63,11 +63,6 @@ namespace UnityEngine
         public Mesh sharedMesh;
     }
 
-    /// <summary>A mesh; it holds no geometry (the game's mesh collider gets an empty one).</summary>
-    public class Mesh : Object
-    {
-    }
-
     /// <summary>The game has no 2D colliders; the type is what a 2D ray hit names.</summary>
     public class Collider2D : Behaviour
     {

@@ -1,0 +1,202 @@
+using System.Linq;
+using Dravetix.ColorRoad;
+using Dravetix.DataBinding;
+using Dravetix.UI;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class RivalRoundTests
+    {
+        static RoundTimer Timer { get { return Object.FindObjectOfType<RoundTimer>(); } }
+
+        static PlayerController Player { get { return ScoreViewModel.Instance.player; } }
+
+        static bool BoxOpen(string name)
+        {
+            return Object.FindObjectOfType<MessageBoxManager>().transform.Find(name).gameObject.activeSelf;
+        }
+
+        static void StartRound(string command)
+        {
+            GameRun.BootToMenu();
+            Assert.True(Play.StartRound(command, "ScaleUpPowerUp"));
+            Assert.True(EngineHost.RunUntil(() => Timer.isStart));
+        }
+
+        /// <summary>Chases the nearest smaller hole until the player has eaten one.</summary>
+        static BaseRobot EatARival()
+        {
+            BaseRobot eaten = null;
+            Assert.True(EngineHost.RunUntil(() =>
+            {
+                Play.SteerToPrey();
+                eaten = Object.FindObjectsOfType<BaseRobot>().FirstOrDefault(r => r.IsDead);
+                return eaten != null;
+            }, 1800));
+            return eaten;
+        }
+
+        [Fact]
+        public void NormalRoundRanksTheHolesAndSettlesThePlayersRankAfterEatingARival()
+        {
+            GameRun.BootToMenu();
+            Assert.True(GameRun.Press("MainMenuViewModel.EnterGame"));
+            Assert.True(GameRun.Press("MainMenuViewModel.StartGame"));
+            Assert.True(GameObject.Find("MainMenuUI/MessageBoxes/VirtualFindMessageBox").activeSelf);
+            Assert.Equal(5, ((ObservableList<VirtualFindItemModel>)GameRun.Read("VirtualFindPlayerViewModel.VirtualList")).Count);
+            Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("City") && GameLevelLoader.SceneLoadDone && Timer.isStart));
+
+            var robots = Object.FindObjectsOfType<BaseRobot>();
+            Assert.Equal(4, robots.Length);
+            Assert.Single(Object.FindObjectsOfType<EnemyController>());
+            Assert.Equal(5, ScoreViewModel.Instance.PlayerInfoList.Count);
+            var starts = robots.Select(r => r.transform.position).ToArray();
+            EngineHost.RunFor(3f);
+            Assert.Contains(robots, r => (r.transform.position - starts[System.Array.IndexOf(robots, r)]).magnitude > 1);
+
+            ScoreViewModel.Instance.player.ExpUp(1000);
+            var rival = EatARival();
+            Assert.StartsWith("吞食对手!", (string)GameRun.Read("FollowBlackHoleMenuViewModel.BlackHoleScoreText"));
+            Assert.Equal(1, GameRun.Read("GameMenuViewModel.EatCount"));
+            Assert.True(EngineHost.RunUntil(() => !rival.IsDead));
+
+            Assert.True(EngineHost.RunUntil(() => Timer.isGameOver));
+            EngineHost.RunFor(1f);
+            Assert.True(BoxOpen(ScreenPanelsContainer.GameSettlementMenu));
+            var rank = ScoreViewModel.Instance.PlayerRank;
+            var reward = GameDataSet.Instance.gameRewardDataDictionary[rank];
+            Assert.Equal(reward.CurrencyReward, PlayerCharacter.Instance.Gold);
+            Assert.Equal(rank, ((PlayerRewardModelWrapper)GameRun.Read("ScoreViewModel.PlayerReward")).RankNumber);
+            Assert.Equal(5, ((ObservableList<PlayerRewardModel>)GameRun.Read("ScoreViewModel.RewardList")).Count);
+        }
+
+        [Fact]
+        public void PlayAgainFromTheResultsStartsANewRoundOfTheSameMode()
+        {
+            StartRound("EnterGame");
+            Assert.True(EngineHost.RunUntil(() => Timer.isGameOver));
+            Assert.True(GameRun.Press("InGameStartGameViewModel.GameAgain"));
+            Assert.True(BoxOpen(ScreenPanelsContainer.InGameSelectPowerUpMessageBox));
+            Assert.True(GameRun.Press("InGameStartGameViewModel.SpeedUpPowerUp"));
+            Assert.True(GameRun.Press("InGameStartGameViewModel.StartGame"));
+            Assert.True(BoxOpen(ScreenPanelsContainer.InGameVirtualFindMessageBox));
+            Assert.True(EngineHost.RunUntil(() => GameLevelLoader.SceneLoadDone && Timer != null && !Timer.isGameOver && Timer.isStart));
+            Assert.True(EngineHost.IsLoaded("City") && EngineHost.IsLoaded("CityAssets1"));
+            Assert.Equal(GameDataSet.Instance.GetHoleData(3, LevelMode.Normal).MoveSpeed, Player.moveSpeed);
+        }
+
+        [Fact]
+        public void BattleRoyaleEliminatesEatenHolesAndSettlesThePlayersRankWithADoubleReward()
+        {
+            StartRound("EnterBattleGame");
+            var royale = BattleRoyaleViewModel.Instance;
+            Assert.Equal(5, royale.HoleCount);
+            Player.ExpUp(1000);
+            Assert.True(EngineHost.RunUntil(() =>
+            {
+                Play.SteerToPrey();
+                return royale.HoleCount == 4;
+            }, 1800));
+            Assert.True(royale.EnableBattleKill);
+            GameRun.Frames();
+            Assert.Equal(3, Object.FindObjectsOfType<BattleRoyaleRobot>().Length);
+
+            Assert.True(EngineHost.RunUntil(() => Timer.isGameOver || BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu)));
+            EngineHost.RunFor(1f);
+            Assert.True(BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu));
+            var gold = PlayerCharacter.Instance.Gold;
+            Assert.Equal(GameDataSet.Instance.royaleRewardDataDictionary[royale.Rank].CurrencyReward, gold);
+            Assert.True(GameRun.Press("BattleRoyaleViewModel.DoubleReward"));
+            Assert.Equal(2 * gold, PlayerCharacter.Instance.Gold);
+        }
+
+        [Fact]
+        public void EatenPlayerEndsTheBattleRoyaleWithTheKillersName()
+        {
+            StartRound("EnterBattleGame");
+            var robot = Object.FindObjectsOfType<BaseRobot>().First();
+            for (int i = 0; i < 6; i++) robot.ExpUp(1000);
+            robot.transform.position = Player.transform.position;
+            GameRun.Frames();
+            Assert.True(Player.IsDead);
+            Assert.Contains(robot.enemyNameText.text, (string)GameRun.Read("BattleRoyaleViewModel.KillInfo"));
+            Assert.True(BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu));
+        }
+
+        [Fact]
+        public void HoleEatsOnlyALowerLevelHoleWithinTheGapOfTheirSizes()
+        {
+            StartRound("EnterGame");
+            var robot = Object.FindObjectsOfType<BaseRobot>().First();
+            robot.enabled = false;
+            robot.transform.position = Player.transform.position + new Vector3(0.5f, 0, 0);
+            for (int i = 0; i < 2; i++) robot.ExpUp(1000);
+            GameRun.Frames();
+            Assert.False(robot.IsDead);
+            Assert.False(Player.IsDead);
+
+            Player.ExpUp(1000);
+            robot.transform.position = Player.transform.position + new Vector3(Player.HoleSize, 0, 0);
+            GameRun.Frames();
+            Assert.False(robot.IsDead);
+            robot.transform.position = Player.transform.position + new Vector3(0.1f, 0, 0);
+            GameRun.Frames();
+            Assert.True(robot.IsDead);
+        }
+
+        [Fact]
+        public void KillsWithinFiveSecondsCountUpTheComboAndALongerGapStartsAgain()
+        {
+            StartRound("EnterGame");
+            Player.ExpUp(1000);
+            Player.ExpUp(1000);
+            var robots = Object.FindObjectsOfType<BaseRobot>();
+            foreach (var robot in robots) robot.enabled = false;
+            string Kill(BaseRobot robot)
+            {
+                robot.transform.position = Player.transform.position;
+                GameRun.Frames();
+                robot.transform.position = new Vector3(100, 0, 100);
+                return (string)GameRun.Read("FollowBlackHoleMenuViewModel.BlackHoleScoreText");
+            }
+            Assert.StartsWith("吞食对手!", Kill(robots[0]));
+            Assert.StartsWith("双杀对手!", Kill(robots[1]));
+            EngineHost.RunFor(6f);
+            Assert.StartsWith("吞食对手!", Kill(robots[2]));
+        }
+
+        [Fact]
+        public void ItemsMarkedToReviveComeBackInTheBattleRoyaleAndTheKillZoneKillsWalkers()
+        {
+            StartRound("EnterBattleGame");
+            var walker = Object.FindObjectsOfType<RevivableItemInfo>().First(i => !i.isCar);
+            walker.transform.position = GameObject.Find("KillZone").transform.position;
+            GameRun.Frames();
+            Assert.False(walker.gameObject.activeSelf);
+
+            var bench = Object.FindObjectsOfType<UnrevivableItemInfo>().First();
+            bench.Kill();
+            GameRun.Frames();
+            Assert.False(bench.gameObject.activeSelf);
+            EngineHost.RunFor(11f);
+            Assert.True(bench.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void RobotsChaseOnlyItemsTheirSizeAllows()
+        {
+            GameRun.BootToMenu();
+            Assert.True(Play.StartRound("EnterGame"));
+            Assert.False(Timer.isStart);
+            var items = Object.FindObjectsOfType<ItemInfo>();
+            foreach (var item in items) item.robotRequireSize = 100;
+            var bait = items.First(i => i.itemId == "Tree");
+            bait.robotRequireSize = 1;
+            Assert.True(EngineHost.RunUntil(() => !bait.CanLock() || !bait.gameObject.activeSelf, 600));
+            Assert.All(items.Where(i => i != bait), item => Assert.True(item.CanLock()));
+        }
+    }
+}
