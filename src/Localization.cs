@@ -1,17 +1,48 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Dravetix.ColorRoad;
+using UnityEngine;
 
 /// <summary>
-/// Texts of the current language, read from its table under Data/Language.
+/// Texts and pictures of the current language: texts from its table under Data/Language, numbers
+/// and dates in its culture, pictures by the language's name. Setting Language loads the new table
+/// and raises LanguageChanged.
 /// </summary>
 public class Localization
 {
     private Dictionary<int, string> texts;
+    private string language;
+    private CultureInfo currentCulture;
+
+    public event Action LanguageChanged;
 
     private Localization()
     {
-        Load("zh-CN");
+        Language = "zh-CN";
+    }
+
+    public string Language
+    {
+        get { return language; }
+        set
+        {
+            if (language == value)
+                return;
+
+            Load(value);
+            language = value;
+            currentCulture = new CultureInfo(value);
+            if (LanguageChanged != null)
+            {
+                LanguageChanged();
+            }
+        }
+    }
+
+    public CultureInfo CurrentCulture
+    {
+        get { return currentCulture; }
     }
 
     private void Load(string language)
@@ -37,6 +68,14 @@ public class Localization
     {
         string text;
         return texts.TryGetValue(id, out text) ? text : id.ToString();
+    }
+
+    /// <summary>
+    /// The language's version of a picture: the sprite named after the picture and the language.
+    /// </summary>
+    public Sprite GetSprite(string spriteName)
+    {
+        return Resources.Load<Sprite>(spriteName + "_" + language);
     }
 
     class Nested

@@ -14,6 +14,9 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float fillAmount = 1f;
+
+        /// <summary>Would size the image to its sprite; a blank placeholder has no size.</summary>
+        public void SetNativeSize() { }
     }
 
     public class Text : Graphic
