@@ -96,3 +96,13 @@ public interface ITutorialItem
     KPICompleteFunction CompleteFunction { set; }
     bool IsSameExtraCondition(int value);
 }
+
+/// <summary>
+/// A step that is started once and then reports its progress until it is done.
+/// </summary>
+public interface ITask
+{
+    float Progress { get; }
+    bool IsDone { get; }
+    void StartTask();
+}

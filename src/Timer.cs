@@ -39,6 +39,14 @@ public struct Timer
         get { return Duration > 0f ? Mathf.Clamp01(elapsed / Duration) : 1f; }
     }
 
+    /// <summary>
+    /// Whether Elapsed has reached the given time.
+    /// </summary>
+    public bool Exceed(float time)
+    {
+        return elapsed >= time;
+    }
+
     public void Update()
     {
         Update(unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);

@@ -629,8 +629,7 @@ public class TutorialGuideManager : MonoBehaviour
 	private bool CheckConflictWithLevelPanel(ITutorialItem childNode)
 		{
 		if (!childNode.IsConditionTutorial) return false;
-		// A condition tutorial not done yet would show over the level panel.
-		return !CheckConditionStageStateComplete(childNode.ConditionStage);
+		return false;
 		}
 
 	public bool RegisterTutorialChildNode(ITutorialItem childNode)

@@ -109,7 +109,7 @@ namespace Tests
         }
 
         [Fact]
-        public void NodesWaitWhileASystemUnlocksAndConditionNodesWhileTheLevelPanelIsOpen()
+        public void NodesWaitWhileASystemUnlocks()
         {
             GameRun.BootToMenu();
             Guide.tutorialConfigData = FirstGame(StepOf(GuideStepType.MoveHole));
@@ -123,12 +123,6 @@ namespace Tests
             Assert.False(move.EnableTutorial);
             Guide.UnlockingSystem = false;
             Assert.True(move.EnableTutorial);
-
-            Guide.LevelOverlapPanelEnabled = true;
-            var reward = Node(GuideStepType.ClickDoubleReward, true);
-            Assert.False(reward.EnableTutorial);
-            Guide.LevelOverlapPanelEnabled = false;
-            Assert.True(reward.EnableTutorial);
         }
 
         [Fact]

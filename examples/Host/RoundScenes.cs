@@ -232,6 +232,7 @@ namespace Host
             joystick.maxMoveDistance = 100;
             joystick.resumeTime = 0.2f;
 
+            RoundComponents(ui, gameInput);
             AudioManager(AudioUsage.InGameAudio, AudioName.BGMInGame, AudioName.Eat, AudioName.Upgrade);
             return ui;
         }
@@ -292,6 +293,7 @@ namespace Host
                 box.size = new Vector3(2, 2, 2);
                 sensor.AddComponent<Rigidbody>().isKinematic = true;
                 hole.targetSensor = controller;
+                HoleComponents(go, hole);
 
                 var robot = hole as BaseRobot;
                 var enemy = hole as EnemyController;
@@ -344,6 +346,7 @@ namespace Host
                 adsorbed.cantAdsorbeYCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0));
                 adsorbed.cantAdsorbeZCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0));
                 info.adsorbedItem = adsorbed;
+                ItemComponents(go);
             });
         }
 
@@ -391,6 +394,7 @@ namespace Host
             wall.layer = WallLayer;
             wall.transform.position = new Vector3(0, 0, 60);
             wall.AddComponent<BoxCollider>().size = new Vector3(200, 10, 1);
+            SceneAssetComponents(root);
         }
 
         /// <summary>Standing items every 3 units along +x from the start, from x = first on.</summary>

@@ -14,6 +14,13 @@ namespace UnityEngine
         public ContextMenu(string itemName) { menuItem = itemName; }
     }
 
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public readonly string componentMenu;
+        public AddComponentMenu(string menuName) { componentMenu = menuName; }
+    }
+
     public sealed class RangeAttribute : PropertyAttribute
     {
         public readonly float min;

@@ -45,5 +45,12 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
+
+        /// <summary>From the point's place on the near plane, away from the camera.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            var onNearPlane = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(onNearPlane, onNearPlane - transform.position);
+        }
     }
 }

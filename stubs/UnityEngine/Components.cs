@@ -88,6 +88,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
+        public int sortingOrder;
     }
 
     public class MeshRenderer : Renderer

@@ -49,21 +49,59 @@ namespace UnityEngine
 
         public static void ReleaseKey(KeyCode key) { Input.held.Remove(key); }
 
+        /// <summary>The labels that OnGUI drew in the last frame.</summary>
+        public static IReadOnlyList<string> GuiLabels { get { return GUI.labels; } }
+
+        /// <summary>The fingers on the screen from the next frame on, until set again.</summary>
+        public static void SetTouches(params Touch[] touches)
+        {
+            Input.currentTouches.Clear();
+            Input.currentTouches.AddRange(touches);
+        }
+
         /// <summary>A pointer pressed on a UI object: its pointer handlers get the event at once.</summary>
         public static void PointerDown(GameObject target, Vector2 position, int pointerId = 0)
         {
+            dragged.Remove((target, pointerId));
             foreach (var handler in target.GetComponents<EventSystems.IPointerDownHandler>()) handler.OnPointerDown(Pointer(position, pointerId));
+        }
+
+        /// <summary>
+        /// A pointer pressed at a screen point, as the event system sends it: to the pointer-down
+        /// handler on the top UI object that the raycasters hit, or above it; that object is returned
+        /// (null when nothing takes the press or the event system is off).
+        /// </summary>
+        public static GameObject PointerDownAt(Vector2 position, int pointerId = 0)
+        {
+            var eventSystem = Object.FindObjectOfType<EventSystems.EventSystem>();
+            if (eventSystem == null || !eventSystem.enabled) return null;
+            var hits = new List<EventSystems.RaycastResult>();
+            eventSystem.RaycastAll(Pointer(position, pointerId), hits);
+            if (hits.Count == 0) return null;
+            for (var t = hits[0].gameObject.transform; t != null; t = t.parent)
+            {
+                if (t.GetComponent<EventSystems.IPointerDownHandler>() == null) continue;
+                PointerDown(t.gameObject, position, pointerId);
+                return t.gameObject;
+            }
+            return null;
         }
 
         public static void Drag(GameObject target, Vector2 position, int pointerId = 0)
         {
+            dragged.Add((target, pointerId));
             foreach (var handler in target.GetComponents<EventSystems.IDragHandler>()) handler.OnDrag(Pointer(position, pointerId));
         }
 
+        /// <summary>The release, then the end of the drag if the pointer dragged since its press.</summary>
         public static void PointerUp(GameObject target, Vector2 position, int pointerId = 0)
         {
             foreach (var handler in target.GetComponents<EventSystems.IPointerUpHandler>()) handler.OnPointerUp(Pointer(position, pointerId));
+            if (!dragged.Remove((target, pointerId))) return;
+            foreach (var handler in target.GetComponents<EventSystems.IEndDragHandler>()) handler.OnEndDrag(Pointer(position, pointerId));
         }
+
+        static readonly HashSet<(GameObject, int)> dragged = new HashSet<(GameObject, int)>();
 
         static EventSystems.PointerEventData Pointer(Vector2 position, int pointerId)
         {

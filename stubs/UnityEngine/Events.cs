@@ -4,6 +4,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    public class UnityEvent
+    {
+        readonly List<Action> listeners = new List<Action>();
+
+        public void AddListener(Action call) { listeners.Add(call); }
+
+        public void Invoke()
+        {
+            foreach (var call in listeners.ToArray()) call();
+        }
+    }
+
     public class UnityEvent<T0>
     {
         readonly List<Action<T0>> listeners = new List<Action<T0>>();

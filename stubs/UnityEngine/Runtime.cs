@@ -205,6 +205,8 @@ namespace UnityEngine
             Broadcast("Update");
             RunCoroutines(false);
             Broadcast("LateUpdate");
+            GUI.labels.Clear();
+            Broadcast("OnGUI");
             ProcessSceneLoads();
             RunCoroutines(true);
             ProcessDestroys();

@@ -17,6 +17,19 @@ namespace UnityEngine
             m_XMin = x; m_YMin = y; m_Width = width; m_Height = height;
         }
 
+        public float width { get { return m_Width; } }
+        public float height { get { return m_Height; } }
+        public float xMin { get { return m_XMin; } }
+        public float yMin { get { return m_YMin; } }
+        public float xMax { get { return m_XMin + m_Width; } }
+        public float yMax { get { return m_YMin + m_Height; } }
+
+        // The lower edges count as inside and the upper edges as outside, as in Unity.
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+
         public bool Equals(Rect other)
         {
             return m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);

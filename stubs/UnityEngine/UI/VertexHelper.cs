@@ -11,6 +11,14 @@ namespace UnityEngine.UI
         readonly List<Vector2> uvs = new List<Vector2>();
         readonly List<int> indices = new List<int>();
 
+        public void Clear()
+        {
+            positions.Clear();
+            colors.Clear();
+            uvs.Clear();
+            indices.Clear();
+        }
+
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
             positions.Add(position);
