@@ -68,4 +68,25 @@ namespace Tests
 
         public static object Read(string path) { return Play.Read(path); }
     }
+
+    /// <summary>What the tests of a round look at: its clock, the player's hole and its boxes.</summary>
+    public abstract class RoundTests
+    {
+        protected static RoundTimer Timer { get { return UnityEngine.Object.FindObjectOfType<RoundTimer>(); } }
+
+        protected static PlayerController Hole { get { return ScoreViewModel.Instance.player; } }
+
+        protected static bool BoxOpen(string name)
+        {
+            return UnityEngine.Object.FindObjectOfType<Dravetix.UI.MessageBoxManager>().transform.Find(name).gameObject.activeSelf;
+        }
+
+        /// <summary>Boots, starts a round with the mode's button and the power-up (or none), and waits out the ready countdown.</summary>
+        protected static void StartRound(string modeCommand, string powerUp = null)
+        {
+            GameRun.BootToMenu();
+            Assert.True(Play.StartRound(modeCommand, powerUp));
+            Assert.True(EngineHost.RunUntil(() => Timer.isStart));
+        }
+    }
 }

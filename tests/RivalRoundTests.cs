@@ -8,24 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class RivalRoundTests
+    public class RivalRoundTests : RoundTests
     {
-        static RoundTimer Timer { get { return Object.FindObjectOfType<RoundTimer>(); } }
-
-        static PlayerController Player { get { return ScoreViewModel.Instance.player; } }
-
-        static bool BoxOpen(string name)
-        {
-            return Object.FindObjectOfType<MessageBoxManager>().transform.Find(name).gameObject.activeSelf;
-        }
-
-        static void StartRound(string command)
-        {
-            GameRun.BootToMenu();
-            Assert.True(Play.StartRound(command, "ScaleUpPowerUp"));
-            Assert.True(EngineHost.RunUntil(() => Timer.isStart));
-        }
-
         /// <summary>Chases the nearest smaller hole until the player has eaten one.</summary>
         static BaseRobot EatARival()
         {
@@ -76,7 +60,7 @@ namespace Tests
         [Fact]
         public void PlayAgainFromTheResultsStartsANewRoundOfTheSameMode()
         {
-            StartRound("EnterGame");
+            StartRound("EnterGame", "ScaleUpPowerUp");
             Assert.True(EngineHost.RunUntil(() => Timer.isGameOver));
             Assert.True(GameRun.Press("InGameStartGameViewModel.GameAgain"));
             Assert.True(BoxOpen(ScreenPanelsContainer.InGameSelectPowerUpMessageBox));
@@ -85,16 +69,16 @@ namespace Tests
             Assert.True(BoxOpen(ScreenPanelsContainer.InGameVirtualFindMessageBox));
             Assert.True(EngineHost.RunUntil(() => GameLevelLoader.SceneLoadDone && Timer != null && !Timer.isGameOver && Timer.isStart));
             Assert.True(EngineHost.IsLoaded("City") && EngineHost.IsLoaded("CityAssets1"));
-            Assert.Equal(GameDataSet.Instance.GetHoleData(3, LevelMode.Normal).MoveSpeed, Player.moveSpeed);
+            Assert.Equal(GameDataSet.Instance.GetHoleData(3, LevelMode.Normal).MoveSpeed, Hole.moveSpeed);
         }
 
         [Fact]
         public void BattleRoyaleEliminatesEatenHolesAndSettlesThePlayersRankWithADoubleReward()
         {
-            StartRound("EnterBattleGame");
+            StartRound("EnterBattleGame", "ScaleUpPowerUp");
             var royale = BattleRoyaleViewModel.Instance;
             Assert.Equal(5, royale.HoleCount);
-            Player.ExpUp(1000);
+            Hole.ExpUp(1000);
             Assert.True(EngineHost.RunUntil(() =>
             {
                 Play.SteerToPrey();
@@ -116,12 +100,12 @@ namespace Tests
         [Fact]
         public void EatenPlayerEndsTheBattleRoyaleWithTheKillersName()
         {
-            StartRound("EnterBattleGame");
+            StartRound("EnterBattleGame", "ScaleUpPowerUp");
             var robot = Object.FindObjectsOfType<BaseRobot>().First();
             for (int i = 0; i < 6; i++) robot.ExpUp(1000);
-            robot.transform.position = Player.transform.position;
+            robot.transform.position = Hole.transform.position;
             GameRun.Frames();
-            Assert.True(Player.IsDead);
+            Assert.True(Hole.IsDead);
             Assert.Contains(robot.enemyNameText.text, (string)GameRun.Read("BattleRoyaleViewModel.KillInfo"));
             Assert.True(BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu));
         }
@@ -129,20 +113,20 @@ namespace Tests
         [Fact]
         public void HoleEatsOnlyALowerLevelHoleWithinTheGapOfTheirSizes()
         {
-            StartRound("EnterGame");
+            StartRound("EnterGame", "ScaleUpPowerUp");
             var robot = Object.FindObjectsOfType<BaseRobot>().First();
             robot.enabled = false;
-            robot.transform.position = Player.transform.position + new Vector3(0.5f, 0, 0);
+            robot.transform.position = Hole.transform.position + new Vector3(0.5f, 0, 0);
             for (int i = 0; i < 2; i++) robot.ExpUp(1000);
             GameRun.Frames();
             Assert.False(robot.IsDead);
-            Assert.False(Player.IsDead);
+            Assert.False(Hole.IsDead);
 
-            Player.ExpUp(1000);
-            robot.transform.position = Player.transform.position + new Vector3(Player.HoleSize, 0, 0);
+            Hole.ExpUp(1000);
+            robot.transform.position = Hole.transform.position + new Vector3(Hole.HoleSize, 0, 0);
             GameRun.Frames();
             Assert.False(robot.IsDead);
-            robot.transform.position = Player.transform.position + new Vector3(0.1f, 0, 0);
+            robot.transform.position = Hole.transform.position + new Vector3(0.1f, 0, 0);
             GameRun.Frames();
             Assert.True(robot.IsDead);
         }
@@ -150,14 +134,14 @@ namespace Tests
         [Fact]
         public void KillsWithinFiveSecondsCountUpTheComboAndALongerGapStartsAgain()
         {
-            StartRound("EnterGame");
-            Player.ExpUp(1000);
-            Player.ExpUp(1000);
+            StartRound("EnterGame", "ScaleUpPowerUp");
+            Hole.ExpUp(1000);
+            Hole.ExpUp(1000);
             var robots = Object.FindObjectsOfType<BaseRobot>();
             foreach (var robot in robots) robot.enabled = false;
             string Kill(BaseRobot robot)
             {
-                robot.transform.position = Player.transform.position;
+                robot.transform.position = Hole.transform.position;
                 GameRun.Frames();
                 robot.transform.position = new Vector3(100, 0, 100);
                 return (string)GameRun.Read("FollowBlackHoleMenuViewModel.BlackHoleScoreText");
@@ -171,7 +155,7 @@ namespace Tests
         [Fact]
         public void ItemsMarkedToReviveComeBackInTheBattleRoyaleAndTheKillZoneKillsWalkers()
         {
-            StartRound("EnterBattleGame");
+            StartRound("EnterBattleGame", "ScaleUpPowerUp");
             var walker = Object.FindObjectsOfType<RevivableItemInfo>().First(i => !i.isCar);
             walker.transform.position = GameObject.Find("KillZone").transform.position;
             GameRun.Frames();

@@ -10,17 +10,15 @@ using Xunit;
 
 namespace Tests
 {
-    public class SceneComponentTests
+    public class SceneComponentTests : RoundTests
     {
-        static PlayerController Hole { get { return ScoreViewModel.Instance.player; } }
-
         /// <summary>Boots, starts a solo round and, if asked, waits out the ready countdown.</summary>
         static void StartSolo(bool started = true)
         {
             GameRun.BootToMenu();
             Assert.True(Play.StartRound("EnterSoloGame"));
             GameRun.Frames();
-            if (started) Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<RoundTimer>().isStart));
+            if (started) Assert.True(EngineHost.RunUntil(() => Timer.isStart));
         }
 
         static string MaterialOf(Component item)

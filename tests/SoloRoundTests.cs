@@ -8,26 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class SoloRoundTests
+    public class SoloRoundTests : RoundTests
     {
-        static RoundTimer Timer { get { return Object.FindObjectOfType<RoundTimer>(); } }
-
-        static PlayerController Hole { get { return ScoreViewModel.Instance.player; } }
-
-        static bool BoxOpen(string name)
-        {
-            var box = Object.FindObjectOfType<MessageBoxManager>().transform.Find(name);
-            return box.gameObject.activeSelf;
-        }
-
-        /// <summary>Boots, starts a solo round and waits out the ready countdown.</summary>
-        static void StartSolo(string powerUp = null)
-        {
-            GameRun.BootToMenu();
-            Assert.True(Play.StartRound("EnterSoloGame", powerUp));
-            Assert.True(EngineHost.RunUntil(() => Timer.isStart));
-        }
-
         [Fact]
         public void GameStartsOnlyOnAnUnlockedSceneWithTheChosenPowerUpAndLoadsTheModeWithTheSceneAssets()
         {
@@ -55,7 +37,7 @@ namespace Tests
         [Fact]
         public void SoloRoundSwallowsGrowsAndSettlesTheReachedTierWithADoubleRewardByVideo()
         {
-            StartSolo();
+            StartRound("EnterSoloGame");
             Assert.True(Object.FindObjectsOfType<ItemInfo>().Length > 10);
             var start = Hole.transform.position;
             Play.HoldJoystickToward(new Vector3(1, 0, 0));
@@ -85,7 +67,7 @@ namespace Tests
         [Fact]
         public void PauseStopsTheClockContinueResumesItAndHomeReloadsTheMenuThroughTheLoader()
         {
-            StartSolo();
+            StartRound("EnterSoloGame");
             EngineHost.RunFor(2f);
             Assert.True(GameRun.Press("GameMenuViewModel.PauseGame"));
             Assert.Equal(0f, Time.timeScale);
@@ -138,7 +120,7 @@ namespace Tests
         [Fact]
         public void HoleLevelsUpOncePerGainAndStopsAtTheTopLevel()
         {
-            StartSolo();
+            StartRound("EnterSoloGame");
             var data = GameDataSet.Instance;
             Hole.ExpUp(1000);
             Assert.Equal(2, Hole.GetItemLevel());
@@ -151,7 +133,7 @@ namespace Tests
         [Fact]
         public void ItemsAboveTheHolesLevelAreRefusedWithAHintOnlyWhenOneLevelShort()
         {
-            StartSolo();
+            StartRound("EnterSoloGame");
             var items = Object.FindObjectsOfType<AdsorbedItem>();
             var kiosk = items.First(i => i.itemInfo.itemId == "Kiosk");
             var house = items.First(i => i.itemInfo.itemId == "House");
@@ -165,7 +147,7 @@ namespace Tests
         [Fact]
         public void ARoundBelowTheFirstTierSettlesNothingAndOffersNoDoubleReward()
         {
-            StartSolo();
+            StartRound("EnterSoloGame");
             Assert.True(EngineHost.RunUntil(() => Timer.isGameOver));
             EngineHost.RunFor(2f);
             Assert.Equal(0, PlayerCharacter.Instance.Gold);

@@ -53,10 +53,7 @@ namespace Host
             timer.soloGame = solo;
             SoloModeTutorial(ui);
 
-            var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
-            level.medal = Child(level.gameObject, "Medal");
-            level.soloGameVM = solo;
-            new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
+            LevelManagers().soloGameVM = solo;
         }
 
         /// <summary>The normal round: rivals of two kinds, whirlwinds, and one rival placed in the city.</summary>
@@ -75,9 +72,7 @@ namespace Host
             Child(ui, "BattleRoyaleViewModel").AddComponent<BattleRoyaleViewModel>();
             PositionMonitor(ui);
 
-            var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
-            level.medal = Child(level.gameObject, "Medal");
-            new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
+            var level = LevelManagers();
 
             var rival = Object.Instantiate(HolePrefab<EnemyController>(Tag.Enemy), new Vector3(-20, 0, -20), Quaternion.identity);
             rival.transform.SetParent(level.transform);
@@ -117,11 +112,9 @@ namespace Host
             timer.royaleGame = royale;
             PositionMonitor(ui);
 
-            var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
-            level.medal = Child(level.gameObject, "Medal");
+            var level = LevelManagers();
             level.royaleGameVM = royale;
             level.reviveTimer = 10;
-            new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
 
             var killZone = new GameObject("KillZone");
             killZone.transform.position = new Vector3(0, 0, 10);
@@ -129,6 +122,15 @@ namespace Host
             var zone = killZone.AddComponent<BoxCollider>();
             zone.isTrigger = true;
             zone.size = new Vector3(2, 4, 4);
+        }
+
+        /// <summary>The level's managers: the item manager with the leader's medal, and the item data getter.</summary>
+        static LevelItemManager LevelManagers()
+        {
+            var level = new GameObject("LevelItemManager").AddComponent<LevelItemManager>();
+            level.medal = Child(level.gameObject, "Medal");
+            new GameObject("ItemsDataInfoGetter").AddComponent<ItemsDataInfoGetter>();
+            return level;
         }
 
         /// <summary>The hole creator: the player at one of five start points, the rivals at the others.</summary>

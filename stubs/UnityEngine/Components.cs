@@ -1,7 +1,5 @@
-// Stand-in for Unity's Sprite, ParticleSystem, Animator and audio: they keep the state
-// the game sets and reads; nothing is simulated, played or drawn beyond that.
-using System.Collections.Generic;
-
+// Stand-in for Unity's Sprite, ParticleSystem, Animator, Material and audio: they keep the state
+// the game reads; nothing is simulated, animated, played or drawn.
 namespace UnityEngine
 {
     /// <summary>A picture; missing art is a blank placeholder that has only its name.</summary>
@@ -20,18 +18,16 @@ namespace UnityEngine
         public void Clear() { }
     }
 
+    /// <summary>Plays no animation, so the parameters it is given change nothing.</summary>
     public class Animator : Behaviour
     {
-        internal readonly HashSet<string> triggers = new HashSet<string>();
-        internal readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
         public bool isInitialized { get { return true; } }
 
-        public void SetTrigger(string name) { triggers.Add(name); }
+        public void SetTrigger(string name) { }
 
-        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public void SetInteger(string name, int value) { }
 
-        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public void SetBool(string name, bool value) { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
     }
@@ -77,11 +73,10 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Draws nothing, so the colours it is given change nothing.</summary>
     public class Material : Object
     {
-        internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
-        public void SetColor(string name, Color value) { colors[name] = value; }
+        public void SetColor(string name, Color value) { }
     }
 
     public class Renderer : Component

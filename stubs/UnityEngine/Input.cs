@@ -22,7 +22,6 @@ namespace UnityEngine
             heldLastFrame.UnionWith(heldThisFrame);
             heldThisFrame.Clear();
             heldThisFrame.UnionWith(held);
-            NextButtons();
         }
 
         public static bool GetKeyUp(KeyCode key) { return heldLastFrame.Contains(key) && !heldThisFrame.Contains(key); }

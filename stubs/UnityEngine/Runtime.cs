@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> sceneLoads = new List<AsyncOperation>();
-        static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
         internal static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         internal static readonly List<KeyValuePair<int, string>> loadedScenes = new List<KeyValuePair<int, string>>();
         static readonly Queue<Action> posted = new Queue<Action>();
@@ -41,26 +41,29 @@ namespace UnityEngine
         #endregion
 
         #region Messages
-        static MethodInfo FindMessage(Type type, string message)
+        /// <summary>The message method of that name taking that many arguments, on the type or a base below MonoBehaviour.</summary>
+        static MethodInfo FindMessage(Type type, string message, int argumentCount)
         {
-            Dictionary<string, MethodInfo> map;
-            if (!messageCache.TryGetValue(type, out map)) messageCache[type] = map = new Dictionary<string, MethodInfo>();
+            var key = (type, message, argumentCount);
             MethodInfo method;
-            if (map.TryGetValue(message, out method)) return method;
+            if (messageCache.TryGetValue(key, out method)) return method;
             for (var t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (m.Name == message && m.GetParameters().Length == argumentCount) method = m;
+                }
             }
-            return map[message] = method;
+            return messageCache[key] = method;
         }
 
-        internal static object Call(MonoBehaviour mb, string message)
+        internal static object Call(MonoBehaviour mb, string message, params object[] arguments)
         {
-            var method = FindMessage(mb.GetType(), message);
+            var method = FindMessage(mb.GetType(), message, arguments.Length);
             if (method == null) return null;
             try
             {
-                return method.Invoke(mb, null);
+                return method.Invoke(mb, arguments);
             }
             catch (TargetInvocationException ex)
             {
@@ -73,11 +76,14 @@ namespace UnityEngine
         {
             mb.awoken = true;
             Call(mb, "Awake");
-            if (mb.isActiveAndEnabled && !mb.enableCalled)
-            {
-                mb.enableCalled = true;
-                Call(mb, "OnEnable");
-            }
+            if (mb.isActiveAndEnabled) Enable(mb);
+        }
+
+        static void Enable(MonoBehaviour mb)
+        {
+            if (mb.enableCalled) return;
+            mb.enableCalled = true;
+            Call(mb, "OnEnable");
         }
 
         static void Disable(MonoBehaviour mb)
@@ -119,11 +125,7 @@ namespace UnityEngine
                     }
                     else if (loading && !mb.awoken) continue;
                     else if (!mb.awoken) Awake(mb);
-                    else if (mb.enabled && !mb.enableCalled)
-                    {
-                        mb.enableCalled = true;
-                        Call(mb, "OnEnable");
-                    }
+                    else if (mb.enabled) Enable(mb);
                 }
             }
         }
@@ -132,12 +134,8 @@ namespace UnityEngine
         {
             var mb = b as MonoBehaviour;
             if (mb == null || !mb.awoken || !mb.gameObject.activeInHierarchy) return;
-            if (mb.enabled && !mb.enableCalled)
-            {
-                mb.enableCalled = true;
-                Call(mb, "OnEnable");
-            }
-            else if (!mb.enabled) Disable(mb);
+            if (mb.enabled) Enable(mb);
+            else Disable(mb);
         }
 
         static List<MonoBehaviour> ActiveBehaviours()

@@ -1,8 +1,7 @@
 // Part of the stand-in for Unity's physics: the step after FixedUpdate (the bodies move, then the
-// trigger messages are sent) and the call of a message that takes one argument.
+// trigger messages are sent).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -17,7 +16,6 @@ namespace UnityEngine
         }
 
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> argumentMessageCache = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 
         /// <summary>
         /// Moves the bodies, then sends OnTriggerEnter on the first step two colliders overlap,
@@ -102,33 +100,6 @@ namespace UnityEngine
             {
                 var mb = c as MonoBehaviour;
                 if (mb != null && mb.awoken && mb.isActiveAndEnabled) Call(mb, message, other);
-            }
-        }
-
-        /// <summary>Calls a message that takes one argument, found by name as Call finds the others.</summary>
-        internal static void Call(MonoBehaviour mb, string message, object argument)
-        {
-            var key = new KeyValuePair<Type, string>(mb.GetType(), message);
-            MethodInfo method;
-            if (!argumentMessageCache.TryGetValue(key, out method))
-            {
-                for (var t = mb.GetType(); method == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (m.Name == message && m.GetParameters().Length == 1) method = m;
-                    }
-                }
-                argumentMessageCache[key] = method;
-            }
-            if (method == null) return;
-            try
-            {
-                method.Invoke(mb, new[] { argument });
-            }
-            catch (TargetInvocationException ex)
-            {
-                Debug.LogException(ex.InnerException);
             }
         }
     }
