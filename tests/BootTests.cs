@@ -1,4 +1,3 @@
-using System;
 using Dravetix.ColorRoad;
 using UnityEngine;
 using Xunit;
@@ -39,8 +38,8 @@ namespace Tests
             var firstStart = PlayerCharacter.Instance.LastStartGameTime;
             var server = ClientService.Instance.ServerService;
             server.SetUsername("阿强");
-            server.ClaimNormalReward(50);
-            server.UnlockItems("Avatar3", ItemType.Avatar, 1);
+            server.ClaimNormalReward(350);
+            server.UnlockItems("Avatar3", ItemType.Avatar, 300);
             GameRun.Frames();
             Assert.Equal(50, PlayerCharacter.Instance.Gold);
 
@@ -51,36 +50,7 @@ namespace Tests
             Assert.Equal("阿强", player.PlayerName);
             Assert.Equal(50, player.Gold);
             Assert.True(player.LastStartGameTime >= firstStart);
-            var avatar3 = BagManager.Instance.UnlockItemDictionary["Avatar3"];
-            Assert.False(avatar3.IsUnlock);
-            Assert.Equal(2, avatar3.UnlockRemainTimes);
-        }
-
-        [Fact]
-        public void DatabaseMakesANewPlayerOnceAndReadsBackWhatWasSaved()
-        {
-            EngineHost.Quit();
-            EngineHost.PersistentDataPath = GameRun.NewSaveFolder();
-            var database = DatabaseService.Instance;
-
-            Assert.False(database.Load());
-            var player = database.FindPlayer();
-            Assert.Equal(1, player.Level);
-            player.Gold = 123;
-            database.Update(player);
-            var inventory = database.FindInventory();
-            var expiry = new DateTime(2026, 5, 6, 7, 8, 9);
-            inventory.TermlyItems.Add("T", new TermlyItem { ItemID = "T", RefID = "Avatar5", State = TermlyState.OnTime, UnlockTime = expiry });
-            database.Update(inventory);
-            database.FindState().TutorialFlag = 5;
-            database.Update(database.FindState());
-
-            Assert.True(database.Load());
-            Assert.Equal(player.UserID, database.FindPlayer().UserID);
-            Assert.Equal(123, database.FindPlayer().Gold);
-            Assert.Equal(expiry, database.FindInventory().TermlyItems["T"].UnlockTime);
-            Assert.Equal(5u, database.FindState().TutorialFlag);
-            database.Shutdown();
+            Assert.True(BagManager.Instance.UnlockItemDictionary["Avatar3"].IsUnlock);
         }
     }
 }

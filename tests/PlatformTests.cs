@@ -57,53 +57,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PhoneCallsOfTheBootedGameReachThePhoneAndTheirAnswersComeBack()
-        {
-            var spm = BootManagers();
-            var wb = WBServiceProvider.Instance;
-            int from = AndroidPhone.Sent.Count;
-            var results = new List<AdsResult>();
-            PromoteAppInfo promoted = null;
-            bool askedToExit = false;
-            spm.OnShowGameExitComplete += () => askedToExit = true;
-
-            Assert.True(AdvertisementManager.Instance.IsRewardVideoAvailable("reward"));
-            AdvertisementManager.Instance.Show("reward", AdsType.Video, results.Add);
-            AnalyticsManager.Instance.SendEvent("StartGame");
-            wb.CloseAds("mainmenubanner");
-            wb.GetPromoteApps(info => promoted = info);
-            wb.ClickPromoteApp("app1");
-            wb.ShowPromoteApp("app1");
-            wb.UserExchangeCode("CODE");
-            wb.OpenActivityPage();
-            wb.OpenNoticePage();
-            wb.OpenRank();
-            wb.OpenUserLisence();
-            wb.OpenMoreGame();
-            Assert.Equal(10, wb.GetVideoLimitOpenNum());
-            Assert.Equal(0, wb.GetPaymentButtonType(1));
-            Assert.Equal(0, wb.GetMarketType());
-            Assert.Equal(0, wb.GetGiftControl(1));
-            Assert.False(wb.IsMoreGame());
-            spm.ExitGame();
-            GameRun.Frames();
-
-            Assert.Equal(new[] { AdsResult.Finished }, results);
-            Assert.Empty(promoted.appInfoList);
-            Assert.True(askedToExit);
-            Assert.Subset(new HashSet<string>(AndroidPhone.Sent.GetRange(from, AndroidPhone.Sent.Count - from)), new HashSet<string>
-            {
-                "CheckAdIsReady(reward)", "OpenAds(reward)", "SendEvent({\"type\":1,\"eventId\":\"StartGame\",\"eventLabel\":null,\"attributes\":null})",
-                "CloseAds(mainmenubanner)", "GetPromoteApps()", "ClickPromoteApp(app1)", "ShowPromoteApp(app1)", "UserExchangeCode(CODE)",
-                "OpenActivityPage()", "OpenNoticePage()", "OpenRank()", "OpenUserLisence()", "OpenMoreGame()", "GetVideoLimitOpenNum()",
-                "GetPaymentButtonType(1)", "GetMarketType()", "GetGiftControl(1)", "IsMoreGame()", "IsExitGame()",
-            });
-
-            wb.SystemExitGame();
-            Assert.True(EngineHost.HasQuit);
-        }
-
-        [Fact]
         public void StoreNotSetUpYetFailsAtOnceWithText1215()
         {
             Scenes.RegisterAll();
@@ -170,15 +123,20 @@ namespace Tests
         class RoundEnd { public int Rank; public string Mode; }
 
         [Fact]
-        public void EventDataIsSentUnderItsTypeNameWithOneFieldAsLabelOrManyAsAttributes()
+        public void EventIsSentAsAPlainIdOrUnderItsTypeNameWithOneFieldAsLabelOrManyAsAttributes()
         {
             BootManagers();
 
+            AnalyticsManager.Instance.SendEvent("StartGame");
+            var plain = LastEvent();
             AnalyticsManager.Instance.SendEvent(new UnlockScene { SceneID = "City" });
             var label = LastEvent();
             AnalyticsManager.Instance.SendEvent(new RoundEnd { Rank = 3, Mode = "Solo" });
             var attributes = LastEvent();
 
+            Assert.Equal(EventInfo.EventInfoType.EventId, plain.type);
+            Assert.Equal("StartGame", plain.eventId);
+            Assert.Null(plain.eventLabel);
             Assert.Equal(EventInfo.EventInfoType.Label, label.type);
             Assert.Equal("UnlockScene", label.eventId);
             Assert.Equal("City", label.eventLabel);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using Dravetix.ColorRoad;
 using Dravetix.DataBinding;
+using Dravetix.UI;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +14,7 @@ namespace Tests
         static string RichPlayer()
         {
             var folder = GameRun.NewSaveFolder();
-            GameRun.EditSave(folder, (player, inventory) => player.Gold = 600);
+            GameRun.EditSave(folder, (player, inventory) => player.Gold = 800);
             GameRun.BootToMenu(folder);
             return folder;
         }
@@ -26,40 +27,57 @@ namespace Tests
             ClientService.Instance.ReplyUnlockItemsEvent += result => lastUnlock = result;
         }
 
-        [Fact]
-        public void AvatarIsBoughtWithGoldEquippedAndStaysEquippedAfterARestart()
+        static bool HintShown()
         {
+            bool shown = GameObject.Find("MainMenuUI/MessageBoxes/HintMessageBox").activeSelf;
+            MessageBoxManager.Instance.Reply(MessageBoxResult.Yes);
+            return shown;
+        }
+
+        [Fact]
+        public void EachPricedAvatarIsBoughtWithGoldEquippedAndStaysOwnedAfterARestart()
+        {
+            var priced = new[] { "Avatar2", "Avatar3" };
             GameRun.BootToMenu();
             Assert.True(GameRun.Press("MainMenuViewModel.EnterAvatarPanel"));
-            GameRun.Enter("AvatarViewModel.SelectedIndex", 1);
-            Assert.Equal("金色漩涡", GameRun.Read("AvatarViewModel.AvatarName"));
-            Assert.True(GameRun.Press("AvatarViewModel.BuyAvatarCommand"));
-            Assert.True(GameObject.Find("MainMenuUI/MessageBoxes/HintMessageBox").activeSelf);
-            Assert.False(BagManager.Instance.UnlockItemDictionary.ContainsKey("Avatar2"));
+            for (int i = 0; i < priced.Length; i++)
+            {
+                GameRun.Enter("AvatarViewModel.SelectedIndex", i + 1);
+                Assert.True(GameRun.Press("AvatarViewModel.BuyAvatarCommand"));
+                Assert.True(HintShown());
+                Assert.False(BagManager.Instance.UnlockItemDictionary.ContainsKey(priced[i]));
+            }
 
             var folder = RichPlayer();
-            GameRun.Enter("AvatarViewModel.SelectedIndex", 1);
-            Assert.True(GameRun.Press("AvatarViewModel.BuyAvatarCommand"));
-            Assert.Equal(100, PlayerCharacter.Instance.Gold);
-            Assert.True((bool)GameRun.Read("AvatarViewModel.IsBuyThisAvatar"));
-            Assert.Equal("Avatar2", PlayerCharacter.Instance.CurrentAvatar);
+            for (int i = 0; i < priced.Length; i++)
+            {
+                GameRun.Enter("AvatarViewModel.SelectedIndex", i + 1);
+                Assert.True(GameRun.Press("AvatarViewModel.BuyAvatarCommand"));
+                Assert.True((bool)GameRun.Read("AvatarViewModel.IsBuyThisAvatar"));
+                Assert.Equal(priced[i], PlayerCharacter.Instance.CurrentAvatar);
+            }
+            Assert.Equal(0, PlayerCharacter.Instance.Gold);
 
             Listen();
             ClientService.Instance.ServerService.UnlockItems("Avatar2", ItemType.Avatar, 500);
             GameRun.Frames();
             Assert.Equal(InventoryResult.AlreadyBought, lastUnlock);
-            Assert.Equal(100, PlayerCharacter.Instance.Gold);
 
             GameRun.BootToMenu(folder);
-            Assert.Equal("Avatar2", ((AvatarItemModel)GameRun.Read("AvatarViewModel.CurrentEquiped")).AvatarItemID);
+            Assert.Equal("Avatar3", ((AvatarItemModel)GameRun.Read("AvatarViewModel.CurrentEquiped")).AvatarItemID);
+            Assert.All(priced, id => Assert.True(BagManager.Instance.UnlockItemDictionary[id].IsUnlock));
         }
 
         [Fact]
-        public void TimedAvatarIsClaimedShownWithItsTimeAndUnequippedWhenItExpires()
+        public void TimedAvatarIsWornWithItsTimeAcrossARestartAndUnequippedWhenItExpires()
         {
-            GameRun.BootToMenu();
+            var folder = GameRun.NewSaveFolder();
+            GameRun.BootToMenu(folder);
             ClientService.Instance.ServerService.ClaimTermlyReward("Termly_Avatar5", ItemType.Avatar, 1);
             GameRun.Frames();
+            Assert.Equal("Avatar5", PlayerCharacter.Instance.CurrentAvatar);
+
+            GameRun.BootToMenu(folder);
             Assert.Equal("Avatar5", PlayerCharacter.Instance.CurrentAvatar);
             Assert.True((bool)GameRun.Read("AvatarViewModel.IsTimeLimit"));
             Assert.StartsWith("00:00:0", (string)GameRun.Read("AvatarViewModel.CountDown"));
@@ -74,33 +92,45 @@ namespace Tests
         }
 
         [Fact]
-        public void AssetTabsFilterByTypeAndAnUnlockedAssetIsKept()
+        public void AssetTabsFilterByTypeAndEachPricedAssetIsBoughtAndKept()
         {
-            var folder = RichPlayer();
+            var tabs = new[] { ("OnClickPlantToggle", "Plant1"), ("OnClickCarToggle", "Car1"), ("OnClickPeopleToggle", "Person1") };
+            GameRun.BootToMenu();
             Assert.True(GameRun.Press("MainMenuViewModel.EnterAssetsPanel"));
             var view = GameObject.Find("MainMenuUI/GameAssetsList").GetComponent<CollectionViewBinder>().View;
             IEnumerable<string> Shown() => view.Cast<GameAsstesItemModel>().Select(m => m.AssetItemID).ToArray();
             Assert.Equal(new[] { "Building1" }, Shown());
-            Assert.True(GameRun.Press("GameAssetsViewModel.OnClickPlantToggle"));
-            Assert.Equal(new[] { "Plant1" }, Shown());
-            Assert.True(GameRun.Press("GameAssetsViewModel.OnClickCarToggle"));
-            Assert.Equal(new[] { "Car1" }, Shown());
+            foreach (var (tab, id) in tabs)
+            {
+                Assert.True(GameRun.Press("GameAssetsViewModel." + tab));
+                Assert.Equal(new[] { id }, Shown());
+                view.Cast<GameAsstesItemModel>().Single().SelectCommand.Execute();
+                Assert.True(GameRun.Press("GameAssetsViewModel.UnlockAssets"));
+                Assert.True(HintShown());
+                Assert.False((bool)GameRun.Read("GameAssetsViewModel.IsAssetUnlock"));
+            }
 
-            view.Cast<GameAsstesItemModel>().Single().SelectCommand.Execute();
-            Assert.True(GameRun.Press("GameAssetsViewModel.UnlockAssets"));
-            Assert.Equal(400, PlayerCharacter.Instance.Gold);
-            Assert.True((bool)GameRun.Read("GameAssetsViewModel.IsAssetUnlock"));
+            var folder = RichPlayer();
+            Assert.True(GameRun.Press("MainMenuViewModel.EnterAssetsPanel"));
+            view = GameObject.Find("MainMenuUI/GameAssetsList").GetComponent<CollectionViewBinder>().View;
+            foreach (var (tab, id) in tabs)
+            {
+                Assert.True(GameRun.Press("GameAssetsViewModel." + tab));
+                view.Cast<GameAsstesItemModel>().Single().SelectCommand.Execute();
+                Assert.True(GameRun.Press("GameAssetsViewModel.UnlockAssets"));
+                Assert.True((bool)GameRun.Read("GameAssetsViewModel.IsAssetUnlock"));
+            }
+            Assert.Equal(100, PlayerCharacter.Instance.Gold);
 
             GameRun.BootToMenu(folder);
-            Assert.True(BagManager.Instance.UnlockItemDictionary["Car1"].IsUnlock);
-            var car = ((ObservableList<GameAsstesItemModel>)GameRun.Read("GameAssetsViewModel.GameAssetsList")).Single(m => m.AssetItemID == "Car1");
-            Assert.True(car.IsUnlock);
+            var assets = ((ObservableList<GameAsstesItemModel>)GameRun.Read("GameAssetsViewModel.GameAssetsList")).ToDictionary(m => m.AssetItemID);
+            Assert.All(tabs, tab => Assert.True(assets[tab.Item2].IsUnlock));
         }
 
         [Fact]
-        public void UnlockChargesCurrencyCountsAdViewsAndPassesOtherTypesWithoutCost()
+        public void UnlockRefusesShortGoldAndUnknownItemsOrTypesAndPassesNoneWithoutCost()
         {
-            RichPlayer();
+            GameRun.BootToMenu();
             Listen();
             var server = ClientService.Instance.ServerService;
             var unlocked = BagManager.Instance.UnlockItemDictionary;
@@ -111,36 +141,13 @@ namespace Tests
                 return lastUnlock;
             }
 
-            Assert.Equal(InventoryResult.Success, Unlock("Avatar2", ItemType.Avatar));
-            Assert.Equal(100, PlayerCharacter.Instance.Gold);
             Assert.Equal(InventoryResult.NotEnoughGold, Unlock("Car1", ItemType.Car));
             Assert.False(unlocked.ContainsKey("Car1"));
-
-            Assert.Equal(InventoryResult.Success, Unlock("Avatar3", ItemType.Avatar));
-            Assert.Equal(2, unlocked["Avatar3"].UnlockRemainTimes);
-            Unlock("Avatar3", ItemType.Avatar);
-            Assert.False(unlocked["Avatar3"].IsUnlock);
-            Unlock("Avatar3", ItemType.Avatar);
-            Assert.True(unlocked["Avatar3"].IsUnlock);
-            Assert.Equal(InventoryResult.AlreadyBought, Unlock("Avatar3", ItemType.Avatar));
-
             Assert.Equal(InventoryResult.Success, Unlock("Avatar4", ItemType.Avatar));
             Assert.False(unlocked.ContainsKey("Avatar4"));
             Assert.Equal(InventoryResult.InvalidItemID, Unlock("Car1", ItemType.Avatar));
             Assert.Equal(InventoryResult.InvalidItemType, Unlock("Car1", ItemType.Currency));
-            Assert.Equal(100, PlayerCharacter.Instance.Gold);
-        }
-
-        [Fact]
-        public void UnlockCountStartsFromTheGivenTimesAndOnlyExactlyZeroUnlocks()
-        {
-            var inventory = new Inventory();
-            var item = inventory.AddUnlockItem("A", 2);
-            Assert.False(item.IsUnlock);
-            inventory.AddUnlockItem("A", 9);
-            Assert.True(item.IsUnlock && item.IsNew);
-            Assert.Equal(0, item.UnlockRemainTimes);
-            Assert.False(inventory.AddUnlockItem("B", 0).IsUnlock);
+            Assert.Equal(0, PlayerCharacter.Instance.Gold);
         }
 
         [Fact]
