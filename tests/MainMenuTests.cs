@@ -39,7 +39,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SignInBoxOpensOnTheFirstGameAndTodaysRewardIsClaimedOnce()
+        public void SignInBoxOpensOnTheFirstGameTodaysRewardIsClaimedOnceAndItsCoinsCloseTheBox()
         {
             GameRun.BootToMenu();
             Assert.True(Box("SignInMenu").activeSelf);
@@ -53,6 +53,19 @@ namespace Tests
             Assert.Equal(1, PlayerCharacter.Instance.SignInDays);
             Assert.True((bool)GameRun.Read("MainMenuViewModel.HaveSigned"));
             Assert.False(today.CanSignIn);
+            var coins = Object.FindObjectsOfType<UIFlyItem>();
+            Assert.InRange(coins.Length, 3, 5);
+            Assert.True(Box("SignInMenu").activeSelf);
+            var target = GameObject.Find("MainMenuUI/GoldCounter").transform.position;
+            Assert.All(coins, coin => Assert.NotEqual(target, coin.transform.position));
+
+            Assert.True(EngineHost.RunUntil(() => Box("SignInMenu") == null));
+            Assert.True(today.GoldFlyDown);
+            GameRun.Frames(1);
+            Assert.All(coins, coin => Assert.False(coin));
+            Assert.True(GameRun.Press("MainMenuViewModel.CantChangeNameHint"));
+            GameRun.Frames();
+            Assert.True(Box("ToastMessageBox").activeSelf);
 
             DailyRewardResult reply = DailyRewardResult.Success;
             ClientService.Instance.ReplyClaimDailyRewardEvent += (result, message) => reply = result;

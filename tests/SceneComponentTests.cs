@@ -96,12 +96,17 @@ namespace Tests
             StartSolo();
             var bench = Object.FindObjectsOfType<UnrevivableItemInfo>().Single(b => b.transform.position.x == 0).transform;
             var camera = Camera.main.transform.position;
-            Assert.Equal("Bench", MaterialOf(bench));
             var between = (Hole.transform.position + camera) * 0.5f;
+            // Behind the hole, as seen from the camera.
+            var behind = Hole.transform.position * 2 - between;
+            behind.y = 0;
+            bench.position = behind;
+            GameRun.Frames(1);
+            Assert.Equal("Bench", MaterialOf(bench));
             bench.position = new Vector3(between.x, 0, between.z);
             GameRun.Frames(1);
             Assert.Equal("SeeThrough", MaterialOf(bench));
-            bench.position = new Vector3(0, 0, -5);
+            bench.position = behind;
             GameRun.Frames(1);
             Assert.Equal("Bench", MaterialOf(bench));
 

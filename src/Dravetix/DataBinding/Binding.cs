@@ -16,8 +16,9 @@ namespace Dravetix.DataBinding
     /// <summary>
     /// Keeps a target's property in step with a path into a source. The path's first part is the
     /// name a source is registered under in BindingManager, the rest its properties, e.g.
-    /// "MainMenuViewModel.PlayerName". The binding follows the source as it is added and removed
-    /// and every object along the path as it changes.
+    /// "MainMenuViewModel.PlayerName", and a list's item by its number, e.g.
+    /// "SignInViewModel.DailyRewardList.0.GoldFlyDown". The binding follows the source as it is
+    /// added and removed and every object along the path as it changes.
     /// </summary>
     public class Binding : IBinding
     {
@@ -159,8 +160,7 @@ namespace Dravetix.DataBinding
                 if (i == properties.Length - 1)
                     break;
 
-                var member = Member(current.GetType(), properties[i]);
-                current = member == null ? null : GetMember(current, member);
+                current = Step(current, properties[i]);
             }
 
             if (mode == BindingMode.OneWayToSource)
@@ -207,11 +207,24 @@ namespace Dravetix.DataBinding
             object current = BindingManager.Instance.GetSource(sourceName);
             for (int i = 0; current != null && i < properties.Length - 1; i++)
             {
-                var member = Member(current.GetType(), properties[i]);
-                current = member == null ? null : GetMember(current, member);
+                current = Step(current, properties[i]);
             }
 
             return current;
+        }
+
+        /// <summary>
+        /// One part of the path: a property or field, or on a list the item at that number.
+        /// </summary>
+        private static object Step(object current, string name)
+        {
+            int index;
+            var list = current as System.Collections.IList;
+            if (list != null && int.TryParse(name, out index))
+                return index < list.Count ? list[index] : null;
+
+            var member = Member(current.GetType(), name);
+            return member == null ? null : GetMember(current, member);
         }
 
         private static MemberInfo Member(Type type, string name)
