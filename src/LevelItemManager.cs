@@ -216,6 +216,7 @@ public class LevelItemManager : MonoBehaviour
     {
         holesContainer.Remove(target);
         holeDictionary.Remove(target.playerName);
+        DettachMedal(target);
 
         if (levelMode == LevelMode.BattleRoyale)
         {

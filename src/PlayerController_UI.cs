@@ -57,6 +57,7 @@ public partial class PlayerController
             {
                 player.uiCamera.SetActive(false);
                 GameMenuViewModel.Instance.IsReady = false;
+                roundTimer.isGameOver = true;
                 BattleRoyaleViewModel.Instance.OnEnterRoyaleStatistic(string.Format(@"被<color=red>{0}</color>吞食ToT!", playerName), 0);
             }
 #if UNITY_ANDROID || UNITY_IPHONE
@@ -70,6 +71,7 @@ public partial class PlayerController
             {
                 uiCamera.SetActive(false);
                 GameMenuViewModel.Instance.IsReady = false;
+                roundTimer.isGameOver = true;
                 BattleRoyaleViewModel.Instance.OnEnterRoyaleStatistic(BattleRoyaleViewModel.GetRandomTopHint());
             }
             else

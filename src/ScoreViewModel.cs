@@ -212,18 +212,28 @@ public class ScoreViewModel : BindableMonoBehaviour
         ClientService.Instance.ServerService.GameOverSettlement(PlayerRank);
     }
 
+    /// <summary>
+    /// The medal goes to the best-ranked hole still in the round: an eliminated hole keeps its row
+    /// but has left LevelItemManager.
+    /// </summary>
     private void RefreshRank()
     {
         rankView.Refresh();
+        var holes = LevelItemManager.Instance.holesContainer;
+        PlayerInfoModel top = null;
         foreach (var item in playerInfoList)
         {
             if (item.IsPlayer)
                 PlayerRank = item.RankNumber;
-            if (item.RankNumber == 1 && item.PlayerIndentifier != leader)
-            {
-                leader = item.PlayerIndentifier;
-                LevelItemManager.Instance.UpdateTopHoleMedal(leader);
-            }
+            bool inRound = holes == null || holes.Exists(hole => hole.playerName == item.PlayerIndentifier);
+            if (inRound && (top == null || item.RankNumber < top.RankNumber))
+                top = item;
+        }
+
+        if (top != null && top.PlayerIndentifier != leader)
+        {
+            leader = top.PlayerIndentifier;
+            LevelItemManager.Instance.UpdateTopHoleMedal(leader);
         }
     }
 

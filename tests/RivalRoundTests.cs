@@ -92,9 +92,40 @@ namespace Tests
             EngineHost.RunFor(1f);
             Assert.True(BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu));
             var gold = PlayerCharacter.Instance.Gold;
-            Assert.Equal(GameDataSet.Instance.royaleRewardDataDictionary[royale.Rank].CurrencyReward, gold);
+            var rank = royale.Rank;
+            Assert.Equal(GameDataSet.Instance.royaleRewardDataDictionary[rank].CurrencyReward, gold);
             Assert.True(GameRun.Press("BattleRoyaleViewModel.DoubleReward"));
             Assert.Equal(2 * gold, PlayerCharacter.Instance.Gold);
+
+            // The round's clock runs out behind the results: nothing is settled or paid again.
+            EngineHost.RunFor(Timer.oneRoundTime + 1);
+            GameRun.Press("BattleRoyaleViewModel.DoubleReward");
+            Assert.Equal(2 * gold, PlayerCharacter.Instance.Gold);
+            Assert.Equal(rank, royale.Rank);
+            Assert.True(BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu));
+        }
+
+        [Fact]
+        public void TheMedalLeavesWithAnEliminatedLeaderForTheBestHoleStillInTheRoyale()
+        {
+            StartRound("EnterBattleGame", "ScaleUpPowerUp");
+            var robots = Object.FindObjectsOfType<BattleRoyaleRobot>();
+            foreach (var robot in robots) robot.enabled = false;
+            BattleRoyaleRobot leader = robots[0], next = robots[1];
+            var medal = LevelItemManager.Instance.medal.transform;
+            ScoreViewModel.Instance.UpdateBalckHoleInfo(next.enemyNameText.text, 100000, 1);
+            ScoreViewModel.Instance.UpdateBalckHoleInfo(leader.enemyNameText.text, 200000, 1);
+            Assert.Same(leader.medalPivot, medal.parent);
+
+            Hole.ExpUp(1000);
+            leader.transform.position = Hole.transform.position;
+            GameRun.Frames();
+            Assert.False(leader);
+            Assert.Same(next.medalPivot, medal.parent);
+            // A late eat of the eliminated hole leaves the medal where it is.
+            ScoreViewModel.Instance.UpdateBalckHoleInfo(leader.enemyNameText.text, 1000, 1);
+            Assert.Same(next.medalPivot, medal.parent);
+            Assert.Empty(EngineHost.Errors);
         }
 
         [Fact]
