@@ -49,7 +49,9 @@ namespace Tests
 
         void Count(CloudStorageResult result) { cloudReplies++; }
 
-        void CountDownload(CloudStorageResult result, CloudDocumentPackage package) { cloudReplies++; }
+        CloudDocumentPackage downloaded;
+
+        void CountDownload(CloudStorageResult result, CloudDocumentPackage package) { cloudReplies++; downloaded = package; }
 
         /// <summary>Runs frames no faster than the stand-in answers, until done; false if the game time ran out.</summary>
         static bool Until(Func<bool> done, float seconds = 8f)
@@ -64,6 +66,16 @@ namespace Tests
             var session = ConnectionController.Instance.SessionController;
             Assert.True(Until(() => session.CurrentState == Session.Logout), "not connected");
             return session;
+        }
+
+        /// <summary>Logs out and in again, until the cloud package is downloaded.</summary>
+        void NewSession(SessionController session)
+        {
+            session.Logout();
+            Assert.True(Until(() => session.CurrentState == Session.Logout));
+            int replies = cloudReplies + 1;
+            session.Login();
+            Assert.True(Until(() => cloudReplies == replies), "no cloud package downloaded");
         }
 
         /// <summary>One syncPeriod of game time, then the reply to what it sent.</summary>
@@ -112,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CloudSaveUploadsTheSaveThenItsDiffAndTheGameGoesOnOfflineWithoutTheServer()
+        public void CloudSaveUploadsTheSaveThenDiffsThatTheServerKeepsAndTheGameGoesOnOfflineWithoutIt()
         {
             var session = BootConnected(ServerMode.LocalServer);
             session.Login();
@@ -123,8 +135,9 @@ namespace Tests
             var full = JObject.Parse(server.Received("UploadCloudDocument").Single());
             Assert.Contains(PlayerCharacter.Instance.PlayerMsg.UserID, (string)full["player"]["data"]);
 
+            NewSession(session);
             ClientService.Instance.ServerService.SetUsername("阿强");
-            SyncPeriod(3);
+            SyncPeriod(4);
             var patch = JObject.Parse(server.Received("SyncCloudDocument").Single());
             var player = patch["player"];
             Assert.True((int)player["targetDocVersion"] > (int)player["sourceDocVersion"]);
@@ -133,6 +146,20 @@ namespace Tests
             string patched = new JsonDiffPatch().Patch((string)full["player"]["data"], (string)player["diff"]).Replace("\r\n", "\n");
             Assert.Contains("阿强", patched);
             Assert.Equal(Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(patched))), (string)player["hash"]);
+
+            // The server keeps each diff: the next session diffs from there, and the one after gets the save back.
+            NewSession(session);
+            ClientService.Instance.ServerService.ChangePlayerFlag("ICON_qizi_4");
+            SyncPeriod(6);
+            Assert.Equal((int)player["targetDocVersion"], (int)JObject.Parse(server.Received("SyncCloudDocument")[1])["player"]["sourceDocVersion"]);
+            NewSession(session);
+            var local = DatabaseService.Instance.CreateDocumentPackage();
+            foreach (var (saved, held) in new[] { (local.player, downloaded.player), (local.inventory, downloaded.inventory), (local.state, downloaded.state), (local.version, downloaded.version) })
+            {
+                Assert.Equal(saved.docVersion, held.docVersion);
+                Assert.True(JToken.DeepEquals(JToken.Parse(saved.data), JToken.Parse(held.data)), held.data);
+            }
+            Assert.Contains("ICON_qizi_4", downloaded.player.data);
 
             server.Stop();
             Assert.True(Until(() => LocalServerService.Instance.Mode == LocalServerService.NetworkMode.Offline));

@@ -1,8 +1,9 @@
 // Stand-in for the game server that ServerMode.RemoteServer and the online session talk to. It
 // answers each request with the reply the client's handlers read, under the ids they register:
-// plain results (Success, echoes of the request, empty data), no game rules. It keeps only the
-// last cloud package uploaded, to hand it back on a download. Tests run it in-process and steer it
-// with Failing (answer these requests with a failure) and Unanswered (do not answer them).
+// plain results (Success, echoes of the request, empty data), no game rules. It keeps the last
+// cloud package uploaded, with each later diff applied, to hand it back on a download. Tests run
+// it in-process and steer it with Failing (answer these requests with a failure) and Unanswered
+// (do not answer them).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using JsonDiffPatchDotNet;
 using Lidgren.Network;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
@@ -143,6 +147,27 @@ namespace GameServer
             return Failing.Contains(name) ? 1 : 0;
         }
 
+        /// <summary>
+        /// The package with each document's diff applied, as the game patches its own copy (lines
+        /// ending in "\n"), and the document's new version and hash kept.
+        /// </summary>
+        static string Apply(string package, string patches)
+        {
+            var held = JObject.Parse(package);
+            foreach (var change in JObject.Parse(patches).Properties())
+            {
+                var document = held[change.Name];
+                var patch = change.Value;
+                if (patch.Value<string>("diff") != null)
+                {
+                    document["data"] = new JsonDiffPatch().Patch(document.Value<string>("data"), patch.Value<string>("diff")).Replace("\r\n", "\n");
+                    document["hash"] = patch["hash"];
+                }
+                document["docVersion"] = patch["targetDocVersion"];
+            }
+            return held.ToString(Formatting.None);
+        }
+
         static NetBuffer Reply(ushort id)
         {
             var reply = new NetBuffer();
@@ -203,7 +228,13 @@ namespace GameServer
                         if (Result() == 0) cloudPackage = package;
                         r = Reply(id); r.Write(Result()); return r;
                     }
-                case 15988: if (!Take("SyncCloudDocument", q.ReadString())) return null; r = Reply(id); r.Write(Result()); return r;
+                case 15988:
+                    {
+                        string patches = q.ReadString();
+                        if (!Take("SyncCloudDocument", patches)) return null;
+                        if (Result() == 0) cloudPackage = Apply(cloudPackage, patches);
+                        r = Reply(id); r.Write(Result()); return r;
+                    }
                 default:
                     Console.WriteLine("GameServer: unknown request {0}", id);
                     return null;
