@@ -19,10 +19,9 @@ public class GameDataManager : MonoBehaviour
             {
                 GameObject go = new GameObject("GameDataManager");
                 instance = go.AddComponent<GameDataManager>();
-                // Init runs only when this creates the object. A manager that is already in the
-                // scene skips it.
-                instance.Init();
             }
+            // Init runs on first access, whether this created the object or found it in the scene.
+            instance.Init();
         }
 
         return instance;

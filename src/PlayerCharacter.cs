@@ -49,7 +49,9 @@ public class PlayerCharacter : BindableObject
 		{
 			int cLevel = Instance.Level;
 			PlayerLevelData levelData = null;
-			GameDataSet.Instance.playerLevelDataDictionary.TryGetValue(cLevel, out levelData);
+			// A level missing from the table has no next threshold; it reads 0.
+			if (!GameDataSet.Instance.playerLevelDataDictionary.TryGetValue(cLevel, out levelData))
+				return 0;
 			return levelData.Experience;
 		}
 	}

@@ -52,5 +52,33 @@ namespace Tests
             Assert.True(player.LastStartGameTime >= firstStart);
             Assert.True(BagManager.Instance.UnlockItemDictionary["Avatar3"].IsUnlock);
         }
+
+        [Fact]
+        public void AGameDataManagerAlreadyInTheSceneStillTakesTheNewSave()
+        {
+            GameRun.Boot(GameRun.NewSaveFolder());
+            string firstUser = PlayerCharacter.Instance.PlayerMsg.UserID;
+            EngineHost.Quit();
+            EngineHost.PersistentDataPath = GameRun.NewSaveFolder();
+            new GameObject("GameDataManager").AddComponent<GameDataManager>();
+            EngineHost.Start("Start");
+            Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("MainMenu")));
+
+            Assert.NotEqual(firstUser, PlayerCharacter.Instance.PlayerMsg.UserID);
+            Assert.False(string.IsNullOrEmpty(PlayerCharacter.Instance.PlayerMsg.UserID));
+        }
+
+        [Fact]
+        public void APlayerLevelPastTheTableReadsNoNextThreshold()
+        {
+            var folder = GameRun.NewSaveFolder();
+            GameRun.Boot(folder);
+            GameRun.EditSave(folder, (player, inventory) => player.Level = 6);
+            GameRun.BootToMenu(folder);
+
+            Assert.Equal(6, PlayerCharacter.Instance.Level);
+            Assert.Equal(0, PlayerCharacter.Instance.NextLevelExp);
+            Assert.Equal("0", GameRun.Read("MainMenuViewModel.NextLevelExp"));
+        }
     }
 }

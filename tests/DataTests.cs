@@ -19,6 +19,7 @@ namespace Tests
         {
             Assert.Equal(UnlockType.Currency, Data.GetAvatarData("Avatar2").UnlockType);
             Assert.Null(Data.GetAvatarData("NoSuchAvatar"));
+            Assert.Null(Data.GetCurrencyItemData("Gold"));
             Assert.Equal(500, Data.GetCurrencyUnlockData("Unlock_Gold_500").count);
             Assert.Equal(3, Data.GetAdUnlockData("Unlock_Ad_3").times);
             Assert.Null(Data.GetHintText("NoSuchTag"));

@@ -85,6 +85,8 @@ namespace Dravetix.ColorRoad
 		void LoadData()
 		{
 			var dm = DataManager.Instance;
+			// No data file holds currency items; the table stays empty so lookups miss.
+			currencyItemDataDictionary = new Dictionary<string, CurrencyItemData> ();
 			
 			{
 				var data = dm.Load <HintDataContainer> ("Client/HintData");
