@@ -17,7 +17,7 @@ public class DownLoadTexture : MonoBehaviour
     public string savaPath = @"D:\HeadIcon\headIconA";
     void DownLoadAllImages(string url, string localPath)
     {
-        System.Net.WebClient wc = new System.Net.WebClient();
+        using System.Net.WebClient wc = new System.Net.WebClient();
         wc.DownloadFile(url, localPath);
     }
 

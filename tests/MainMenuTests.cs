@@ -76,6 +76,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ADayWithGoldAndAnAvatarAlreadyOwnedIsRefusedWithoutKeepingItsGold()
+        {
+            var folder = GameRun.NewSaveFolder();
+            GameRun.Boot(folder);
+            GameRun.EditSave(folder, (player, inventory) =>
+            {
+                player.SignInDays = 1;
+                inventory.UnlockItems.Add("Avatar4", new UnlockItem { ItemID = "Avatar4", IsUnlock = true });
+            });
+            GameRun.BootToMenu(folder);
+            var rewards = GameDataSet.Instance.GetDailyRewardData(2).Rewards;
+            rewards.Insert(0, new Reward { ItemType = ItemType.Currency, ItemID = "Gold", Amount = 100 });
+            try
+            {
+                DailyRewardResult reply = DailyRewardResult.Success;
+                ClientService.Instance.ReplyClaimDailyRewardEvent += (result, message) => reply = result;
+                ClientService.Instance.ServerService.ClaimDailyReward();
+                ClientService.Instance.ServerService.ClaimDailyReward();
+                ClientService.Instance.ServerService.SetUsername("阿强");
+                GameRun.Frames();
+                Assert.Equal(DailyRewardResult.AlreadyGainedAvatar, reply);
+                Assert.Equal(0, PlayerCharacter.Instance.Gold);
+                Assert.Equal(1, PlayerCharacter.Instance.SignInDays);
+            }
+            finally
+            {
+                rewards.RemoveAt(0);
+            }
+        }
+
+        [Fact]
         public void RewardVideoPaysOnceThenCountsDownAndRefusesAClaimWithinFiveMinutes()
         {
             GameRun.BootToMenu();

@@ -546,8 +546,7 @@ namespace Dravetix.ColorRoad
 						AddGold(item.Amount);
 						break;
 					// If the player already owns the avatar, the method returns here. Gold added
-					// earlier in this loop stays in memory but is not saved, and the sign-in day
-					// does not advance.
+					// earlier in this loop is taken back, and the sign-in day does not advance.
 					case ItemType.Avatar:
 
 						if(!inventory.UnlockItems.ContainsKey(item.ItemID))
@@ -563,6 +562,7 @@ namespace Dravetix.ColorRoad
 						}
 						else
 						{
+							player.Gold = goldBeforeClaim;
 							clientService.RaiseReplyClaimDailyRewardEvent(DailyRewardResult.AlreadyGainedAvatar, null);
 							return;
 						}
@@ -705,8 +705,8 @@ namespace Dravetix.ColorRoad
 			}
 			else
 			{
-				// Fills only the temporary list, which is then appended. When the current count is
-				// between 1 and 3, the result holds more than four entries.
+				// Fewer than four entries are drawn anew: four fresh indices replace them.
+				player.VirtualHeadIcons.headIconsIndex.Clear();
 				RandomVirtualIndex(4, 200, ref headIndex);
 			}
 
