@@ -41,8 +41,8 @@ public class SessionController : MonoBehaviour
     private SessionState currentState;
 
     /// <summary>
-    /// At most one pending timeout; every request path starts one and every reply or expiry clears
-    /// it.
+    /// At most one pending timeout; every request path starts one and every reply, expiry or drop
+    /// clears it.
     /// </summary>
     private IEnumerator timeoutTask;
 
@@ -273,9 +273,10 @@ public class SessionController : MonoBehaviour
     {
         logger.Info("OnDisconnected");
 
-        // Any drop invalidates the session, even mid-request; the pending timeout is not stopped
-        // here and may later overwrite this state.
+        // Any drop invalidates the session, even mid-request; the pending timeout is stopped so it
+        // cannot later overwrite this state.
         currentState = SessionState.Invalid;
+        this.StopTimeout();
 
         if (LoggedOut != null)
         {
@@ -384,10 +385,11 @@ public class SessionController : MonoBehaviour
     {
         logger.Info("StartTimeout");
 
-        // Only logs; the earlier task is not stopped and its reference is lost, so both may fire.
+        // The earlier task is stopped, so only the newest request's timeout fires.
         if (timeoutTask != null)
         {
             logger.Error("Task is already started");
+            TimeService.Instance.StopTask(timeoutTask);
         }
 
         // Example: timeout = 10 schedules the callback 10 seconds after this call.

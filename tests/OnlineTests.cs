@@ -199,6 +199,27 @@ namespace Tests
         }
 
         [Fact]
+        public void OnlyTheNewestRequestsTimeoutFiresAndNoneOnceTheConnectionDrops()
+        {
+            var session = BootConnected(ServerMode.LocalServer);
+            session.Login();
+            Assert.True(Until(() => session.CurrentState == Session.Login));
+            server.Unanswered.Add("Logout");
+            server.Unanswered.Add("Login");
+            session.Logout();
+            EngineHost.RunFor(session.timeout / 2);
+            session.Login();
+            EngineHost.RunFor(session.timeout / 2 + 1f);
+            Assert.Equal(Session.LoggingIn, session.CurrentState);
+
+            session.Logout();
+            server.Stop();
+            Assert.True(Until(() => session.CurrentState == Session.Invalid));
+            EngineHost.RunFor(session.timeout + 1f);
+            Assert.Equal(Session.Invalid, session.CurrentState);
+        }
+
+        [Fact]
         public void AFailedSyncFallsBackToAFullUploadAndUploadsStopAfterTheRetries()
         {
             var session = BootConnected(ServerMode.LocalServer);

@@ -27,6 +27,8 @@ namespace Dravetix.ColorRoad
         
         CloudDocumentPackage serverPackage;
         CloudDocumentPackage localPackage;
+        // The last package sent; a successful reply makes it the base.
+        CloudDocumentPackage sentPackage;
         
         JsonDiffPatchDotNet.JsonDiffPatch jdp;
         SyncMode syncMode;
@@ -187,7 +189,7 @@ namespace Dravetix.ColorRoad
             }
             
             // The package just sent becomes the base for the next diff.
-            serverPackage = localPackage;                
+            serverPackage = sentPackage;                
             syncMode = SyncMode.Diff;
         }
 
@@ -210,7 +212,7 @@ namespace Dravetix.ColorRoad
             
             uploadCounter = 0;
             syncMode = SyncMode.Diff;
-            serverPackage = localPackage;
+            serverPackage = sentPackage;
         }
 
 
@@ -226,13 +228,14 @@ namespace Dravetix.ColorRoad
 		        sw.Start ();
 	        }
 
-			// This new snapshot becomes the base only after a successful reply.
+			// This new snapshot becomes the base only once sent and answered with success.
 			localPackage = DatabaseService.Instance.CreateDocumentPackage ();
 			// Used only in the debug log.
 			bool isChanged = true;
 
 			if (syncMode == SyncMode.Full)
 			{
+				sentPackage = localPackage;
 				ClientNetworkService.Instance.ServerService.UploadCloudDocument (localPackage);
 			}
 			else
@@ -240,6 +243,7 @@ namespace Dravetix.ColorRoad
 				CloudPatchPackage package = CreatePatch ();
 				if (CheckChanged (package))
 				{
+					sentPackage = localPackage;
 					ClientNetworkService.Instance.ServerService.SyncCloudDocument (package);
 				}
 				else
