@@ -145,6 +145,8 @@ public class AvatarItemModel : Dravetix.DataBinding.BindableObject, ICollectionV
 
     public void UpdateTermlyMessage(Dravetix.ColorRoad.TermlyItem termlyData)
     {
+        if (termlyMessage != null)
+            termlyMessage.PropertyChanged -= termlyMessage_PropertyChanged;
         termlyMessage = termlyData;
         termlyMessage.PropertyChanged += termlyMessage_PropertyChanged;
     }

@@ -224,10 +224,10 @@ public class AvatarViewModel : BindableMonoBehaviour
 
         foreach (KeyValuePair<string, TermlyItem> item in arg.NewItems)
         {
-            // An entry that is not an avatar ends the handler, so entries after it in the same
-            // event are not applied.
+            // An entry that is not an avatar is skipped; entries after it in the same event are
+            // still applied.
             if (!_avatarContainer.ContainsKey(item.Value.RefID))
-                return;
+                continue;
 
             _avatarContainer[item.Value.RefID].UpdateTermlyMessage(item.Value);
 
@@ -242,7 +242,7 @@ public class AvatarViewModel : BindableMonoBehaviour
             foreach (KeyValuePair<string, UnlockItem> item in propertyName.NewItems)
             {
                 if (!_avatarContainer.ContainsKey(item.Key))
-                    return;
+                    continue;
 
                 _avatarContainer[item.Key].UpdateMessage(item.Value);
 
@@ -595,8 +595,8 @@ public class AvatarViewModel : BindableMonoBehaviour
     bool AvartarMenuFilter(object obj)
     {
         AvatarItemModel model = obj as AvatarItemModel;
-        // The avatar view shows only owned items whose unlock type is not None.
-        return model.IsUnlcok && model.IsLock != UnlockType.None;
+        // The avatar view shows owned items and every item whose unlock type is not None.
+        return model.IsUnlcok || model.IsLock != UnlockType.None;
     }
 
     int SortItem(object arg1, object arg2)

@@ -181,7 +181,7 @@ public class GameMenuViewModel : BindableMonoBehaviour
     {
 		uiCamera.SetActive(false);
         // A zero time scale freezes scaled-time gameplay while the pause box is open; ContinueGame
-        // sets it back to 1.
+        // and ReturnHomeTown set it back to 1.
         Time.timeScale = 0;
         MessageBoxManager.Instance.Open(ScreenPanelsContainer.PauseMessageBox
                                         , new MessageBoxManager.MessageBoxArgs());
@@ -199,6 +199,7 @@ public class GameMenuViewModel : BindableMonoBehaviour
 
     private void ReturnHomeTown()
     {
+        Time.timeScale = 1;
         CloseBanner();
         SceneLoaderManager.LoadScene("MainMenu");
     }

@@ -455,8 +455,8 @@ public class MainMenuViewModel : BindableMonoBehaviour
         //Listen KeyEvent
         if (Input.GetKeyUp(KeyCode.Escape))
         {
-            // pressEscapeKey is only ever cleared in this class, so every Escape release calls
-            // GameExit.
+            // pressEscapeKey is set by GameExit and cleared when the exit is answered or asked, so a
+            // repeated Escape release does not call GameExit again meanwhile.
             if (!pressEscapeKey)
                 GameExit();
 
@@ -834,10 +834,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
             foreach (var item in arg.NewItems)
             {
                 var pair = (KeyValuePair<string, UnlockItem>)item;
-                // A key that is not a known scene ends handling for the whole batch, not just this
-                // item.
+                // A key that is not a known scene is skipped; the rest of the batch is still handled.
                 if (!gameSceneDic.ContainsKey(pair.Key))
-                    return;
+                    continue;
                 gameSceneDic[pair.Key].UpdateMessage(pair.Value);
                 var sceneData = new UnlockScene() { SceneID = pair.Key };
                 AnalyticsManager.Instance.SendEvent(sceneData);
@@ -877,13 +876,14 @@ public class MainMenuViewModel : BindableMonoBehaviour
     private void ViewRewardAd()
     {
         // The state moves to None before the ad is shown, which blocks a second tap; if no video
-        // is available it stays None and the button stays inactive.
+        // is available or it is not finished, it goes back to Valid so the button works again.
         if (currentAdState != AdState.Valid) return;
         timer = 0;
         CurrentAdState = AdState.None;
         var adData = GameDataSet.Instance.GetAdvertisementItemData(AdCategory.Reward);
         if (!AdvertisementManager.Instance.IsRewardVideoAvailable(adData.AdSceneID))
         {
+            CurrentAdState = AdState.Valid;
             return;
         }
         AdvertisementManager.Instance.Show(adData.AdSceneID, adData.ItemAdsType, (result) => {
@@ -899,6 +899,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             }
             else
             {
+                CurrentAdState = AdState.Valid;
             }
         });
     }
@@ -930,7 +931,8 @@ public class MainMenuViewModel : BindableMonoBehaviour
         int currentLevel = 0;
         // Walks levels in dictionary order, subtracting each level's requirement from total
         // experience; the first level not fully covered is the current one. With requirements 100,
-        // 200 and a total of 250, the current level is the second with 150 of 200.
+        // 200 and a total of 250, the current level is the second with 150 of 200. A total past
+        // every level stays on the last one, with the surplus over its requirement.
         foreach (var pair in dic)
         {
             var data = pair.Value;
@@ -944,6 +946,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             else
             {
                 innerTotalExp -= pair.Value.Experience;
+                totalExp = exp;
             }
         }
 
@@ -972,7 +975,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
         }
         else
         {
-            PlayerName = PlayerCharacter.Instance.GetRandomName();
+            playerName = PlayerCharacter.Instance.GetRandomName();
         }
     }
 
@@ -1067,9 +1070,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
     private void GameExit()
     {
+        pressEscapeKey = true;
         OpenExitGameAd();
         Dravetix.Platform.ServiceProviderManager.Instance.ExitGame();
-        pressEscapeKey = false;
     }
 
     private void OnGameExitComplete(bool isExit)

@@ -181,13 +181,13 @@ public class PlayerInfoModel : BindableObject, ICollectionViewItem
     public int Index { get { return rankNumber - 1; } set { RankNumber = value + 1; } }
 
     /// <summary>
-    /// Returns the text between the first '&gt;' and the last '&lt;' when str contains "color", so
-    /// "&lt;color=#FFFFFF&gt;abc&lt;/color&gt;" gives "abc". Text without "color" comes back
-    /// unchanged.
+    /// Returns the text between the first '&gt;' and the last '&lt;' when str contains
+    /// "&lt;color", so "&lt;color=#FFFFFF&gt;abc&lt;/color&gt;" gives "abc". Text without
+    /// "&lt;color" comes back unchanged.
     /// </summary>
     public string GetPlayerName(string str)
     {
-        if (!str.Contains("color"))
+        if (!str.Contains("<color"))
             return str;
         string getStr = string.Empty;
         getStr = str.Substring(str.IndexOf(">") + 1, str.LastIndexOf("<") - str.IndexOf(">") - 1); ;

@@ -66,7 +66,7 @@ public class PlayerRewardModel : BindableObject
             {
                 OnRankChanged();
             }
-            NotifyPropertyChanged("IsShowIcon");
+            NotifyPropertyChanged("ShowIcon");
         }
     }
 

@@ -62,6 +62,12 @@ public class VirtualHeadController : MonoBehaviour
 
     private void Awake()
     {
+        // The scene loaded again brings a second controller; the one kept from before stays.
+        if (instance && instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         instance = this;
 
         // Keeps this controller alive across scene loads.

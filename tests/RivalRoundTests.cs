@@ -201,6 +201,23 @@ namespace Tests
         }
 
         [Fact]
+        public void RankRowsTakeAPlainNameWithColorInItAndAnnounceTheMedalOfANewRank()
+        {
+            GameRun.BootToMenu();
+            GameRun.Enter("MainMenuViewModel.PlayerName", "color");
+            Assert.True(Play.StartRound("EnterGame"));
+            var row = ScoreViewModel.Instance.PlayerInfoList.Single(p => p.IsPlayer);
+            Assert.Equal("color", row.GetPlayerName(row.PlayerName));
+            Assert.Empty(EngineHost.Errors);
+
+            var model = new PlayerRewardModel();
+            var changed = new System.Collections.Generic.List<string>();
+            new PlayerRewardModelWrapper(model).PropertyChanged += (sender, name) => changed.Add(name);
+            model.RankNumber = 2;
+            Assert.Contains("ShowIcon", changed);
+        }
+
+        [Fact]
         public void RobotsChaseOnlyItemsTheirSizeAllows()
         {
             GameRun.BootToMenu();

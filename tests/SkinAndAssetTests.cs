@@ -69,6 +69,15 @@ namespace Tests
         }
 
         [Fact]
+        public void SkinMenuListsTheOwnedAndThePricedAvatarsStillToBuy()
+        {
+            GameRun.BootToMenu();
+            Assert.True(GameRun.Press("MainMenuViewModel.EnterAvatarPanel"));
+            var view = GameObject.Find("MainMenuUI/AvatarList").GetComponent<CollectionViewBinder>().View;
+            Assert.Equal(new[] { "Avatar1", "Avatar2", "Avatar3" }, view.Cast<AvatarItemModel>().Select(m => m.AvatarItemID));
+        }
+
+        [Fact]
         public void TimedAvatarIsWornWithItsTimeAcrossARestartAndUnequippedWhenItExpires()
         {
             var folder = GameRun.NewSaveFolder();

@@ -99,6 +99,24 @@ namespace Tests
         }
 
         [Fact]
+        public void HomeFromThePauseBoxWithoutTheLoaderStartsTheMenusTimeAgain()
+        {
+            StartRound("EnterSoloGame");
+            SceneLoaderManager.isUseAsyn = false;
+            try
+            {
+                Assert.True(GameRun.Press("GameMenuViewModel.PauseGame"));
+                ((ICommand)GameRun.Read("GameMenuViewModel.BackMainMenu")).Execute();
+                Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("MainMenu")));
+                Assert.Equal(1f, Time.timeScale);
+            }
+            finally
+            {
+                SceneLoaderManager.isUseAsyn = true;
+            }
+        }
+
+        [Fact]
         public void RoundClockGoesThroughReadyAlarmsAndLastCountdownBeforeTheEnd()
         {
             GameRun.BootToMenu();
