@@ -367,7 +367,7 @@ public class TutorialGuideManager : MonoBehaviour
 			// to tap.
 			if (childNode.DisableView)
 				{
-				CompleteTutorialStageState(childNode, false);
+				CompleteTutorialStageState(childNode, force: true);
 				childNode.EnableTutorial = false;
 				}
 			}
@@ -418,7 +418,7 @@ public class TutorialGuideManager : MonoBehaviour
 		var contentAnimation = contentPanel.GetComponentInChildren<Animator>();
 		if (contentAnimation)
 			contentAnimation.SetBool("Open", false);
-		StopCoroutine(ExitContentPanel());
+		StopAllCoroutines();
 		StartCoroutine(ExitContentPanel());
 		}
 
@@ -617,7 +617,7 @@ public class TutorialGuideManager : MonoBehaviour
 		ConditionTutorialStepItem pendingToUnregister = null;
 		foreach (var step in state.stepList)
 			{
-			if (step.stepType == childNode.Step)
+			if (step.stepType == childNode.Step && childNode.IsSameExtraCondition(step.extraValue))
 				pendingToUnregister = step;
 			}
 		// The link is only cleared when this exact item owns the step. This keeps a newer
@@ -685,7 +685,7 @@ public class TutorialGuideManager : MonoBehaviour
 		TutorialGuideStepItem pendingToUnregister = null;
 		foreach (var step in state.stepList)
 			{
-			if (step.stepType == childNode.Step)
+			if (step.stepType == childNode.Step && childNode.IsSameExtraCondition(step.extraValue))
 				pendingToUnregister = step;
 			}
 		if (pendingToUnregister == null || pendingToUnregister.tutorialItem != childNode) return;
@@ -762,7 +762,7 @@ public class TutorialGuideManager : MonoBehaviour
 				tutorialItem.EnableTutorial = true;
 				if (tutorialItem.DisableView)
 					{
-					TutorialGuideManager.instance.CompleteTutorialStageState(tutorialItem);
+					TutorialGuideManager.instance.CompleteTutorialStageState(tutorialItem, force: true);
 					tutorialItem.EnableTutorial = false;
 					}
 				}
@@ -802,7 +802,7 @@ public class TutorialGuideManager : MonoBehaviour
 				tutorialItem.EnableTutorial = true;
 				if (tutorialItem.DisableView)
 					{
-					TutorialGuideManager.instance.CompleteTutorialStageState(tutorialItem);
+					TutorialGuideManager.instance.CompleteTutorialStageState(tutorialItem, force: true);
 					tutorialItem.EnableTutorial = false;
 					}
 				}
@@ -873,7 +873,7 @@ public class TutorialGuideManager : MonoBehaviour
 					tutorialItem.EnableTutorial = true;
 					if (tutorialItem.DisableView)
 						{
-						TutorialGuideManager.instance.CompleteTutorialStageState(tutorialItem, false);
+						TutorialGuideManager.instance.CompleteTutorialStageState(tutorialItem, force: true);
 						tutorialItem.EnableTutorial = false;
 						}
 					}

@@ -71,13 +71,14 @@ namespace Tests
         }
 
         /// <summary>A tutorial node of the step, with its view, put in the scene.</summary>
-        static TutorialItem Node(GuideStepType step, bool condition = false)
+        static TutorialItem Node(GuideStepType step, bool condition = false, bool disableView = false)
         {
             var go = new GameObject("Node" + step);
             go.SetActive(false);
             var node = go.AddComponent<TutorialItem>();
             node.step = step;
             node.isConditionTutorial = condition;
+            node.disableView = disableView;
             node.conditionStage = ConditionTutorialStage.DoubleReward;
             node.view = new GameObject("View").transform;
             node.view.SetParent(go.transform);
@@ -150,6 +151,42 @@ namespace Tests
             Reload();
             Assert.False(Node(GuideStepType.MoveHole, true).EnableTutorial);
             Assert.False(Node(GuideStepType.ClickDoubleReward, true).EnableTutorial);
+        }
+
+        [Fact]
+        public void AViewlessNodeCompletesItsStepAsSoonAsItsTurnComes()
+        {
+            GameRun.BootToMenu();
+            Guide.tutorialConfigData = FirstGame(StepOf(GuideStepType.MoveHole), StepOf(GuideStepType.GrowHole));
+            Guide.conditionTutorialConfig = DoubleReward(ConditionStepOf(GuideStepType.MoveHole), ConditionStepOf(GuideStepType.ClickDoubleReward));
+            Reload();
+            Node(GuideStepType.MoveHole, true, true);
+            Assert.True(Node(GuideStepType.ClickDoubleReward, true).EnableTutorial);
+
+            Node(GuideStepType.GrowHole, disableView: true);
+            Tap(Node(GuideStepType.MoveHole).gameObject);
+            Assert.Equal(GuideStageType.MaxCount, Guide.CurrentStage);
+        }
+
+        [Fact]
+        public void ANodeThatLeavesFreesTheStepOfItsOwnExtraValueForItsReturn()
+        {
+            GameRun.BootToMenu();
+            var later = StepOf(GuideStepType.MoveHole);
+            later.extraValue = 1;
+            var laterCondition = ConditionStepOf(GuideStepType.MoveHole);
+            laterCondition.extraValue = 1;
+            Guide.tutorialConfigData = FirstGame(StepOf(GuideStepType.MoveHole), later);
+            Guide.conditionTutorialConfig = DoubleReward(ConditionStepOf(GuideStepType.MoveHole), laterCondition);
+            Reload();
+            foreach (var condition in new[] { false, true })
+            {
+                var move = Node(GuideStepType.MoveHole, condition);
+                Assert.True(move.EnableTutorial);
+                move.gameObject.SetActive(false);
+                move.gameObject.SetActive(true);
+                Assert.True(move.EnableTutorial);
+            }
         }
 
         [Fact]
