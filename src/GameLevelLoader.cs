@@ -149,7 +149,7 @@ public class GameLevelLoader : BindableMonoBehaviour
         //计算进度
         float val = (async.progress + currentLoadIndex) / total;
         //最后会跳变
-        Progress = Mathf.Clamp(async.progress + offset, Progress, 1);
+        Progress = Mathf.Clamp(val + offset, Progress, 1);
         // Unity stops async.progress at 0.9 while allowSceneActivation is false, so 0.9 is the
         // "ready to activate" mark.
         almostDone = async.progress >= 0.9f;

@@ -24,7 +24,15 @@ namespace Tests
             Assert.True(GameRun.Press("MainMenuViewModel.ScaleUpPowerUp"));
             Assert.Equal(PowerUpType.ScaleUp, GameRun.Read("MainMenuViewModel.SelectedPowerUp"));
             Assert.True(GameRun.Press("MainMenuViewModel.StartGame"));
-            Assert.True(EngineHost.RunUntil(() => EngineHost.IsLoaded("LevelLoader") && GameLevelLoader.SceneLoadDone));
+            // The loading bar counts both scenes: about half full once the first one is in.
+            float firstScene = -1f;
+            Assert.True(EngineHost.RunUntil(() =>
+            {
+                if (firstScene < 0f && EngineHost.IsLoaded("SoloMode") != EngineHost.IsLoaded("CityAssets1"))
+                    firstScene = Object.FindObjectOfType<GameLevelLoader>().Progress;
+                return EngineHost.IsLoaded("LevelLoader") && GameLevelLoader.SceneLoadDone;
+            }));
+            Assert.InRange(firstScene, 0.5f, 0.7f);
 
             Assert.True(EngineHost.IsLoaded("SoloMode") && EngineHost.IsLoaded("CityAssets1"));
             Assert.Equal("CityAssets1", GlobalInfoManager.Instance.CurrentSceneAssets);
