@@ -22,7 +22,7 @@ public class BezierCurvy : MonoBehaviour
         for (float i = 1; i <= 100; i ++)
         {
             float delta = i / 100f;
-            Vector3 p = Bezier(source.TransformVector(handleIn), source.position, target.position, target.TransformVector(handleOut), delta);
+            Vector3 p = Bezier(source.position + source.TransformVector(handleIn), source.position, target.position, target.position + target.TransformVector(handleOut), delta);
             Gizmos.DrawLine(start, p);
             Gizmos.DrawLine(source.position, source.position + handleIn);
             Gizmos.DrawLine(target.position, target.position + handleOut);

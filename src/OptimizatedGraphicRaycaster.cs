@@ -171,7 +171,7 @@ public class OptimizatedGraphicRaycaster : BaseRaycaster
                 }
             }
 
-            // With All set, a 2D hit replaces any 3D hit distance, even one that is nearer.
+            // With All set, the nearer of the 3D and 2D hits blocks.
             if (blockingObjects == BlockingObjects.TwoD || blockingObjects == BlockingObjects.All)
             {
                 RaycastHit2D hit = Physics2D.Raycast(ray.origin, ray.direction, distanceToClipPlane, m_BlockingMask);
@@ -180,7 +180,7 @@ public class OptimizatedGraphicRaycaster : BaseRaycaster
                 {
                     // fraction is the share of the cast length, so 0.25 of a 100-unit cast is 25
                     // units.
-                    hitDistance = hit.fraction * distanceToClipPlane;
+                    hitDistance = Mathf.Min(hitDistance, hit.fraction * distanceToClipPlane);
                 }                    
             }
         }

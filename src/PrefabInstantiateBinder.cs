@@ -84,7 +84,7 @@ public class PrefabInstantiateBinder : MonoBehaviour {
         go.transform.localPosition = Vector3.zero;
         go.transform.localRotation = Quaternion.identity;
         go.transform.localScale = Vector3.one;
-        Transform[] allChildren = GetComponentsInChildren<Transform>();
+        Transform[] allChildren = go.GetComponentsInChildren<Transform>();
         foreach (var child in allChildren)
         {
             child.gameObject.layer = content.gameObject.layer;

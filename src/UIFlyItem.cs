@@ -173,7 +173,7 @@ public class UIFlyItem : MonoBehaviour
         {
             // Lerping from the current rotation each frame makes the approach ease in faster than
             // curveT alone.
-            transform.localRotation = Quaternion.Lerp(transform.rotation, targetRotation, curveT);
+            transform.localRotation = Quaternion.Lerp(transform.localRotation, targetRotation, curveT);
         }
 
         if (timer.IsEnd)

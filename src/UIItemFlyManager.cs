@@ -98,9 +98,11 @@ public class UIItemFlyManager : MonoBehaviour
     public void ClearFlyInstance()
     {
         // Pending completion callbacks run before destroying, so listeners still receive their
-        // arrival signal.
+        // arrival signal. Icons that already landed and were only disabled or recycled are left.
         foreach(GameObject instance in currentActiveContainer)
         {
+            if (!instance.activeSelf)
+                continue;
             var viewFlyItem = instance.GetComponent<ViewFlyItem>();
             if (viewFlyItem && viewFlyItem.CompleteAction != null)
                 viewFlyItem.CompleteAction();

@@ -66,6 +66,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ClearingFlyIconsLeavesOneThatLandedAndWasOnlyDisabled()
+        {
+            GameRun.BootToMenu();
+            int arrivals = 0;
+            var icon = new GameObject("Icon").AddComponent<ViewFlyItem>();
+            icon.duration = 0.1f;
+            icon.onlyDisable = true;
+            UIItemFlyManager.Instance.RegisterFlyItem(icon.gameObject);
+            icon.StartFlying(null, Vector3.zero, Vector3.one, () => arrivals++);
+            EngineHost.RunFor(0.5f);
+            Assert.False(icon.gameObject.activeSelf);
+            UIItemFlyManager.Instance.ClearFlyInstance();
+            GameRun.Frames(1);
+            Assert.Equal(1, arrivals);
+            Assert.True(icon);
+        }
+
+        [Fact]
         public void MenuTourPushesEachMenuOnceThePreviousOneHasShownForItsDuration()
         {
             GameRun.BootToMenu();

@@ -44,7 +44,6 @@ namespace Host
             var scroll = list.AddComponent<ScrollRect>();
             scroll.viewport = (RectTransform)UI(list, "Viewport").transform;
             scroll.viewport.sizeDelta = new Vector2(400, 400);
-            scroll.viewport.pivot = Vector2.zero;
             scroll.content = (RectTransform)UI(scroll.viewport.gameObject, "Content").transform;
             for (int i = 0; i < models.Count; i++)
             {

@@ -18,14 +18,14 @@ namespace UnityEngine.UI.Extensions
 			if(scrollSnap._scroll_rect.viewport != null)
 			{
 				scrollSnap._scroll_rect.viewport.GetWorldCorners(itemCorners);
-				// Corner 0 of GetWorldCorners is the bottom-left corner, so items grow as they
-				// near the viewport's left edge, not its centre.
-				centerPosition = itemCorners[0];
+				// Corners 0 and 2 of GetWorldCorners are the bottom-left and top-right corners, so
+				// their midpoint is the viewport's centre.
+				centerPosition = (itemCorners[0] + itemCorners[2]) * 0.5f;
 			}
 			else
 			{
 				scrollSnap._scroll_rect.GetComponent<RectTransform>().GetWorldCorners(itemCorners);
-				centerPosition = itemCorners[0];
+				centerPosition = (itemCorners[0] + itemCorners[2]) * 0.5f;
 			}
 			scrollSnap._scroll_rect.onValueChanged.AddListener(UpdateScroll);
 		}
