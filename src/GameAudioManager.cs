@@ -254,8 +254,8 @@ public class GameAudioManager : BindableMonoBehaviour
             a2DeltaVolume = deltaPercent * (startMaxMusicVolume - a2StartVolume);
             // Both volumes are capped at a1's starting volume, so a2 cannot end louder than the
             // old track was.
-            a1.volume = Mathf.Clamp(0, (a1StartVolume - a1DeltaVolume) * volumePercent, originalVolume);
-            a2.volume = Mathf.Clamp(0f, (a2DeltaVolume + a2StartVolume) * volumePercent, originalVolume);
+            a1.volume = Mathf.Clamp((a1StartVolume - a1DeltaVolume) * volumePercent, 0, originalVolume);
+            a2.volume = Mathf.Clamp((a2DeltaVolume + a2StartVolume) * volumePercent, 0f, originalVolume);
             yield return null;
         }
 
@@ -440,10 +440,13 @@ public class GameAudioManager : BindableMonoBehaviour
         float startMaxMusicVolume = maxSfxVolume;
         volumePercent = 1;
 
-        a1.volume = a1StartVolume;
+        if (a1 != null)
+        {
+            a1.volume = a1StartVolume;
 
-        if (!a1.isPlaying)
-            a1.Play();
+            if (!a1.isPlaying)
+                a1.Play();
+        }
 
         deltaVolume = 0;
 
@@ -549,9 +552,9 @@ public class GameAudioManager : BindableMonoBehaviour
         if (dest == null || pendingBgm)
             return;
 
-        // With no current BGM it fades in without a cross-fade. Mute is applied after Play so the
-        // music setting is kept.
-        if (!loopBgm)
+        // With no current BGM, or one that has stopped (as FadeOutBgm leaves it), it fades in
+        // without a cross-fade. Mute is applied after Play so the music setting is kept.
+        if (!loopBgm || !loopBgm.isPlaying)
         {
             List<MultipleAudioUnit> destAudioUnit;
             mutipleAudioDictionary.TryGetValue(dest, out destAudioUnit);
@@ -700,7 +703,8 @@ public class GameAudioManager : BindableMonoBehaviour
             List<MultipleAudioUnit> audio = mutipleAudioDictionary[audioName];
         }
 
-        PlayMultipleAudio(audioName, owner);
+        if (play)
+            PlayMultipleAudio(audioName, owner);
     }
 
     public void PlaySingleAudio(string audioName)
@@ -747,10 +751,6 @@ public class GameAudioManager : BindableMonoBehaviour
     public void StopSingleLoopAudio(string audioName)
     {
         if (string.IsNullOrEmpty(audioName))
-        {
-            return;
-        }
-        if (isSoundMute)
         {
             return;
         }

@@ -46,7 +46,9 @@ public class JoystickBinder : MonoBehaviour
 
     private Binding binding = null;
     private Binding flagBinding = null;
+    private Binding floatModeBinding = null;
     private IDataContext dataContext = null;
+    private GameInput gameInput;
     private Vector2 startPosition;
     private Vector2 inputAxis;
 
@@ -91,6 +93,8 @@ public class JoystickBinder : MonoBehaviour
             }
 
             inputAxis = value;
+
+            binding.UpdateSource();
         }
     }
 
@@ -135,7 +139,8 @@ public class JoystickBinder : MonoBehaviour
     {
         timer = new Timer(resumeTime, false);
 
-        GameInput.Instance.CancelJoysticker += CancelInput;
+        gameInput = GameInput.Instance;
+        gameInput.CancelJoysticker += CancelInput;
 
         CreateBinding();
 
@@ -172,13 +177,18 @@ public class JoystickBinder : MonoBehaviour
 
     void OnDestroy()
     {
+        if (gameInput)
+            gameInput.CancelJoysticker -= CancelInput;
+
         BindingUtility.RemoveBinding(binding, dataContext);
+        BindingUtility.RemoveBinding(flagBinding, dataContext);
+        BindingUtility.RemoveBinding(floatModeBinding, dataContext);
     }
     
     void Update()
     {
-        // The axis is pushed to the source every frame while pressed, not only when it changes,
-        // because the InputAxis setter never calls UpdateSource.
+        // The InputAxis setter pushes each change, and the axis is pushed again every frame while
+        // pressed because GameInput zeroes its copy once it has read it.
         if(pointerDown)
         {
             binding.UpdateSource();
@@ -241,9 +251,9 @@ public class JoystickBinder : MonoBehaviour
         binding.Flags = Binding.ControlFlags.ResetSourceValue;
 
         flagBinding = new Binding(flagPath, this, "PointerDown", Binding.BindingMode.OneWayToSource);
-        binding.Flags = Binding.ControlFlags.ResetSourceValue;
+        flagBinding.Flags = Binding.ControlFlags.ResetSourceValue;
 
-        var floatModeBinding = new Binding(floatPath, this, "Joysticker");
+        floatModeBinding = new Binding(floatPath, this, "Joysticker");
 
         BindingUtility.AddBinding(new List<IBinding>() { binding, flagBinding, floatModeBinding }, 
             transform, out dataContext);
@@ -265,8 +275,8 @@ public class JoystickBinder : MonoBehaviour
         {
             finalDirection = currentPosition - previousPosition;
             finalDistance = finalDirection.magnitude;
-            // A drag that ends on previousPosition gives zero distance, so this divides by zero.
-            finalDirection = finalDirection / finalDistance;
+            // A drag that ends on previousPosition gives zero distance and a zero direction.
+            finalDirection = finalDirection.normalized;
         }
         else
         {

@@ -41,6 +41,7 @@ public class JoystickClickableBinder : MonoBehaviour
     private Binding binding = null;
     private Binding flagBinding = null;
     private IDataContext dataContext = null;
+    private GameInput gameInput;
     private Vector2 startPosition;
     private Vector2 inputAxis;
 
@@ -53,6 +54,7 @@ public class JoystickClickableBinder : MonoBehaviour
     private float dragDetectTimer = 0;
     public float dragDetectTime = 0.1f;
     private bool pendingPointerDown;
+    private bool clickedOnRelease;
     private PointerEventData eventData;
 
 
@@ -88,6 +90,8 @@ public class JoystickClickableBinder : MonoBehaviour
             }
 
             inputAxis = value;
+
+            binding.UpdateSource();
         }
     }
 
@@ -98,14 +102,19 @@ public class JoystickClickableBinder : MonoBehaviour
 
         indicatorPosition = moveItem ? moveItem.anchoredPosition : Vector2.zero;
 
-        GameInput.Instance.CancelJoysticker += CancelInput;
+        gameInput = GameInput.Instance;
+        gameInput.CancelJoysticker += CancelInput;
 
         CreateBinding();
     }    
 
     void OnDestroy()
     {
+        if (gameInput)
+            gameInput.CancelJoysticker -= CancelInput;
+
         BindingUtility.RemoveBinding(binding, dataContext);
+        BindingUtility.RemoveBinding(flagBinding, dataContext);
     }
     
     void Update()
@@ -124,7 +133,8 @@ public class JoystickClickableBinder : MonoBehaviour
             // the saved event data.
             if(dragDetectTimer >= dragDetectTime)
             {
-                clickButton.OnPointerDown(eventData);
+                if (clickButton != null)
+                    clickButton.OnPointerDown(eventData);
                 pendingPointerDown = false;
                 dragDetectTimer = 0;
             }
@@ -154,7 +164,7 @@ public class JoystickClickableBinder : MonoBehaviour
         binding.Flags = Binding.ControlFlags.ResetSourceValue;
 
         flagBinding = new Binding(flagPath, this, "PointerDown", Binding.BindingMode.OneWayToSource);
-        binding.Flags = Binding.ControlFlags.ResetSourceValue;
+        flagBinding.Flags = Binding.ControlFlags.ResetSourceValue;
 
         BindingUtility.AddBinding(new List<IBinding>() { binding, flagBinding }, transform, out dataContext);
     }
@@ -182,11 +192,11 @@ public class JoystickClickableBinder : MonoBehaviour
     {
         var reachMaxDistance = false;
 
-        // Direction here is always measured from previousPosition, and a zero distance divides by
-        // zero.
+        // Direction here is always measured from previousPosition; a zero distance gives a zero
+        // direction.
         var finalDirection = currentPosition - previousPosition;
         var finalDistance = finalDirection.magnitude;
-        finalDirection = finalDirection / finalDistance;
+        finalDirection = finalDirection.normalized;
 
         if (finalDistance <= maxMoveDistance)
         {
@@ -287,14 +297,18 @@ public class JoystickClickableBinder : MonoBehaviour
 
         PointerDown = false;
 
-        // A release before any drag counts as a click on the button.
+        // A release before any drag counts as a click on the button; OnPointerClick then gives no
+        // second one.
+        clickedOnRelease = pendingPointerDown;
         if (pendingPointerDown)
         {
-            clickButton.OnPointerClick(eventData);
+            if (clickButton != null)
+                clickButton.OnPointerClick(eventData);
             pendingPointerDown = false;
         }
 
-        clickButton.OnPointerUp(eventData);
+        if (clickButton != null)
+            clickButton.OnPointerUp(eventData);
 
         if (bgItem)
         {
@@ -366,7 +380,7 @@ public class JoystickClickableBinder : MonoBehaviour
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (clickButton != null)
+        if (clickButton != null && !clickedOnRelease)
         {
             if (RectTransformUtility.RectangleContainsScreenPoint(clickArea, eventData.position, eventData.pressEventCamera))
             {

@@ -25,8 +25,7 @@ public class TouchInputDebug : BindableMonoBehaviour
 		instructionList = new List<string>();
 		touchInput = GetComponent<TouchInput>();
 
-		// Handlers are never removed, so this object must not outlive the TouchInput it subscribes
-		// to.
+		// The handlers are removed again in OnDestroy.
 		touchInput.OnSwipe += new System.Action<TouchInput.SwipeDirection>(touchInput_OnSwipe);
 		touchInput.OnSingleTap += new System.Action(touchInput_OnSingleTap);
 		touchInput.OnDoubleTap += new System.Action(touchInput_OnDoubleTap);
@@ -37,6 +36,13 @@ public class TouchInputDebug : BindableMonoBehaviour
 
 	void OnDestroy()
 	{
+		if (touchInput != null)
+		{
+			touchInput.OnSwipe -= touchInput_OnSwipe;
+			touchInput.OnSingleTap -= touchInput_OnSingleTap;
+			touchInput.OnDoubleTap -= touchInput_OnDoubleTap;
+		}
+
 		BindingManager bm = BindingManager.Instance;
 
 		if (bm != null)
@@ -60,9 +66,9 @@ public class TouchInputDebug : BindableMonoBehaviour
 
 	void SetInstruction(string instruction)
 	{
-		// Removal happens before Add while Count is above the limit, so the list can hold up to
-		// maxInstructionNumber + 1 entries.
-		if (instructionList.Count > maxInstructionNumber)
+		// Removal happens before Add once Count reaches the limit, so the list holds at most
+		// maxInstructionNumber entries.
+		if (instructionList.Count >= maxInstructionNumber)
 		{
 			instructionList.RemoveAt(0);
 		}

@@ -149,6 +149,31 @@ namespace Tests
         }
 
         [Fact]
+        public void FireJoystickClicksOnceForATapZeroesItsAxisOnReleaseAndADestroyedOneHearsNoCancel()
+        {
+            StartSolo();
+            var fire = GameObject.Find("RoundUI/FireJoystick");
+            var joystick = fire.GetComponent<JoystickClickableBinder>();
+            int clicks = 0;
+            joystick.clickButton.onClick.AddListener(() => clicks++);
+            EngineHost.PointerDownAt(new Vector2(1120, 160));
+            EngineHost.PointerUp(fire, new Vector2(1120, 160));
+            // The event system sends the click to the pressed object after the release.
+            joystick.OnPointerClick(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(1120, 160) });
+            Assert.Equal(1, clicks);
+
+            EngineHost.PointerDownAt(new Vector2(800, 360));
+            EngineHost.Drag(fire, new Vector2(850, 360));
+            GameRun.Frames(1);
+            EngineHost.PointerUp(fire, new Vector2(850, 360));
+            Assert.Equal(Vector2.zero, GameInput.Instance.FireJoystickInput);
+
+            Object.Destroy(fire);
+            GameRun.Frames(1);
+            Assert.DoesNotContain(joystick, GameInput.Instance.CancelJoysticker.GetInvocationList().Select(d => d.Target));
+        }
+
+        [Fact]
         public void TouchDebugShowsTheSwipesAndTapsThatTheTouchInputReads()
         {
             StartSolo();

@@ -154,5 +154,22 @@ namespace Tests
             Assert.True((bool)GameRun.Read("SoloGameViewModel.DoubleRewardClaim"));
             Assert.DoesNotContain(((ObservableList<SoloRewardItemModel>)GameRun.Read("SoloGameViewModel.RewardList")), t => t.IsSelected);
         }
+
+        [Fact]
+        public void ReleasingTheJoystickZeroesTheInputAndADestroyedJoystickHearsNoCancelOrModeChange()
+        {
+            StartRound("EnterSoloGame");
+            var joystick = Object.FindObjectOfType<JoystickBinder>();
+            Play.HoldJoystick(new Vector2(1, 0));
+            GameRun.Frames(1);
+            Play.ReleaseJoystick();
+            Assert.Equal(Vector2.zero, GameInput.Instance.JoystickInput);
+
+            Object.Destroy(joystick.gameObject);
+            GameRun.Frames(1);
+            Assert.DoesNotContain(joystick, GameInput.Instance.CancelJoysticker.GetInvocationList().Select(d => d.Target));
+            GameInput.Instance.Joysticker = GameInput.JoystickerMode.Fixed;
+            Assert.Equal(GameInput.JoystickerMode.Floating, joystick.Joysticker);
+        }
     }
 }

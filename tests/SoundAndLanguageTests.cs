@@ -43,6 +43,27 @@ namespace Tests
         }
 
         [Fact]
+        public void EffectsStopAndStayOffAsAskedAndAFadedOutBgmCanBeFadedInAgain()
+        {
+            GameRun.BootToMenu(GameRun.NewSaveFolder());
+            var audio = GameAudioManager.Instance;
+            var click = audio.transform.Find(AudioName.Click).GetComponent<AudioSource>();
+            audio.PlayMultipleAudio(AudioName.Click, this, false);
+            Assert.False(click.isPlaying);
+            audio.PlaySingleLoopAudio(AudioName.Click);
+            Assert.True(GameRun.Press("GameAudioManager.EffectSwitchCommand"));
+            audio.StopSingleLoopAudio(AudioName.Click);
+            Assert.True(GameRun.Press("GameAudioManager.EffectSwitchCommand"));
+            Assert.False(click.isPlaying);
+
+            audio.FadeOutBgm();
+            EngineHost.RunFor(3f);
+            Assert.False(audio.loopBgm.isPlaying);
+            audio.FadeBgm(1f, AudioName.BGM);
+            Assert.True(audio.loopBgm.isPlaying);
+        }
+
+        [Fact]
         public void TextsAndPicturesFollowTheLanguage()
         {
             GameRun.BootToMenu();
