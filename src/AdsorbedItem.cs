@@ -122,7 +122,10 @@ public class AdsorbedItem : MonoBehaviour, IAdsorbed
             base.OnUpdate();
 
             if (timer > owner.cantAdsorbeDuration)
+            {
                 hsm.ChangeState("NomalState", true);
+                return;
+            }
 
             // Unscaled time keeps the sway playing while the game is paused or slowed.
             timer += Time.unscaledDeltaTime;
@@ -189,11 +192,11 @@ public class AdsorbedItem : MonoBehaviour, IAdsorbed
             timer += Time.unscaledDeltaTime;
 
             float t = Mathf.Clamp01(timer / owner.adsorbedDuration);
-            // Slerp starts from the current position each frame rather than the start, so the item
+            // Lerp starts from the current position each frame rather than the start, so the item
             // closes in faster than t alone suggests.
-            var newItemDir = Vector3.Slerp(owner.transform.position, owner.killer.transform.position, t);
+            var newItemDir = Vector3.Lerp(owner.transform.position, owner.killer.transform.position, t);
             float newY = owner.adsorbeYCurve.Evaluate(t);
-            // Y is driven only by the curve; the height from Slerp is discarded.
+            // Y is driven only by the curve; the height from Lerp is discarded.
             newItemDir.y = preYAxis + yAxisDelta * newY;
             owner.transform.position = newItemDir;
         }

@@ -379,8 +379,7 @@ public class BaseRobot : PlayerController, IPositionMonitorTarget
     }
 
     /// <summary>
-    /// Clears the current target if it matches; otherwise it is cleared only when it is also the
-    /// far target.
+    /// Clears the current target if it matches; otherwise clears the far target if that matches.
     /// </summary>
     public void ForceCancelTaget(Transform current)
     {
@@ -388,9 +387,9 @@ public class BaseRobot : PlayerController, IPositionMonitorTarget
         {
             target = null;
         }
-        else if (farTarget == target)
+        else if (current == farTarget)
         {
-            target = null;
+            farTarget = null;
         }
     }
 

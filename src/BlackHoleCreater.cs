@@ -167,9 +167,8 @@ public class BlackHoleCreater : MonoBehaviour
             // 当时间到头的时候，结束孵化
             if(roundTimer.isGameOver) break;
 
-            // The game-over check runs only before this wait, so one more batch can spawn after
-            // the round ends.
             yield return new WaitForSeconds(tornadoSpawnTime);
+            if(roundTimer.isGameOver) break;
             // 每次孵化多于一个
             for(int i=0;i<TornadoCount;i++)
             {
@@ -191,7 +190,7 @@ public class BlackHoleCreater : MonoBehaviour
     private string GetRandomAvatar()
     {
         // Refills only once every avatar has been handed out, so repeats begin after a full cycle;
-        // the player's avatar stays out of refills but can still be in the first round.
+        // the player's avatar stays out of the first round and of refills.
         if (randomAvatarContainer.Count == 0)
         {
             randomAvatarContainer.AddRange(validAvatarContainer);
@@ -234,6 +233,7 @@ public class BlackHoleCreater : MonoBehaviour
 
         var msg = GameDataSet.Instance.GetAvatarData(PlayerCharacter.Instance.CurrentAvatar);
         validAvatarContainer.Remove(msg.InGameAssetName);
+        randomAvatarContainer.Remove(msg.InGameAssetName);
         playerController.InstantiateBlackHoleAvatar(msg);
 
         playerController.isPlayer = true;
@@ -248,7 +248,7 @@ public class BlackHoleCreater : MonoBehaviour
         playerController.transform.rotation = Quaternion.Euler(0, rt * 90, 0);
 
         //获取黑洞头部图标，用于OnScreenInfo
-        string headIconName = PlayerCharacter.Instance.PlayerMsg.FlagName;
+        string headIconName = PlayerCharacter.Instance.PlayerMsg != null ? PlayerCharacter.Instance.PlayerMsg.FlagName : null;
 
         //获取该黑洞是否为旗头
         bool isFlagHead = allFlagHeadName.Contains(headIconName);
@@ -338,9 +338,8 @@ public class BlackHoleCreater : MonoBehaviour
 
     private string GetRandomName()
     {
-        // The list is never null after Start, so an empty list still reaches Random.Range and the
-        // indexer throws when rivals outnumber names.
-        if (nameDataList == null)
+        // Rivals past the end of the name list get the fallback name.
+        if (nameDataList == null || nameDataList.Count == 0)
         {
             return "Debug Name";
         }

@@ -121,11 +121,10 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
            return;
         }
 
-        // Hole targets go back to retargeting here; MoveToBlackHole is never called from this
-        // update.
+        // Hole targets are chased by MoveToBlackHole.
         if (targetItem is IHole)
         {
-            GetNewTarget();
+            MoveToBlackHole();
         }
         else
         {
@@ -214,7 +213,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
     //物体运动
     private void MoveToRevivableItem()
     {
-        if (targetItem == null)
+        if (targetItem as Object == null)
         {
             isNoTarget = true;
             MoveToRandomPosition(3f);
@@ -245,7 +244,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
 
     private void MoveToUnrevivableItem()
     {
-        if (targetItem == null)
+        if (targetItem as Object == null)
         {
             isNoTarget = true;
             MoveToRandomPosition(3f);
@@ -266,9 +265,9 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
         }
         else if (followTimer < 3f)
         {
-            // Gives up once the target hole has caught up in level, since it can no longer be
-            // eaten.
-            if (targetItem.GetItemLevel() >= currentLevel)
+            // Gives up once the target hole is gone or has caught up in level, since it can no
+            // longer be eaten.
+            if (targetItem as Object == null || targetItem.GetItemLevel() >= currentLevel)
             {
                 isNoTarget = true;
                 followTimer = 0f;
@@ -324,7 +323,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
     {
         for (int i = eatableTargets.Count - 1; i >= 0; --i)
         {
-            if (eatableTargets[i] == null)
+            if (eatableTargets[i] as Object == null)
             {
                 eatableTargets.RemoveAt(i);
             }

@@ -158,8 +158,10 @@ public class HardRobot : BaseRobot
                     }
                 }
             }
-            // Cooldown reset whether or not the hole was swapped for an item.
+            // Cooldown reset whether or not the hole was swapped for an item; the lock timer
+            // holds the chase or the item.
             attackTimer = Time.time + Random.Range(lockPlayerRange.x, lockPlayerRange.y);
+            changeTargetTimer = Time.time + Random.Range(targetLockRange.x, targetLockRange.y);
             return;
         }
 
@@ -169,6 +171,7 @@ public class HardRobot : BaseRobot
             if (target != null)
             {
                 attackTimer = Time.time + Random.Range(targetLockRange.x, targetLockRange.y);
+                changeTargetTimer = Time.time + Random.Range(targetLockRange.x, targetLockRange.y);
             }
             return;
         }

@@ -193,14 +193,13 @@ public class LevelItemManager : MonoBehaviour
         {
             holesContainer = new List<PlayerController>();
             holeDictionary = new Dictionary<String, PlayerController>();
-            // Only the first registered hole is checked against a leader name stored before any
-            // hole existed.
-            if(!string.IsNullOrEmpty(topHoleName) && target.playerName == topHoleName)
-            {
-                topHole = target;
-                topHoleName = null;
-                topHole.AttachMedal(medal);
-            }
+        }
+        // Each registered hole is checked against a leader name stored before any hole existed.
+        if(!string.IsNullOrEmpty(topHoleName) && target.playerName == topHoleName)
+        {
+            topHole = target;
+            topHoleName = null;
+            topHole.AttachMedal(medal);
         }
         holesContainer.Add(target);
         // Player names must be unique, or Dictionary.Add throws.

@@ -149,6 +149,8 @@ public class ObjectPool : MonoBehaviour, IObjectPool
 
             if (poolCapacity != 0 && freeQueue.Count >= poolCapacity)
             {
+                activeQueue.Remove(instance);
+                owner.instanceDictionary.Remove(instance);
                 GameObject.Destroy(instance);
                 return;
             }
@@ -313,6 +315,10 @@ public class ObjectPool : MonoBehaviour, IObjectPool
             return;
         }
 
+        foreach (GameObject instance in pc.freeQueue)
+        {
+            instanceDictionary.Remove(instance);
+        }
         pc.ReleaseAllInstance();
         // After removal the prefab can be registered again with new settings.
         prefabDictionary.Remove(prefab);

@@ -5,7 +5,7 @@ using Dravetix.DataBinding;
 using Dravetix.ColorRoad;
 using UnityEngine.SceneManagement;
 
-public partial class PlayerController : MonoBehaviour, IHole,IEatableTarget
+public partial class PlayerController : MonoBehaviour, IHole,IEatableTarget,IItemsDataInfo
 {    
     /// <summary>
     /// Shared by every hole for the wall sphere cast; holds at most five hits per cast, and further
@@ -482,7 +482,7 @@ public partial class PlayerController : MonoBehaviour, IHole,IEatableTarget
         deadTimer = 0;
         holeSize = originalHoleSize * holeItemData.HoleScale;
         holeCollider.radius = holeSize;
-        moveSpeed = holeItemData.MoveSpeed;
+        moveSpeed = Mathf.Max(holeItemData.MoveSpeed, initSpeed);
         //Recover ui Camera//
         if (uiCamera != null && uiCamera.activeInHierarchy == false)
         {

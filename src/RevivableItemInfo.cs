@@ -68,16 +68,13 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         {
             transform.position = roadRositions[theNextRoadPointIndex - 1].position;
         }
-        // If a locked item has no SetLockedItemMaterial, this returns early and skips the collider
-        // and rigidbody setup below.
         if (!unlocked)
         {
             SetLockedItemMaterial _SetLockedItemMaterial = gameObject.GetComponent<SetLockedItemMaterial>();
-            if (_SetLockedItemMaterial == null)
+            if (_SetLockedItemMaterial != null)
             {
-                return;
+                _SetLockedItemMaterial.SetLockedMaterial(true);
             }
-            _SetLockedItemMaterial.SetLockedMaterial(true);
         }
 
         colliders = new List<Collider>();

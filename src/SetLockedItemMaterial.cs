@@ -22,7 +22,7 @@ public class SetLockedItemMaterial : MonoBehaviour
         {
             foreach (var config in configs)
             {
-                config.meshRenderer.sharedMaterials = specialMaterials;
+                config.meshRenderer.sharedMaterials = config.specialMaterials;
             }
         }
         else
@@ -45,13 +45,14 @@ public class SetLockedItemMaterial : MonoBehaviour
             configs[i] = new MaterialConfig();
             configs[i].meshRenderer = renderers[i];
             configs[i].originalMaterial = renderers[i].sharedMaterials;
-            // Rebuilt for each renderer, so the array length matches only the last renderer's
-            // material count.
+            // Rebuilt for each renderer and kept with it, so each renderer keeps its own material
+            // count.
             specialMaterials = new Material[configs[i].originalMaterial.Length];
             for (int j = 0; j < specialMaterials.Length; j++)
             {
                 specialMaterials[j] = specialMaterial;
             }
+            configs[i].specialMaterials = specialMaterials;
         }
     }
 
@@ -60,6 +61,7 @@ public class SetLockedItemMaterial : MonoBehaviour
     {
         public Renderer meshRenderer;
         public Material[] originalMaterial;
+        public Material[] specialMaterials;
     }
 
 

@@ -40,7 +40,7 @@ public class SetMaterial : MonoBehaviour
         {
             foreach (var config in configs)
             {
-                config.meshRenderer.sharedMaterials = specialMaterials;
+                config.meshRenderer.sharedMaterials = config.specialMaterials;
             }
         }
         else
@@ -77,6 +77,7 @@ public class SetMaterial : MonoBehaviour
             {
                 specialMaterials[j] = specialMaterial;
             }
+            configs[i].specialMaterials = specialMaterials;
         }
     }
 
@@ -85,6 +86,7 @@ public class SetMaterial : MonoBehaviour
     {
         public Renderer meshRenderer;
         public Material[] originalMaterial;
+        public Material[] specialMaterials;
     }
 
 

@@ -125,9 +125,8 @@ public class Tornado : PlayerController, IPositionMonitorTarget
 
             holeSize = originalHoleSize * newHoleData.HoleScale;
 
-            // Speed comes from the old level's data before holeItemData is replaced, and overrides
-            // tornadoSpeed.
-            moveSpeed = holeItemData.MoveSpeed;
+            // Speed comes from the new level's data, and overrides tornadoSpeed.
+            moveSpeed = newHoleData.MoveSpeed;
             levelInitExp = holeItemData.ExpData;
 
             holeItemData = newHoleData;

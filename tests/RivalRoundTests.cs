@@ -23,6 +23,17 @@ namespace Tests
             return eaten;
         }
 
+        /// <summary>Grows a rival past the player's hole and has it swallow the hole.</summary>
+        static BaseRobot EatThePlayer()
+        {
+            var robot = Object.FindObjectsOfType<BaseRobot>().First();
+            for (int i = 0; i < 6; i++) robot.ExpUp(1000);
+            robot.transform.position = Hole.transform.position;
+            GameRun.Frames();
+            Assert.True(Hole.IsDead);
+            return robot;
+        }
+
         [Fact]
         public void NormalRoundRanksTheHolesAndSettlesThePlayersRankAfterEatingARival()
         {
@@ -132,11 +143,7 @@ namespace Tests
         public void EatenPlayerEndsTheBattleRoyaleWithTheKillersName()
         {
             StartRound("EnterBattleGame", "ScaleUpPowerUp");
-            var robot = Object.FindObjectsOfType<BaseRobot>().First();
-            for (int i = 0; i < 6; i++) robot.ExpUp(1000);
-            robot.transform.position = Hole.transform.position;
-            GameRun.Frames();
-            Assert.True(Hole.IsDead);
+            var robot = EatThePlayer();
             Assert.Contains(robot.enemyNameText.text, (string)GameRun.Read("BattleRoyaleViewModel.KillInfo"));
             Assert.True(BoxOpen(ScreenPanelsContainer.RoyaleStatisticMenu));
         }
@@ -198,6 +205,102 @@ namespace Tests
             Assert.False(bench.gameObject.activeSelf);
             EngineHost.RunFor(11f);
             Assert.True(bench.gameObject.activeSelf);
+        }
+
+        /// <summary>Holds every robot still, far from the city and from one another.</summary>
+        static BaseRobot[] ParkRobots()
+        {
+            var robots = Object.FindObjectsOfType<BaseRobot>();
+            for (int i = 0; i < robots.Length; i++)
+            {
+                robots[i].enabled = false;
+                robots[i].transform.position = new Vector3(100, 0, 100 - 30 * i);
+            }
+            return robots;
+        }
+
+        /// <summary>The city's own rival at level 3, with its search area centred on it (the scene leaves it where the rival was made).</summary>
+        static EnemyController Rival()
+        {
+            var enemy = Object.FindObjectOfType<EnemyController>();
+            enemy.searchRange.transform.localPosition = Vector3.zero;
+            enemy.ExpUp(1000);
+            enemy.ExpUp(1000);
+            return enemy;
+        }
+
+        [Fact]
+        public void RivalsChaseASmallerHoleInTheirRangeUntilTheyEatIt()
+        {
+            GameRun.BootToMenu();
+            Assert.True(GameRun.Press("MainMenuViewModel.EnterGame"));
+            Assert.True(GameRun.Press("MainMenuViewModel.StartGame"));
+            // Every robot of this city is a hard one.
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<BlackHoleCreater>() != null));
+            foreach (var rival in Object.FindObjectOfType<BlackHoleCreater>().enemySpawnConfig[0].enemyConfig)
+                rival.weight = rival.prefab.GetComponent<HardRobot>() ? 1 : 0;
+            Assert.True(EngineHost.RunUntil(() => Timer != null && Timer.isStart));
+            var preys = ParkRobots();
+            var hard = (HardRobot)preys[3];
+            hard.targetLockRange = new Vector2(5, 5);
+            hard.ExpUp(1000);
+            hard.ExpUp(1000);
+            var enemy = Rival();
+            enemy.targetTags = new[] { Tag.Item, Tag.Enemy };
+            var hunters = new PlayerController[] { enemy, hard };
+            for (int i = 0; i < hunters.Length; i++)
+            {
+                hunters[i].enabled = true;
+                hunters[i].transform.position = new Vector3(-60, 0, -60 + 40 * i);
+                preys[i].transform.position = new Vector3(-66, 0, -60 + 40 * i);
+                Assert.True(EngineHost.RunUntil(() => preys[i].IsDead, 300), hunters[i].name);
+            }
+        }
+
+        [Fact]
+        public void RivalLeavesTheSpotOfAChasedItemThatIsEaten()
+        {
+            StartRound("EnterGame");
+            ParkRobots();
+            var enemy = Rival();
+            Assert.True(EngineHost.RunUntil(() => enemy.isNoTarget));
+            enemy.transform.position = new Vector3(-60, 0, -60);
+            var bench = Object.FindObjectsOfType<UnrevivableItemInfo>().First();
+            bench.reviveInRoyaleMode = false;
+            bench.transform.position = new Vector3(-55, 0, -60);
+            Assert.True(EngineHost.RunUntil(() => (enemy.transform.position - bench.transform.position).magnitude < 3, 600));
+            var spot = bench.transform.position;
+            bench.Kill();
+            EngineHost.RunFor(1.5f);
+            Assert.True((enemy.transform.position - spot).magnitude > 3);
+        }
+
+        [Fact]
+        public void SpeedUpKeepsThePlayersSpeedThroughADeathAndRevival()
+        {
+            StartRound("EnterGame", "SpeedUpPowerUp");
+            EatThePlayer();
+            Assert.True(EngineHost.RunUntil(() => !Hole.IsDead));
+            Assert.Equal(GameDataSet.Instance.GetHoleData(3, LevelMode.Normal).MoveSpeed, Hole.moveSpeed);
+        }
+
+        [Fact]
+        public void RivalsPastTheEndOfTheNameListTakeTheFallbackName()
+        {
+            GameRun.BootToMenu();
+            var names = GameDataSet.Instance.nameDataList;
+            GameDataSet.Instance.nameDataList = names.Take(3).ToList();
+            try
+            {
+                Assert.True(Play.StartRound("EnterGame"));
+                Assert.True(EngineHost.RunUntil(() => Timer.isStart));
+                var rivals = Object.FindObjectsOfType<BaseRobot>().Select(r => r.enemyNameText.text);
+                Assert.Equal(names.Take(3).Append("Debug Name").OrderBy(n => n), rivals.OrderBy(n => n));
+            }
+            finally
+            {
+                GameDataSet.Instance.nameDataList = names;
+            }
         }
 
         [Fact]

@@ -177,6 +177,37 @@ namespace Tests
         }
 
         [Fact]
+        public void LockedAndSeeThroughLooksFillEachRendererOfAnItemWithItsOwnNumberOfMaterials()
+        {
+            GameRun.BootToMenu();
+            var item = new GameObject("Item");
+            var renderers = new[] { 1, 2 }.Select(count =>
+            {
+                var part = new GameObject("Part" + count);
+                part.transform.SetParent(item.transform);
+                var renderer = part.AddComponent<MeshRenderer>();
+                renderer.sharedMaterials = Enumerable.Range(0, count).Select(i => new Material { name = "Own" }).ToArray();
+                return renderer;
+            }).ToArray();
+            var seeThrough = item.AddComponent<SetMaterial>();
+            seeThrough.specialMaterial = new Material { name = "SeeThrough" };
+            seeThrough.Init();
+            var locked = item.AddComponent<SetLockedItemMaterial>();
+            locked.specialMaterial = new Material { name = "Locked" };
+            locked.Init();
+            string[] Looks() { return renderers.Select(r => string.Join(",", r.sharedMaterials.Select(m => m.name))).ToArray(); }
+
+            locked.SetLockedMaterial(true);
+            Assert.Equal(new[] { "Locked", "Locked,Locked" }, Looks());
+            seeThrough.SetSpecialMaterial(true);
+            Assert.Equal(new[] { "SeeThrough", "SeeThrough,SeeThrough" }, Looks());
+            seeThrough.SetSpecialMaterial(false);
+            Assert.Equal(new[] { "Locked", "Locked,Locked" }, Looks());
+            locked.SetLockedMaterial(false);
+            Assert.Equal(new[] { "Own", "Own,Own" }, Looks());
+        }
+
+        [Fact]
         public void SortingGroupPushesItsOrderDownAndEachModifierOffsetsOrOverridesItForItsOwnPart()
         {
             GameRun.BootToMenu();
