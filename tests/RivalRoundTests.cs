@@ -219,11 +219,10 @@ namespace Tests
             return robots;
         }
 
-        /// <summary>The city's own rival at level 3, with its search area centred on it (the scene leaves it where the rival was made).</summary>
+        /// <summary>The city's own rival at level 3.</summary>
         static EnemyController Rival()
         {
             var enemy = Object.FindObjectOfType<EnemyController>();
-            enemy.searchRange.transform.localPosition = Vector3.zero;
             enemy.ExpUp(1000);
             enemy.ExpUp(1000);
             return enemy;

@@ -74,7 +74,7 @@ namespace Host
 
             var level = LevelManagers();
 
-            var rival = Object.Instantiate(HolePrefab<EnemyController>(Tag.Enemy), new Vector3(-20, 0, -20), Quaternion.identity);
+            var rival = Object.Instantiate(HolePrefab<EnemyController>(Tag.Enemy), Vector3.zero, Quaternion.identity);
             rival.transform.SetParent(level.transform);
             var enemy = rival.GetComponent<EnemyController>();
             enemy.searchRangeRadius = 10;
@@ -92,6 +92,8 @@ namespace Host
             area.AddComponent<ItemEnterHandler>();
             area.AddComponent<ItemExitHandler>();
             Trigger(area, 2);
+            // Moved once its areas are on it, so they stay centred on the rival.
+            rival.transform.position = new Vector3(-20, 0, -20);
         }
 
         /// <summary>The battle royale: rivals that hunt harder as the match goes on, none revived.</summary>
