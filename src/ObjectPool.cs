@@ -147,9 +147,9 @@ public class ObjectPool : MonoBehaviour, IObjectPool
                 return;
             }
 
+            activeQueue.Remove(instance);
             if (poolCapacity != 0 && freeQueue.Count >= poolCapacity)
             {
-                activeQueue.Remove(instance);
                 owner.instanceDictionary.Remove(instance);
                 GameObject.Destroy(instance);
                 return;
@@ -165,7 +165,6 @@ public class ObjectPool : MonoBehaviour, IObjectPool
                 pri.Pool = owner;
             }
 
-            activeQueue.Remove(instance);
             freeQueue.Enqueue(instance);
         }
     }
