@@ -816,9 +816,9 @@ namespace Dravetix.ColorRoad
 		/// Checks only and spends nothing. Every failure has already raised its UnlockItems reply,
 		/// so callers must simply return. Unlock types other than Currency and Ad pass.
 		/// </summary>
-		private bool VerifyUnlock(string unlockID, UnlockType unlcokType)
+		private bool VerifyUnlock(string unlockID, UnlockType unlockType)
 		{
-			switch (unlcokType)
+			switch (unlockType)
 			{
 				case UnlockType.Currency:
 					var currencyUnlockData = gameData.GetCurrencyUnlockData(unlockID);
@@ -851,9 +851,9 @@ namespace Dravetix.ColorRoad
 		/// Runs only after VerifyUnlock has succeeded, so the lookups here are assumed to return
 		/// data. A currency unlock grants 1 use; an ad unlock grants the configured times.
 		/// </summary>
-		private void SpendUnlockCost(string unlockID, UnlockType unlcokType, string itemID)
+		private void SpendUnlockCost(string unlockID, UnlockType unlockType, string itemID)
 		{
-			switch (unlcokType)
+			switch (unlockType)
 			{
 				case UnlockType.Currency:
 					var currencyUnlockData = gameData.GetCurrencyUnlockData(unlockID);
