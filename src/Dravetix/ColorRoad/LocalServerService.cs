@@ -510,7 +510,7 @@ namespace Dravetix.ColorRoad
 				return;
 			}
 
-			// These two reads happen before any gold is added, so both hold the starting balance.
+			// This read happens before any gold is added, so it holds the starting balance.
 			long goldBeforeClaim = player.Gold;
 
 			var signInDays = player.SignInDays + 1;
@@ -528,8 +528,6 @@ namespace Dravetix.ColorRoad
 				clientService.RaiseReplyClaimDailyRewardEvent(DailyRewardResult.AlreadyClaimed, null);
 				return;
 			}
-
-			long goldAfterClaim = player.Gold;
 
 			var dailyReward = gameData.GetDailyRewardData(signInDays);
 			if (dailyReward == null)
