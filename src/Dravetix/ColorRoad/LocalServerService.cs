@@ -690,22 +690,22 @@ namespace Dravetix.ColorRoad
 			}
 
 			var currentIndexCount = player.VirtualHeadIcons.headIconsIndex.Count;
-			if(currentIndexCount == 4)
+			if(currentIndexCount == Config.VirtualHeadCount)
 			{
 				clientService.RaiseReplyRandomVirtualHeadEvent(InventoryResult.Success, player.VirtualHeadIcons);
 				return;
 			}
-			else if (currentIndexCount > 4)
+			else if (currentIndexCount > Config.VirtualHeadCount)
 			{
 				// Starts at index 3. For example, with 6 entries it removes indices 3 and 4 and
 				// keeps the original last element, leaving 4.
-				player.VirtualHeadIcons.headIconsIndex.RemoveRange(3, currentIndexCount - 4);
+				player.VirtualHeadIcons.headIconsIndex.RemoveRange(3, currentIndexCount - Config.VirtualHeadCount);
 			}
 			else
 			{
 				// Fewer than four entries are drawn anew: four fresh indices replace them.
 				player.VirtualHeadIcons.headIconsIndex.Clear();
-				RandomVirtualIndex(4, 200, ref headIndex);
+				RandomVirtualIndex(Config.VirtualHeadCount, Config.VirtualHeadContainerCount, ref headIndex);
 			}
 
 			player.VirtualHeadIcons.headIconsIndex.AddRange(headIndex);
