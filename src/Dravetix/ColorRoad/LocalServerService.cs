@@ -1193,7 +1193,7 @@ namespace Dravetix.ColorRoad
 		{
 			// Rewarded claims need at least 5 minutes between them. count is trusted as the gold
 			// amount and is not passed through CheckCurrencyAmount.
-			var time = new TimeSpan(0, 5, 0);
+			var time = new TimeSpan(0, Config.NormalRewardSpan, 0);
 			if (TimeUtility.Now() - player.LastRewardTime < time)
 			{
 				clientService.RaiseReplyClaimNormalRewardEvent(count, InventoryResult.InvalidPayment);
