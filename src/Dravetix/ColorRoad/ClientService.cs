@@ -166,7 +166,7 @@ namespace Dravetix.ColorRoad
         {
             // The raw message is passed unread so the subscriber decodes the payload; it is only
             // valid while that message is.
-            var buffer = im as NetBuffer;
+            NetBuffer buffer = im;
 
             if (PushPlayerDataEvent != null)
             {
@@ -176,7 +176,7 @@ namespace Dravetix.ColorRoad
 
         private void PushInventoryData(NetIncomingMessage im)
         {
-            var buffer = im as NetBuffer;
+            NetBuffer buffer = im;
 
             if (PushInventoryDataEvent != null)
             {
@@ -186,7 +186,7 @@ namespace Dravetix.ColorRoad
 
         private void PushStateData(NetIncomingMessage im)
         {
-            var buffer = im as NetBuffer;
+            NetBuffer buffer = im;
 
             if (PushStateDataEvent != null)
             {
