@@ -300,8 +300,7 @@ namespace Dravetix.ColorRoad
         /// </summary>
         public static string FormatString (string str)
 		{
-			string tmp = str.Replace ("\r\n", "\n");
-			return tmp;
+			return str.Replace ("\r\n", "\n");
 		}
         /// <summary>
         /// Replaces target.data with the normalised patched text, so the stored data is exactly the
