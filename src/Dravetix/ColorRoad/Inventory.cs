@@ -19,8 +19,7 @@ namespace Dravetix.ColorRoad
 	    }
 	    public int CurrentCellCount()
 	    {
-		    int currentCount = 0;
-		    return currentCount;
+		    return 0;
 		    
 	    }
 	    /// <summary>
