@@ -510,7 +510,7 @@ namespace Dravetix.ColorRoad
 				return;
 			}
 
-			// These two reads happen before any gold is added, so both hold the starting balance.
+			// This read happens before any gold is added, so it holds the starting balance.
 			long goldBeforeClaim = player.Gold;
 
 			var signInDays = player.SignInDays + 1;
@@ -528,8 +528,6 @@ namespace Dravetix.ColorRoad
 				clientService.RaiseReplyClaimDailyRewardEvent(DailyRewardResult.AlreadyClaimed, null);
 				return;
 			}
-
-			long goldAfterClaim = player.Gold;
 
 			var dailyReward = gameData.GetDailyRewardData(signInDays);
 			if (dailyReward == null)
@@ -692,22 +690,22 @@ namespace Dravetix.ColorRoad
 			}
 
 			var currentIndexCount = player.VirtualHeadIcons.headIconsIndex.Count;
-			if(currentIndexCount == 4)
+			if(currentIndexCount == Config.VirtualHeadCount)
 			{
 				clientService.RaiseReplyRandomVirtualHeadEvent(InventoryResult.Success, player.VirtualHeadIcons);
 				return;
 			}
-			else if (currentIndexCount > 4)
+			else if (currentIndexCount > Config.VirtualHeadCount)
 			{
 				// Starts at index 3. For example, with 6 entries it removes indices 3 and 4 and
 				// keeps the original last element, leaving 4.
-				player.VirtualHeadIcons.headIconsIndex.RemoveRange(3, currentIndexCount - 4);
+				player.VirtualHeadIcons.headIconsIndex.RemoveRange(3, currentIndexCount - Config.VirtualHeadCount);
 			}
 			else
 			{
 				// Fewer than four entries are drawn anew: four fresh indices replace them.
 				player.VirtualHeadIcons.headIconsIndex.Clear();
-				RandomVirtualIndex(4, 200, ref headIndex);
+				RandomVirtualIndex(Config.VirtualHeadCount, Config.VirtualHeadContainerCount, ref headIndex);
 			}
 
 			player.VirtualHeadIcons.headIconsIndex.AddRange(headIndex);
@@ -816,9 +814,9 @@ namespace Dravetix.ColorRoad
 		/// Checks only and spends nothing. Every failure has already raised its UnlockItems reply,
 		/// so callers must simply return. Unlock types other than Currency and Ad pass.
 		/// </summary>
-		private bool VerifyUnlock(string unlockID, UnlockType unlcokType)
+		private bool VerifyUnlock(string unlockID, UnlockType unlockType)
 		{
-			switch (unlcokType)
+			switch (unlockType)
 			{
 				case UnlockType.Currency:
 					var currencyUnlockData = gameData.GetCurrencyUnlockData(unlockID);
@@ -851,9 +849,9 @@ namespace Dravetix.ColorRoad
 		/// Runs only after VerifyUnlock has succeeded, so the lookups here are assumed to return
 		/// data. A currency unlock grants 1 use; an ad unlock grants the configured times.
 		/// </summary>
-		private void SpendUnlockCost(string unlockID, UnlockType unlcokType, string itemID)
+		private void SpendUnlockCost(string unlockID, UnlockType unlockType, string itemID)
 		{
-			switch (unlcokType)
+			switch (unlockType)
 			{
 				case UnlockType.Currency:
 					var currencyUnlockData = gameData.GetCurrencyUnlockData(unlockID);
@@ -1195,7 +1193,7 @@ namespace Dravetix.ColorRoad
 		{
 			// Rewarded claims need at least 5 minutes between them. count is trusted as the gold
 			// amount and is not passed through CheckCurrencyAmount.
-			var time = new TimeSpan(0, 5, 0);
+			var time = new TimeSpan(0, Config.NormalRewardSpan, 0);
 			if (TimeUtility.Now() - player.LastRewardTime < time)
 			{
 				clientService.RaiseReplyClaimNormalRewardEvent(count, InventoryResult.InvalidPayment);
