@@ -121,8 +121,8 @@ public class LevelItemManager : MonoBehaviour
             return;
         }
         // Solo progress is eaten over registered; revived items raise both counts.
-        float progen = eatenCount / totalCount;
-        soloGameVM.UpdateProgress(progen);
+        float progress = eatenCount / totalCount;
+        soloGameVM.UpdateProgress(progress);
     }
 
     //单例属性
