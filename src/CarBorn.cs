@@ -48,7 +48,7 @@ public class CarBorn : BaseSpawnUnit
         RevivableItemInfo itemInfo = point.GetComponent<RevivableItemInfo>();
         // Index 0 is the spawn point, so the car heads for point 1 first.
         itemInfo.theNextRoadPointIndex = 1;
-        itemInfo.roadRositions = bornPositions;
+        itemInfo.roadPositions = bornPositions;
         itemInfo.owner = this;
         itemInfo.InitInstance();    //初始化实例
 

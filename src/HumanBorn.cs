@@ -42,7 +42,7 @@ public class HumanBorn : BaseSpawnUnit {
         var itemInfo = newGo.GetComponent<RevivableItemInfo>();
         // Index 0 is the spawn point, so walking begins at child 1.
         itemInfo.theNextRoadPointIndex = 1;
-        itemInfo.roadRositions = bornPositions;
+        itemInfo.roadPositions = bornPositions;
         itemInfo.owner = this;
         //初始化 
         itemInfo.InitInstance();

@@ -19,7 +19,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
     /// </summary>
     internal int theNextRoadPointIndex=0;
     internal BaseSpawnUnit owner;
-    internal Transform[] roadRositions;
+    internal Transform[] roadPositions;
     List<Collider> colliders;
 
     private float startHeight;
@@ -59,14 +59,14 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         base.OnStart();
 
         isRevivable = true;
-        transform.LookAt(roadRositions[theNextRoadPointIndex]);
+        transform.LookAt(roadPositions[theNextRoadPointIndex]);
         if (theNextRoadPointIndex - 1 < 0)
         {
-            transform.position = roadRositions[roadRositions.Length - 1].position;
+            transform.position = roadPositions[roadPositions.Length - 1].position;
         }
         else
         {
-            transform.position = roadRositions[theNextRoadPointIndex - 1].position;
+            transform.position = roadPositions[theNextRoadPointIndex - 1].position;
         }
         if (!unlocked)
         {
@@ -140,7 +140,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
 		{
 			return;
 		}
-		Vector3 theNextRoadPoint = roadRositions[theNextRoadPointIndex].position;
+		Vector3 theNextRoadPoint = roadPositions[theNextRoadPointIndex].position;
         theNextRoadPoint.y = transform.position.y;
         Vector3 dir = theNextRoadPoint - transform.position;
         Vector3 nextPoint = transform.position + Vector3.Normalize(dir) * moveSpeed * Time.deltaTime;
@@ -152,7 +152,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         {
             transform.position = theNextRoadPoint;
             theNextRoadPointIndex++;
-            if (theNextRoadPointIndex >= roadRositions.Length)
+            if (theNextRoadPointIndex >= roadPositions.Length)
             {
                 theNextRoadPointIndex = 0;
             }
