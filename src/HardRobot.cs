@@ -148,13 +148,13 @@ public class HardRobot : BaseRobot
             // When the hole is not a robot, prefer the closest item if it is nearer than the hole.
             if(!(targetHole is BaseRobot))
             {
-                var closestPlayer = FindClosestTarget();
-                if(closestPlayer)
+                var closestItem = FindClosestTarget();
+                if(closestItem)
                 {
-                    if ((closestPlayer.position - transform.position).sqrMagnitude < (targetHole.transform.position - transform.position).sqrMagnitude)
+                    if ((closestItem.position - transform.position).sqrMagnitude < (targetHole.transform.position - transform.position).sqrMagnitude)
                     {
                         targetHole = null;
-                        target = closestPlayer;
+                        target = closestItem;
                     }
                 }
             }
@@ -206,26 +206,26 @@ public class HardRobot : BaseRobot
         var containter = LevelItemManager.Instance.holesContainer;
         float closestDistanceSqr = float.MaxValue;
         PlayerController bestTarget = null;
-        foreach (var ape in containter)
+        foreach (var hole in containter)
         {
-            if (ape == null)
+            if (hole == null)
             {
                 continue;
             }
-            if (ape == this)
+            if (hole == this)
             {
                 continue;
             }
-            if (ape.GetItemLevel() >= currentLevel)
+            if (hole.GetItemLevel() >= currentLevel)
             {
                 continue;
             }
-            if(ape.IsDead)
+            if(hole.IsDead)
             {
                 continue;
             }
 
-            var directionToTarget = ape.transform.position - transform.position;
+            var directionToTarget = hole.transform.position - transform.position;
 
             var dSqrToTarget = directionToTarget.sqrMagnitude;
 
@@ -240,7 +240,7 @@ public class HardRobot : BaseRobot
             }
 
             closestDistanceSqr = dSqrToTarget;
-            bestTarget = ape;
+            bestTarget = hole;
         }
 
         return bestTarget;
