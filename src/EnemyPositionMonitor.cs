@@ -168,8 +168,8 @@ public class EnemyPositionMonitor : MonoBehaviour
         typeList.Clear();
 
         // Viewport x follows the center's right axis and viewport y its forward axis.
-        Vector3 centerForward = centerTarget.right;
-        Vector3 centerRight = centerTarget.forward;
+        Vector3 centerRight = centerTarget.right;
+        Vector3 centerForward = centerTarget.forward;
         for (int i = 0; i < currentMoniteTargets.Count; i++)
         {
             IPositionMonitorTarget monster = currentMoniteTargets[i];
@@ -192,13 +192,13 @@ public class EnemyPositionMonitor : MonoBehaviour
                 var v = targetPosition - centerPosition;
                 v.Normalize();
 
-                float copv = Vector3.Dot(v, centerForward);
-                float copv2 = Vector3.Dot(v, centerRight);
+                float alongRight = Vector3.Dot(v, centerRight);
+                float alongForward = Vector3.Dot(v, centerForward);
 
                 // The two dot products are projections onto orthogonal unit axes, so the offset
                 // from the screen center is at most 0.5. A target straight along right gives
                 // (0.5,0,0), which is viewport (1,0.5) before clamping.
-                Vector3 viewDirection = new Vector3(copv * 0.5f, copv2 * 0.5f, 0);
+                Vector3 viewDirection = new Vector3(alongRight * 0.5f, alongForward * 0.5f, 0);
 
                 Vector3 viewProt = (new Vector3(0.5f, 0.5f, 0)) + viewDirection;
 
