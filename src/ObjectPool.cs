@@ -159,10 +159,10 @@ public class ObjectPool : MonoBehaviour, IObjectPool
             instance.SetActive(false);
             instance.transform.SetParent(parentNode, false);
             instance.transform.localPosition = Vector3.zero;
-            IPooledObject pri = instance.GetComponent<IPooledObject>();
-            if (pri != null)
+            IPooledObject pooledObject = instance.GetComponent<IPooledObject>();
+            if (pooledObject != null)
             {
-                pri.Pool = owner;
+                pooledObject.Pool = owner;
             }
 
             freeQueue.Enqueue(instance);
