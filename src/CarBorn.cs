@@ -36,16 +36,16 @@ public class CarBorn : BaseSpawnUnit
         }
         
 
-        GameObject point = pool.GetFreeObject(prefab);
-        if (point == null)
+        GameObject car = pool.GetFreeObject(prefab);
+        if (car == null)
         {
             // An empty pool counts as handled so the manager does not stall on this unit.
             return true;
         }
 
-        point.transform.SetParent(LevelItemManager.Instance.transform);
-        point.transform.position = bornPositions[0].position;
-        RevivableItemInfo itemInfo = point.GetComponent<RevivableItemInfo>();
+        car.transform.SetParent(LevelItemManager.Instance.transform);
+        car.transform.position = bornPositions[0].position;
+        RevivableItemInfo itemInfo = car.GetComponent<RevivableItemInfo>();
         // Index 0 is the spawn point, so the car heads for point 1 first.
         itemInfo.theNextRoadPointIndex = 1;
         itemInfo.roadPositions = bornPositions;
@@ -54,7 +54,7 @@ public class CarBorn : BaseSpawnUnit
 
         currentCount++;
 
-        if (!BaseRobot.InRobotRange(point.transform.position))
+        if (!BaseRobot.InRobotRange(car.transform.position))
         {
             itemInfo.robotRequireSize = 100;
         }
