@@ -111,27 +111,27 @@ public class StandingItemRevive : BaseSpawnUnit
 
 
 
-        var randomPosition = revivePositions[validIndex].position;
+        var slotPosition = revivePositions[validIndex].position;
 
-        var robot = pool.GetFreeObject(prefab);
-        if (robot == null)
+        var item = pool.GetFreeObject(prefab);
+        if (item == null)
             return true;
 
         // The slot is marked taken only after the pool yields an object, so an empty pool does not
         // block the slot.
         isTakenOver[validIndex] = true;
-        robot.transform.SetParent(LevelItemManager.Instance.transform);
-        robot.transform.position = randomPosition;
+        item.transform.SetParent(LevelItemManager.Instance.transform);
+        item.transform.position = slotPosition;
 
-        robot.transform.rotation = isRandomDirection ? Quaternion.Euler(new Vector3(0,Random.Range(0f, 360f),0)):Quaternion.Euler(new Vector3(0, rotationY, 0)) ;
+        item.transform.rotation = isRandomDirection ? Quaternion.Euler(new Vector3(0,Random.Range(0f, 360f),0)):Quaternion.Euler(new Vector3(0, rotationY, 0)) ;
 
-        var info = robot.GetComponent<StandingReviveItemInfo>();
+        var info = item.GetComponent<StandingReviveItemInfo>();
         info.standingItemRevive = this;
         info.takenIndex = validIndex;
         info.InitInstance();
         currentCount++;
         // Items outside the robot range get a required size of 100.
-        if (!BaseRobot.InRobotRange(robot.transform.position))
+        if (!BaseRobot.InRobotRange(item.transform.position))
             info.robotRequireSize = 100;
         return true;
     }
