@@ -194,11 +194,11 @@ public class AdsorbedItem : MonoBehaviour, IAdsorbed
             float t = Mathf.Clamp01(timer / owner.adsorbedDuration);
             // Lerp starts from the current position each frame rather than the start, so the item
             // closes in faster than t alone suggests.
-            var newItemDir = Vector3.Lerp(owner.transform.position, owner.killer.transform.position, t);
+            var newPosition = Vector3.Lerp(owner.transform.position, owner.killer.transform.position, t);
             float newY = owner.adsorbeYCurve.Evaluate(t);
             // Y is driven only by the curve; the height from Lerp is discarded.
-            newItemDir.y = preYAxis + yAxisDelta * newY;
-            owner.transform.position = newItemDir;
+            newPosition.y = preYAxis + yAxisDelta * newY;
+            owner.transform.position = newPosition;
         }
 
         /// <summary>
