@@ -124,21 +124,21 @@ public class BlackHoleCreater : MonoBehaviour
             playerLevel >= x.levelMin 
             && playerLevel <= x.levelMax);
         enemyPrefabs = new List<EnemyConfig>();
-        float probability = 0;
+        float totalWeight = 0;
 
         // Each band's weights must sum to more than zero, or every bound below becomes NaN and no
         // rival is picked.
         foreach (var item in args.enemyConfig)
         {
             enemyPrefabs.Add(item);
-            probability += item.weight;
+            totalWeight += item.weight;
         }
 
         float cache = 0;
         foreach (var ins in enemyPrefabs)
         {
             // Running sum of normalised weights, so the last entry ends at 1 up to float rounding.
-            ins.propability = cache + ins.weight / probability;
+            ins.propability = cache + ins.weight / totalWeight;
             cache = ins.propability;
         }
 
