@@ -13,11 +13,12 @@ public class SetLockedItemMaterial : MonoBehaviour
     /// <summary>
     /// SetMaterial reads this flag to reapply the locked look after a special material is cleared.
     /// </summary>
-    public bool isUnlock = false;
+    [UnityEngine.Serialization.FormerlySerializedAs("isUnlock")]
+    public bool isLocked = false;
 
     public void SetLockedMaterial(bool flag)
     {
-        isUnlock = flag;
+        isLocked = flag;
         if (flag)
         {
             foreach (var config in configs)

@@ -48,14 +48,14 @@ public class SetMaterial : MonoBehaviour
             // When removing the special material, an item flagged by SetLockedItemMaterial goes
             // back to the locked look instead of its originals.
             var lockedItemMaterialSetter = gameObject.GetComponent<SetLockedItemMaterial>();
-            if (lockedItemMaterialSetter == null || !lockedItemMaterialSetter.isUnlock)
+            if (lockedItemMaterialSetter == null || !lockedItemMaterialSetter.isLocked)
             {
                 foreach (var config in configs)
                 {
                     config.meshRenderer.sharedMaterials = config.originalMaterial;
                 }
             }
-            else if (lockedItemMaterialSetter.isUnlock)
+            else if (lockedItemMaterialSetter.isLocked)
             {
                 lockedItemMaterialSetter.SetLockedMaterial(true);
             }
