@@ -85,42 +85,42 @@ public class RoguelikeTriangulator
         }
 
         int count = n;
-        int num2 = 2 * count;
+        int triesLeft = 2 * count;
         int triangleCount = 0;
-        int rest = count - 1;
+        int v = count - 1;
         while (count > 2)
         {
             // If 2*count tries pass without finding an ear, the polygon is degenerate or
             // self-intersecting. It stops there and returns only the triangles found so far.
-            if (num2-- <= 0)
+            if (triesLeft-- <= 0)
             {
                 return indices;
             }
 
-            // u, rest and w are three consecutive slots that wrap around. With count 4 and rest 3,
-            // they are u=3, rest=0, w=1.
-            int u = rest;
+            // u, v and w are three consecutive slots that wrap around. With count 4 and v 3,
+            // they are u=3, v=0, w=1.
+            int u = v;
             if (count <= u)
             {
                 u = 0;
             }
 
-            rest = u + 1;
-            if (count <= rest)
+            v = u + 1;
+            if (count <= v)
             {
-                rest = 0;
+                v = 0;
             }
 
-            int w = rest + 1;
+            int w = v + 1;
             if (count <= w)
             {
                 w = 0;
             }
 
-            if (Snip(u, rest, w, count, V))
+            if (Snip(u, v, w, count, V))
             {
                 int a = V[u];
-                int b = V[rest];
+                int b = V[v];
                 int c = V[w];
                 indices[indiceCount] = a;
                 indiceCount += 1;
@@ -131,14 +131,14 @@ public class RoguelikeTriangulator
                 triangleCount++;
                 // Drops the ear tip by shifting the later slots down one place. The retry budget
                 // then resets for the smaller polygon.
-                int s = rest;
-                for (int t = rest + 1; t < count; t++)
+                int s = v;
+                for (int t = v + 1; t < count; t++)
                 {
                     V[s] = V[t];
                     s++;
                 }
                 count--;
-                num2 = 2 * count;
+                triesLeft = 2 * count;
             }
         }
         if (reverseArray)
@@ -154,35 +154,35 @@ public class RoguelikeTriangulator
     /// </summary>
     private static float Area(int n)
     {
-        float num = 0f;
-        int index = n - 1;
-        int num3 = 0;
-        while (num3 < n)
+        float sum = 0f;
+        int previous = n - 1;
+        int current = 0;
+        while (current < n)
         {
-            Vector2 vector = m_points[index];
-            Vector2 vector2 = m_points[num3];
-            num += (vector.x * vector2.y) - (vector2.x * vector.y);
-            index = num3++;
+            Vector2 previousPoint = m_points[previous];
+            Vector2 currentPoint = m_points[current];
+            sum += (previousPoint.x * currentPoint.y) - (currentPoint.x * previousPoint.y);
+            previous = current++;
         }
-        return (num * 0.5f);
+        return (sum * 0.5f);
     }
 
     private static bool Snip(int u, int v, int w, int n, int[] V)
     {
         int index;
-        Vector2 vector = m_points[V[u]];
-        Vector2 vector2 = m_points[V[v]];
-        Vector2 vector3 = m_points[V[w]];
+        Vector2 a = m_points[V[u]];
+        Vector2 b = m_points[V[v]];
+        Vector2 c = m_points[V[w]];
         // A cross product below epsilon means a reflex or collinear corner, which cannot be an
         // ear.
-        if (Mathf.Epsilon > (((vector2.x - vector.x) * (vector3.y - vector.y)) - ((vector2.y - vector.y) * (vector3.x - vector.x))))
+        if (Mathf.Epsilon > (((b.x - a.x) * (c.y - a.y)) - ((b.y - a.y) * (c.x - a.x))))
         {
             return false;
         }
         for (index = 0; index < n; index++)
         {
             // An ear must hold no other remaining vertex.
-            if ((((index != u) && (index != v)) && (index != w)) && InsideTriangle(vector, vector2, vector3, m_points[V[index]]))
+            if ((((index != u) && (index != v)) && (index != w)) && InsideTriangle(a, b, c, m_points[V[index]]))
             {
                 return false;
             }
@@ -196,24 +196,24 @@ public class RoguelikeTriangulator
     /// </summary>
     private static bool InsideTriangle(Vector2 A, Vector2 B, Vector2 C, Vector2 P)
     {
-        float num = C.x - B.x;
-        float num2 = C.y - B.y;
-        float num3 = A.x - C.x;
-        float num4 = A.y - C.y;
-        float num5 = B.x - A.x;
-        float num6 = B.y - A.y;
-        float num7 = P.x - A.x;
-        float num8 = P.y - A.y;
-        float num9 = P.x - B.x;
-        float num10 = P.y - B.y;
-        float num11 = P.x - C.x;
-        float num12 = P.y - C.y;
-        float num13;
-        float num14;
-        float num15 = (num * num10) - (num2 * num9);
-        num13 = (num5 * num8) - (num6 * num7);
-        num14 = (num3 * num12) - (num4 * num11);
-        return ((num15 >= 0f) && (num14 >= 0f) && (num13 >= 0f));
+        float bcX = C.x - B.x;
+        float bcY = C.y - B.y;
+        float caX = A.x - C.x;
+        float caY = A.y - C.y;
+        float abX = B.x - A.x;
+        float abY = B.y - A.y;
+        float apX = P.x - A.x;
+        float apY = P.y - A.y;
+        float bpX = P.x - B.x;
+        float bpY = P.y - B.y;
+        float cpX = P.x - C.x;
+        float cpY = P.y - C.y;
+        float crossAB;
+        float crossCA;
+        float crossBC = (bcX * bpY) - (bcY * bpX);
+        crossAB = (abX * apY) - (abY * apX);
+        crossCA = (caX * cpY) - (caY * cpX);
+        return ((crossBC >= 0f) && (crossCA >= 0f) && (crossAB >= 0f));
     }
 
     /// <summary>
