@@ -112,7 +112,7 @@ public class RevivableItemInfo : ItemInfo, IAnimatedItem, IPooledObject
         if (result == false)
             return result;
 
-        // During a fall, real collisions and dravetix let the item drop into the hole.
+        // During a fall, real collisions and gravity let the item drop into the hole.
         foreach (var item in colliders)
         {
             item.isTrigger = false;
