@@ -11,8 +11,7 @@ using UnityEngine.UI;
 public class BaseRobot : PlayerController, IPositionMonitorTarget
 {
     /// <summary>
-    /// Half-width of the square play area robots may move in; GoToFurthestTarget clamps with the
-    /// literal 142 instead.
+    /// Half-width of the square play area robots may move in.
     /// </summary>
     public static readonly float Edge = 142f;
     
@@ -144,8 +143,8 @@ public class BaseRobot : PlayerController, IPositionMonitorTarget
             newPos.y = currentPos.y;
             SetDirection(newPos - currentPos);
 
-            newPos.x = Mathf.Clamp(newPos.x, -142, 142);
-            newPos.z = Mathf.Clamp(newPos.z, -142, 142);
+            newPos.x = Mathf.Clamp(newPos.x, -Edge, Edge);
+            newPos.z = Mathf.Clamp(newPos.z, -Edge, Edge);
             transform.position = newPos;
 
             if (changeTargetTimer - Time.time < 0)

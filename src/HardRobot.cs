@@ -56,8 +56,8 @@ public class HardRobot : BaseRobot
                 movePosition.y = last.y;
                 SetDirection(movePosition - last);
                 // 移动结果Clamp在地图边缘以内  
-                movePosition.x = Mathf.Clamp(movePosition.x, -142.0f, 142.0f);
-                movePosition.z = Mathf.Clamp(movePosition.z, -142.0f, 142.0f);
+                movePosition.x = Mathf.Clamp(movePosition.x, -Edge, Edge);
+                movePosition.z = Mathf.Clamp(movePosition.z, -Edge, Edge);
 
                 transform.position = movePosition;
 
