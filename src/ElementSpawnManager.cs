@@ -134,9 +134,7 @@ public class ElementSpawnManager : MonoBehaviour
     {
         registerWait = new WaitForSeconds(registerInterval);
 
-        var items = prefabConfigs;
-
-        foreach (var item in items)
+        foreach (var item in prefabConfigs)
         {
             pool.RegisterPrefab(item.prefab, item.maxCount, false, item.maxCount);
             validPrefabContainer.Add(item);//缓存池中注册了新的资源
@@ -235,8 +233,7 @@ public class ElementSpawnManager : MonoBehaviour
         }
 
         PrefabConfig args = null;
-        var result = configContainer.TryGetValue(config.prefab, out args);
-        if (result)
+        if (configContainer.TryGetValue(config.prefab, out args))
         {
             // Re-adds the prefab only when its free queue goes from empty to one, so it is listed
             // once.
@@ -256,8 +253,7 @@ public class ElementSpawnManager : MonoBehaviour
         }
 
         PrefabConfig args = null;
-        var result = configContainer.TryGetValue(config.prefab, out args);
-        if (result)
+        if (configContainer.TryGetValue(config.prefab, out args))
         {
             // Drops the prefab only once its last free object has been taken.
             if (config.freeQueue.Count > 0) return;
