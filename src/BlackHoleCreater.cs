@@ -303,8 +303,7 @@ public class BlackHoleCreater : MonoBehaviour
         if (!isPlayer) return -1;
 
         // Position within the band, 0 to 2: level 5 gives 1.
-        int iName = (PlayerCharacter.Instance.Level-1) % 3;
-        return iName;
+        return (PlayerCharacter.Instance.Level-1) % 3;
     }
     
     private void CreateEnemyBlackHole(int index, GameObject prefab, string enemyName, string headIcon, bool isFlagHead=false)
