@@ -203,9 +203,7 @@ public class ObjectPool : MonoBehaviour, IObjectPool
             return;
         }
 
-        GameObject readyReleaseInstance = releaseQueue.Dequeue();
-        Destroy(readyReleaseInstance);
-        readyReleaseInstance = null;
+        Destroy(releaseQueue.Dequeue());
     }
 
     /// <summary>
