@@ -187,7 +187,7 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
         transform.position += direction * speedNow * Time.deltaTime;
     }
 
-    private void MoveToRandomPosition(float tempTime)
+    private void MoveToRandomPosition(float duration)
     {
         // Zero marks a new leg: choose a direction this frame and move on the next.
         if (randomDirectionTimer == 0)
@@ -195,13 +195,13 @@ public class EnemyController : PlayerController, IPositionMonitorTarget
             GetRandomDirection();
             randomDirectionTimer += Time.deltaTime;
         }
-        else if (randomDirectionTimer < tempTime)
+        else if (randomDirectionTimer < duration)
         {
             Move(enemyRandomDirection);
             randomDirectionTimer += Time.deltaTime;
 
         }
-        else if (randomDirectionTimer >= tempTime)
+        else if (randomDirectionTimer >= duration)
         {
             // At the end of the leg, looks for a target before wandering again.
             randomDirectionTimer = 0;
