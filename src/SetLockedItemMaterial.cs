@@ -13,12 +13,11 @@ public class SetLockedItemMaterial : MonoBehaviour
     /// <summary>
     /// SetMaterial reads this flag to reapply the locked look after a special material is cleared.
     /// </summary>
-    [UnityEngine.Serialization.FormerlySerializedAs("isUnlock")]
-    public bool isLocked = false;
+    public bool isUnlock = false;
 
     public void SetLockedMaterial(bool flag)
     {
-        isLocked = flag;
+        isUnlock = flag;
         if (flag)
         {
             foreach (var config in configs)

@@ -48,14 +48,14 @@ public class SetMaterial : MonoBehaviour
             // When removing the special material, an item flagged by SetLockedItemMaterial goes
             // back to the locked look instead of its originals.
             var lockedItemMaterialSetter = gameObject.GetComponent<SetLockedItemMaterial>();
-            if (lockedItemMaterialSetter == null || !lockedItemMaterialSetter.isLocked)
+            if (lockedItemMaterialSetter == null || !lockedItemMaterialSetter.isUnlock)
             {
                 foreach (var config in configs)
                 {
                     config.meshRenderer.sharedMaterials = config.originalMaterial;
                 }
             }
-            else if (lockedItemMaterialSetter.isLocked)
+            else if (lockedItemMaterialSetter.isUnlock)
             {
                 lockedItemMaterialSetter.SetLockedMaterial(true);
             }
