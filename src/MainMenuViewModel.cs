@@ -663,11 +663,11 @@ public class MainMenuViewModel : BindableMonoBehaviour
                 return;
             }
         }
-        foreach (var virug in virtualHeadList)
+        foreach (var virtualHead in virtualHeadList)
         {
-            if (virug.IconName == name)
+            if (virtualHead.IconName == name)
             {
-                OnSelectedFlag(virug);
+                OnSelectedFlag(virtualHead);
                 break;
             }
         }
