@@ -728,8 +728,8 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
         // Time since the last claimed reward decides the start state: at or past 5 minutes the
         // reward is offered (if a video is available), otherwise the countdown resumes.
-        var storadSpan = TimeUtility.Now() - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
-        if (storadSpan >= rewardGotSpan)
+        var elapsedSpan = TimeUtility.Now() - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
+        if (elapsedSpan >= rewardGotSpan)
         {
             var adData = GameDataSet.Instance.GetAdvertisementItemData(AdCategory.Reward);
             if (!AdvertisementManager.Instance.IsRewardVideoAvailable(adData.AdSceneID))
@@ -745,14 +745,14 @@ public class MainMenuViewModel : BindableMonoBehaviour
         else
         {
             CurrentAdState = AdState.CountDown;
-            var delta = rewardGotSpan - storadSpan;
+            var delta = rewardGotSpan - elapsedSpan;
             // Shows the time still to wait; with 3 minutes 20 seconds elapsed this is "01:40".
             AdRemainTime = $"{delta.Minutes:00}:{delta.Seconds:00}";
 
          
             // Seeds the progress bar with elapsed seconds so it resumes partway, e.g. 200 of 300
             // seconds leaves AdProgress at 1/3.
-            timer = (float)storadSpan.TotalSeconds;
+            timer = (float)elapsedSpan.TotalSeconds;
             timeTickTask = StartCoroutine(DoTimeTick());
         }
     }
@@ -804,10 +804,10 @@ public class MainMenuViewModel : BindableMonoBehaviour
         {
             yield return new WaitForSecondsRealtime(1);
             var now = TimeUtility.Now();
-            var storadSpan = now - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
+            var elapsedSpan = now - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
             // Once the cooldown has passed, the coroutine stops itself and sets the state from
             // current ad availability.
-            if (storadSpan >= rewardGotSpan)
+            if (elapsedSpan >= rewardGotSpan)
             {
                 StopCoroutine(timeTickTask);
                 var adData = GameDataSet.Instance.GetAdvertisementItemData(AdCategory.Reward);
@@ -821,7 +821,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             else
             {
                 CurrentAdState = AdState.CountDown;
-                var delta = rewardGotSpan - storadSpan;
+                var delta = rewardGotSpan - elapsedSpan;
                 AdRemainTime = $"{delta.Minutes:00}:{delta.Seconds:00}";
             }
         }
