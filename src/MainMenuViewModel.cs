@@ -853,9 +853,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
         LoadFlagData(message.headIconsIndex);
     }
 
-    private void Instance_ReplyClaimNormalRewardEvent(int args, InventoryResult resiult)
+    private void Instance_ReplyClaimNormalRewardEvent(int count, InventoryResult result)
     {
-        if(resiult == InventoryResult.Success)
+        if(result == InventoryResult.Success)
         {
             // A successful claim restarts the 5-minute cooldown from zero, replacing any running
             // tick coroutine so only one runs at a time.
