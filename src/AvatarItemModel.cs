@@ -32,7 +32,7 @@ public class AvatarItemModel : Dravetix.DataBinding.BindableObject, ICollectionV
     }
 
     /// <summary>
-    /// messageData may be null here, in which case IsUnlcok reports false.
+    /// messageData may be null here, in which case IsUnlock reports false.
     /// </summary>
     public AvatarItemModel(Dravetix.ColorRoad.AvatarData data, Dravetix.ColorRoad.UnlockItem messageData)
     {
@@ -61,7 +61,7 @@ public class AvatarItemModel : Dravetix.DataBinding.BindableObject, ICollectionV
             SetProperty(ref isEquiped, value, "IsEquiped");
         }
     }
-    public bool IsUnlcok
+    public bool IsUnlock
     {
         get
         {
@@ -138,7 +138,7 @@ public class AvatarItemModel : Dravetix.DataBinding.BindableObject, ICollectionV
     public void UpdateMessage(Dravetix.ColorRoad.UnlockItem messageData)
     {
         this.messageData = messageData;
-        // A new unlock state changes IsUnlcok, IsTimeLimit and CountDown together, so every
+        // A new unlock state changes IsUnlock, IsTimeLimit and CountDown together, so every
         // property is re-announced.
         NotifyAllPropertiesChanged();
     }

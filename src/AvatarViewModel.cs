@@ -118,7 +118,7 @@ public class AvatarViewModel : BindableMonoBehaviour
 
     public bool IsBuyThisAvatar
     {
-        get { return _currentAvatarItem != null ? _currentAvatarItem.IsUnlcok : false; }
+        get { return _currentAvatarItem != null ? _currentAvatarItem.IsUnlock : false; }
     }
 
     public UnlockType UnlockType
@@ -412,7 +412,7 @@ public class AvatarViewModel : BindableMonoBehaviour
         {
             // The saved avatar is only re-equipped if it is owned or rented. Otherwise the
             // fallback below picks the first owned one.
-            if (currentItem.IsUnlcok || currentItem.IsTimeLimit)
+            if (currentItem.IsUnlock || currentItem.IsTimeLimit)
                 OnSelectItem(currentItem);
         }
 
@@ -420,7 +420,7 @@ public class AvatarViewModel : BindableMonoBehaviour
         {
             foreach (var item in _avatarContainer)
             {
-                if(item.Value.IsUnlcok)
+                if(item.Value.IsUnlock)
                 {
                     OnSelectItem(item.Value);
                     break;
@@ -532,7 +532,7 @@ public class AvatarViewModel : BindableMonoBehaviour
 
         foreach (var item in _avatarList)
         {
-            if (item.IsUnlcok)
+            if (item.IsUnlock)
             {
                 OnSelectItem(item);
 
@@ -589,14 +589,14 @@ public class AvatarViewModel : BindableMonoBehaviour
     {
         AvatarItemModel model = obj as AvatarItemModel;
         // The main menu shows owned and rented avatars.
-        return model.IsUnlcok || model.IsTimeLimit;
+        return model.IsUnlock || model.IsTimeLimit;
     }
 
     bool AvartarMenuFilter(object obj)
     {
         AvatarItemModel model = obj as AvatarItemModel;
         // The avatar view shows owned items and every item whose unlock type is not None.
-        return model.IsUnlcok || model.IsLock != UnlockType.None;
+        return model.IsUnlock || model.IsLock != UnlockType.None;
     }
 
     int SortItem(object arg1, object arg2)
@@ -615,9 +615,9 @@ public class AvatarViewModel : BindableMonoBehaviour
 
         // Owned items come first, then rented ones. Items that tie here keep whatever order the
         // view gives equal keys.
-        if (leftItem.IsUnlcok && !rightItem.IsUnlcok)
+        if (leftItem.IsUnlock && !rightItem.IsUnlock)
             return -1;
-        if (!leftItem.IsUnlcok && rightItem.IsUnlcok)
+        if (!leftItem.IsUnlock && rightItem.IsUnlock)
             return 1;
 
         if (leftItem.IsTimeLimit && !rightItem.IsTimeLimit)
