@@ -51,7 +51,7 @@ public class AvatarItemModel : Dravetix.DataBinding.BindableObject, ICollectionV
     public string AvatarInfo { get { return nestData.Description; } }
     public string UnlockItemID { get { return nestData.UnlockItemID; } }
     public ItemType AvatarItemType { get { return nestData.ItemType; } }
-    public UnlockType IsLock { get { return nestData.UnlockType; } }
+    public UnlockType UnlockType { get { return nestData.UnlockType; } }
 
     public bool IsEquiped
     {

@@ -123,7 +123,7 @@ public class AvatarViewModel : BindableMonoBehaviour
 
     public UnlockType UnlockType
     {
-        get { return _currentAvatarItem != null ? _currentAvatarItem.IsLock : UnlockType.Currency; }
+        get { return _currentAvatarItem != null ? _currentAvatarItem.UnlockType : UnlockType.Currency; }
     }
 
     public ObservableList<AvatarItemModel> AvatarList
@@ -596,7 +596,7 @@ public class AvatarViewModel : BindableMonoBehaviour
     {
         AvatarItemModel model = obj as AvatarItemModel;
         // The avatar view shows owned items and every item whose unlock type is not None.
-        return model.IsUnlock || model.IsLock != UnlockType.None;
+        return model.IsUnlock || model.UnlockType != UnlockType.None;
     }
 
     int SortItem(object arg1, object arg2)
