@@ -235,11 +235,11 @@ public class AvatarViewModel : BindableMonoBehaviour
         }
     }
 
-    void UnlockItemDictionary_CollectionChanged(object sender, NotifyCollectionChangedEventArgs propertyName)
+    void UnlockItemDictionary_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
     {
-        if (propertyName.Action == NotifyCollectionChangedAction.Add)
+        if (args.Action == NotifyCollectionChangedAction.Add)
         {
-            foreach (KeyValuePair<string, UnlockItem> item in propertyName.NewItems)
+            foreach (KeyValuePair<string, UnlockItem> item in args.NewItems)
             {
                 if (!_avatarContainer.ContainsKey(item.Key))
                     continue;
