@@ -129,14 +129,14 @@ public class FollowBlackHoleMenuViewModel : BindableMonoBehaviour
         ScoreText = "+ " + score;
     }
 
-    public void AddPlayerBalckHoleInfo(string blackHoleName, int blackHoleLevel, string blackHoleIconBg, int startCount)
+    public void AddPlayerBalckHoleInfo(string blackHoleName, int blackHoleLevel, string blackHoleIconBg, int starCount)
     {
         FollowBlackHoleItemModel model = new FollowBlackHoleItemModel
         {
             BlackHoleName = blackHoleName,
             BlackHoleLevel = blackHoleLevel,
             BlackHoleIconBg = blackHoleIconBg,
-            StarCount = startCount
+            StarCount = starCount
         };
 
         playersItemList.Add(model);
