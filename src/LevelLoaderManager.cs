@@ -15,9 +15,9 @@ public class LevelLoaderManager
     /// Stores the scenes to load, then opens the loader scene, whose GameLevelLoader reads them in
     /// Start.
     /// </summary>
-    public static void LoadScene(params string[] sceneName)
+    public static void LoadScene(params string[] sceneNames)
     {
-        sceneSequence = sceneName;
+        sceneSequence = sceneNames;
         SceneManager.LoadScene("LevelLoader");
     }
 
