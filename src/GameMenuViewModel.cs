@@ -38,8 +38,7 @@ public class GameMenuViewModel : BindableMonoBehaviour
         {
             // The particle replays only when the value changes, so setting the same second twice
             // does not restart the effect.
-            bool result = SetProperty(ref deathTime, value);
-            if (result)
+            if (SetProperty(ref deathTime, value))
             {
                 deathParticle.Stop();
                 deathParticle.Play();
@@ -60,8 +59,7 @@ public class GameMenuViewModel : BindableMonoBehaviour
         get { return readyTime; }
         set
         {
-            bool result = SetProperty(ref readyTime, value);
-            if (result)
+            if (SetProperty(ref readyTime, value))
             {
                 readyParticle.Stop();
                 readyParticle.Play();
@@ -82,8 +80,7 @@ public class GameMenuViewModel : BindableMonoBehaviour
         get { return alarmTime; }
         set
         {
-            bool result = SetProperty(ref alarmTime, value);
-            if (result)
+            if (SetProperty(ref alarmTime, value))
             {
                 alarmParticle.Stop();
                 alarmParticle.Play();

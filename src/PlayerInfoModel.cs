@@ -75,8 +75,7 @@ public class PlayerInfoModel : BindableObject, ICollectionViewItem
         {
             // An unchanged rank returns here, so the name is not rewrapped and ShowIcon is not
             // renotified.
-            var b = SetProperty(ref rankNumber, value);
-            if (!b)
+            if (!SetProperty(ref rankNumber, value))
                 return;
             // For the local player's row, ranks 2 to 5 turn yellow and rank 1 green, and any other
             // rank leaves the name as it is. Other rows are green at rank 1 and white otherwise.

@@ -59,8 +59,7 @@ public class PlayerRewardModel : BindableObject
         set
         {
             // An unchanged rank returns early, so neither the callback nor the notification fires.
-            var b = SetProperty(ref rankNumber, value);
-            if (!b)
+            if (!SetProperty(ref rankNumber, value))
                 return;
             if (OnRankChanged != null)
             {
