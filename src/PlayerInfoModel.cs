@@ -188,9 +188,7 @@ public class PlayerInfoModel : BindableObject, ICollectionViewItem
     {
         if (!str.Contains("<color"))
             return str;
-        string getStr = string.Empty;
-        getStr = str.Substring(str.IndexOf(">") + 1, str.LastIndexOf("<") - str.IndexOf(">") - 1); ;
-        return getStr;
+        return str.Substring(str.IndexOf(">") + 1, str.LastIndexOf("<") - str.IndexOf(">") - 1);
     }
     
 }

@@ -694,16 +694,14 @@ public class TutorialGuideManager : MonoBehaviour
 
 	public string GetTutorialContent(TutorialGuideStepItem item)
 		{
-		var content = string.Empty;
 		// Hint keys are "Tutorial." followed by the step type name.
-		content = string.Format("{0}{1}", TutorialLoacalize, item.stepType.ToString());
+		var content = string.Format("{0}{1}", TutorialLoacalize, item.stepType.ToString());
 		return GameDataSet.Instance.GetHintText(content);
 		}
 
 	public string GetTutorialContent(ConditionTutorialStepItem item)
 		{
-		var content = string.Empty;
-		content = string.Format("{0}{1}", TutorialLoacalize, item.stepType.ToString());
+		var content = string.Format("{0}{1}", TutorialLoacalize, item.stepType.ToString());
 		return GameDataSet.Instance.GetHintText(content);
 		}
 
