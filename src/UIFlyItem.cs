@@ -151,8 +151,7 @@ public class UIFlyItem : MonoBehaviour
         // the main menu uses the timer's own default step.
         if (!mainMenu)
         {
-            float deltaTime = Time.unscaledDeltaTime;
-            timer.Update(deltaTime);
+            timer.Update(Time.unscaledDeltaTime);
         }
         else
         {
@@ -211,8 +210,7 @@ public class UIFlyItem : MonoBehaviour
 
         if (!mainMenu)
         {
-            float deltaTime = Time.unscaledDeltaTime;
-            timer.Update(deltaTime);
+            timer.Update(Time.unscaledDeltaTime);
         }
         else
         {
