@@ -124,16 +124,14 @@ public class GameLevelLoader : BindableMonoBehaviour
 
         TipsPictureIndex = UnityEngine.Random.Range(0, tipsPictureCount);
 
-        var bindSvc = BindingManager.Instance;
         // Registered after the first values are set, so bound views read the current tip and
         // picture right away.
-        bindSvc.AddSource(this, "GameLevelLoader");
+        BindingManager.Instance.AddSource(this, "GameLevelLoader");
     }
 
     void OnDestroy()
     {
-        var bindSvc = BindingManager.Instance;
-        bindSvc.RemoveSource(this);
+        BindingManager.Instance.RemoveSource(this);
     }
     
     /// <summary>

@@ -125,14 +125,12 @@ public class SceneLoader : BindableMonoBehaviour
 
         TipsPictureIndex = Random.Range(0, tipsPictureCount);
 
-		var binding = BindingManager.Instance;
-        binding.AddSource(this, "SceneLoader");
+        BindingManager.Instance.AddSource(this, "SceneLoader");
     }
 
 	void OnDestroy()
 	{
-		var binding = BindingManager.Instance;
-        binding.RemoveSource(this);
+        BindingManager.Instance.RemoveSource(this);
 	}
 
 	// Update is called once per frame

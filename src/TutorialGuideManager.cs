@@ -604,8 +604,7 @@ public class TutorialGuideManager : MonoBehaviour
 			state.MoveNextStep();
 		if (state.State == MissionState.Completed)
 			{
-			var clientService = ClientService.Instance;
-			clientService.ServerService.SetTutorialState((int)currentStage + 1);
+			ClientService.Instance.ServerService.SetTutorialState((int)currentStage + 1);
 			}
 		}
 
