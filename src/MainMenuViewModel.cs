@@ -590,10 +590,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
         // game unasked.
         startGameType = type;
         SelectedPowerUp = PowerUpType.None;
-        var haveUnChoosedPowerUp =  VerifyPowerUpAdAvalible();
         // The power-up picker is shown only when its rewarded video is available; otherwise
         // matchmaking starts straight away with no power-up.
-        if (haveUnChoosedPowerUp)
+        if (VerifyPowerUpAdAvalible())
         {
             MessageBoxManager.Instance.Open("SelectPowerUpMessageBox", ScreenPanelsContainer.DummyMsgBoxArgs);
         }
