@@ -687,7 +687,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
                 isWrongData = true;
             }
         }
-        if(!isWrongData && datas.Count!=4)
+        if(!isWrongData && datas.Count!=Config.VirtualHeadCount)
         {
             ClientService.Instance.ServerService.RandomVirtualHead();
             isWrongData = true;
@@ -723,7 +723,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
     private void LoadMainMenuADRewardData()
     {
-        rewardGotSpan = new TimeSpan(0, 5, 0);
+        rewardGotSpan = new TimeSpan(0, Config.NormalRewardSpan, 0);
 
         // Time since the last claimed reward decides the start state: at or past 5 minutes the
         // reward is offered (if a video is available), otherwise the countdown resumes.
