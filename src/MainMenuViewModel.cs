@@ -590,10 +590,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
         // game unasked.
         startGameType = type;
         SelectedPowerUp = PowerUpType.None;
-        var haveUnChoosedPowerUp =  VerifyPowerUpAdAvalible();
         // The power-up picker is shown only when its rewarded video is available; otherwise
         // matchmaking starts straight away with no power-up.
-        if (haveUnChoosedPowerUp)
+        if (VerifyPowerUpAdAvalible())
         {
             MessageBoxManager.Instance.Open("SelectPowerUpMessageBox", ScreenPanelsContainer.DummyMsgBoxArgs);
         }
@@ -663,11 +662,11 @@ public class MainMenuViewModel : BindableMonoBehaviour
                 return;
             }
         }
-        foreach (var virug in virtualHeadList)
+        foreach (var virtualHead in virtualHeadList)
         {
-            if (virug.IconName == name)
+            if (virtualHead.IconName == name)
             {
-                OnSelectedFlag(virug);
+                OnSelectedFlag(virtualHead);
                 break;
             }
         }
@@ -688,7 +687,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
                 isWrongData = true;
             }
         }
-        if(!isWrongData && datas.Count!=4)
+        if(!isWrongData && datas.Count!=Config.VirtualHeadCount)
         {
             ClientService.Instance.ServerService.RandomVirtualHead();
             isWrongData = true;
@@ -724,12 +723,12 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
     private void LoadMainMenuADRewardData()
     {
-        rewardGotSpan = new TimeSpan(0, 5, 0);
+        rewardGotSpan = new TimeSpan(0, Config.NormalRewardSpan, 0);
 
         // Time since the last claimed reward decides the start state: at or past 5 minutes the
         // reward is offered (if a video is available), otherwise the countdown resumes.
-        var storadSpan = TimeUtility.Now() - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
-        if (storadSpan >= rewardGotSpan)
+        var elapsedSpan = TimeUtility.Now() - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
+        if (elapsedSpan >= rewardGotSpan)
         {
             var adData = GameDataSet.Instance.GetAdvertisementItemData(AdCategory.Reward);
             if (!AdvertisementManager.Instance.IsRewardVideoAvailable(adData.AdSceneID))
@@ -745,14 +744,14 @@ public class MainMenuViewModel : BindableMonoBehaviour
         else
         {
             CurrentAdState = AdState.CountDown;
-            var delta = rewardGotSpan - storadSpan;
+            var delta = rewardGotSpan - elapsedSpan;
             // Shows the time still to wait; with 3 minutes 20 seconds elapsed this is "01:40".
             AdRemainTime = $"{delta.Minutes:00}:{delta.Seconds:00}";
 
          
             // Seeds the progress bar with elapsed seconds so it resumes partway, e.g. 200 of 300
             // seconds leaves AdProgress at 1/3.
-            timer = (float)storadSpan.TotalSeconds;
+            timer = (float)elapsedSpan.TotalSeconds;
             timeTickTask = StartCoroutine(DoTimeTick());
         }
     }
@@ -804,10 +803,10 @@ public class MainMenuViewModel : BindableMonoBehaviour
         {
             yield return new WaitForSecondsRealtime(1);
             var now = TimeUtility.Now();
-            var storadSpan = now - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
+            var elapsedSpan = now - PlayerCharacter.Instance.PlayerMsg.LastRewardTime;
             // Once the cooldown has passed, the coroutine stops itself and sets the state from
             // current ad availability.
-            if (storadSpan >= rewardGotSpan)
+            if (elapsedSpan >= rewardGotSpan)
             {
                 StopCoroutine(timeTickTask);
                 var adData = GameDataSet.Instance.GetAdvertisementItemData(AdCategory.Reward);
@@ -821,7 +820,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             else
             {
                 CurrentAdState = AdState.CountDown;
-                var delta = rewardGotSpan - storadSpan;
+                var delta = rewardGotSpan - elapsedSpan;
                 AdRemainTime = $"{delta.Minutes:00}:{delta.Seconds:00}";
             }
         }
@@ -853,9 +852,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
         LoadFlagData(message.headIconsIndex);
     }
 
-    private void Instance_ReplyClaimNormalRewardEvent(int args, InventoryResult resiult)
+    private void Instance_ReplyClaimNormalRewardEvent(int count, InventoryResult result)
     {
-        if(resiult == InventoryResult.Success)
+        if(result == InventoryResult.Success)
         {
             // A successful claim restarts the 5-minute cooldown from zero, replacing any running
             // tick coroutine so only one runs at a time.
