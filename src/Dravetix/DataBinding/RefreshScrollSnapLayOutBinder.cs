@@ -60,7 +60,7 @@ namespace Dravetix.DataBinding
 
         void SetTrigger()
         {
-            snap.RefreshLatOut();
+            snap.RefreshLayOut();
 
         }
     }

@@ -110,7 +110,7 @@ namespace UnityEngine.UI.Extensions
     public class HorizontalScrollSnap : ScrollSnapBase, IEndDragHandler
     {
         /// <summary>Lays the pages out again (some may have come or gone) and stays on the current page.</summary>
-        public void RefreshLatOut()
+        public void RefreshLayOut()
         {
             Layout();
             MoveContent(-CurrentPage * pageWidth);
