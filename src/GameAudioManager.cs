@@ -849,13 +849,13 @@ public class GameAudioManager : BindableMonoBehaviour
                 {
                     return;
                 }
-                MultipleAudioUnit audionefault = audio[0];
+                MultipleAudioUnit audioDefault = audio[0];
 
 
                 GameObject newAudioCopy = GameObject.Instantiate(baseAudioPrefab);
                 // The copy is parented under the original source and takes its clip. Other
                 // settings come from baseAudioPrefab.
-                newAudioCopy.transform.SetParent(audionefault.audio.transform, false);
+                newAudioCopy.transform.SetParent(audioDefault.audio.transform, false);
                 newAudioCopy.name = audioName;
 
                 MultipleAudioUnit newAudio = new MultipleAudioUnit
@@ -863,7 +863,7 @@ public class GameAudioManager : BindableMonoBehaviour
                     audioName = audioName,
                     audio = newAudioCopy.GetComponent<AudioSource>()
                 };
-                newAudio.audio.clip = audionefault.audio.clip;
+                newAudio.audio.clip = audioDefault.audio.clip;
                 audioUnit = newAudio;
 
                 mutipleAudioDictionary[audioName].Add(newAudio);
