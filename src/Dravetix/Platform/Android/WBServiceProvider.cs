@@ -311,13 +311,13 @@ namespace Dravetix.Platform.Android
             return javaObject.Call<bool>("CheckAdIsReady", adPositionName);
         }
 
-        public void CloseAds(string adPositioname)
+        public void CloseAds(string adPositionName)
         {
             if (enableDebug)
             {
-                UnityEngine.Debug.Log("CloseAds : " + adPositioname);
+                UnityEngine.Debug.Log("CloseAds : " + adPositionName);
             }
-            SendToJava("CloseAds", adPositioname);
+            SendToJava("CloseAds", adPositionName);
         }
 
         public int GetVideoLimitOpenNum()
