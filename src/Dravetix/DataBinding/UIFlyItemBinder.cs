@@ -182,10 +182,10 @@ namespace Dravetix.DataBinding
                 flyItem.transform.position = transform.position + Random.insideUnitSphere * positionRange;
                 Vector3 startPosition = flyItem.transform.position;
                 Vector3 endPosition = target.position;
-                float duration = (itemFlyManager.GetTarget(targetType,PowerUpItemName).position - flyItem.transform.position).magnitude;
+                float distance = (itemFlyManager.GetTarget(targetType,PowerUpItemName).position - flyItem.transform.position).magnitude;
                 // Flight time is distance over moveSpeed, capped by maxFlyDuration: distance 5 at
                 // speed 10 gives 0.5.
-                flyComp.duration = Mathf.Clamp(duration/moveSpeed, 0, UIItemFlyManager.Instance.maxFlyDuration);
+                flyComp.duration = Mathf.Clamp(distance/moveSpeed, 0, UIItemFlyManager.Instance.maxFlyDuration);
 
                 // The same offset is added to both ends so the whole path shifts without changing
                 // its length.
