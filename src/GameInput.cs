@@ -766,10 +766,8 @@ public class GameInput : BindableMonoBehaviour
 
 		// A button counts as newly down if either the held-button set or the swipe set went from
 		// off to on.
-		bool isHolding = (lastButtonState & button) == 0 && (currentButtonState & button) != 0
+		return (lastButtonState & button) == 0 && (currentButtonState & button) != 0
 			|| (lastSwipeState & button) == 0 && (currentSwipeState & button) != 0;
-
-		return isHolding;
 	}
 
 	public bool IsButtonUp(VirtualButton button)
