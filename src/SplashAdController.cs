@@ -13,13 +13,11 @@ public class SplashAdController : MonoBehaviour
     private void OpenSplash()
     {
         // Started from Start, so the splash ad opens once per instance of this object.
-        WBServiceProvider m  = WBServiceProvider.Instance;
-        m.OpenAds("splash");
+        WBServiceProvider.Instance.OpenAds("splash");
     }
     //关闭闪屏广告调用即可
     private void CloseSplash()
     {
-        WBServiceProvider m = WBServiceProvider.Instance;
-        m.CloseAds("splash");
+        WBServiceProvider.Instance.CloseAds("splash");
     }
 }
