@@ -76,9 +76,7 @@ namespace Dravetix.Platform
 
         private IServiceProvider CreateServiceProvider()
         {
-            IServiceProvider sp = null;
-            sp = WBServiceProvider.Instance;
-            return sp;
+            return WBServiceProvider.Instance;
         }
 
         public void Init()
