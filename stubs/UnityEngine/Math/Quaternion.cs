@@ -99,8 +99,8 @@ namespace UnityEngine
         internal static Quaternion LookRotation(Vector3 forward)
         {
             var d = forward.normalized;
-            float pitch = (float)Math.Asin(Math.Clamp(-d.y, -1f, 1f)) * (180f / (float)Math.PI);
-            float yaw = (float)Math.Atan2(d.x, d.z) * (180f / (float)Math.PI);
+            float pitch = (float)Math.Asin(Math.Clamp(-d.y, -1f, 1f)) * Rad2Deg;
+            float yaw = (float)Math.Atan2(d.x, d.z) * Rad2Deg;
             return Euler(pitch, yaw, 0f);
         }
 
