@@ -92,9 +92,9 @@ namespace UnityEngine
 
     public static class Application
     {
-        internal static string dataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
+        internal static string persistentDataFolder = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 
-        public static string persistentDataPath { get { Directory.CreateDirectory(dataPath); return dataPath; } }
+        public static string persistentDataPath { get { Directory.CreateDirectory(persistentDataFolder); return persistentDataFolder; } }
         public static ThreadPriority backgroundLoadingPriority = ThreadPriority.BelowNormal;
 
         public static void Quit() { Runtime.Quit(); }

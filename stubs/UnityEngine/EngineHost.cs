@@ -17,8 +17,8 @@ namespace UnityEngine
 
         public static string PersistentDataPath
         {
-            get { return Application.dataPath; }
-            set { Application.dataPath = value; PlayerPrefs.Unload(); }
+            get { return Application.persistentDataFolder; }
+            set { Application.persistentDataFolder = value; PlayerPrefs.Unload(); }
         }
 
         public static string ResourcesRoot
