@@ -261,7 +261,7 @@ public class BlackHoleCreater : MonoBehaviour
         playerController.isFlagHead = isFlagHead;
 
         //为玩家小地图黑洞显示单独放行实现
-        FollowBlackHoleMenuViewModel.Instance.AddPlayerBalckHoleInfo(PlayerCharacter.Instance.PlayerName, PlayerCharacter.Instance.Level, GetIconBgName(), GetIconName());
+        FollowBlackHoleMenuViewModel.Instance.AddPlayerBalckHoleInfo(PlayerCharacter.Instance.PlayerName, PlayerCharacter.Instance.Level, GetIconBgName(), GetStarCount());
 
         // Drops the player's own name so no rival can share it.
         int enemyNameIndex = nameDataList.IndexOf(playerController.playerName);
@@ -298,7 +298,7 @@ public class BlackHoleCreater : MonoBehaviour
         }
     }
 
-    private int GetIconName(bool isPlayer=true)
+    private int GetStarCount(bool isPlayer=true)
     {
         if (!isPlayer) return -1;
 
